@@ -1,0 +1,34 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace BattleGame
+{
+    public class PopUpInfoTester : MonoBehaviour
+    {
+        /// <summary>
+        /// Inspector settings for pop-up info tests; Start and Update are empty.
+        /// </summary>
+        public int stayInfoItemMaxCount = 20;
+
+        public Scrollbar stayPanelSB, movePanelSB;
+
+        public RectTransform stayRoot, moveRoot;
+        
+
+        public float stayDuration, moveSpeed, moveDuration;
+
+        public string testInfo;
+
+        private void Start()
+        {
+            
+        }
+
+        private void Update()
+        {
+            
+        }
+
+
+    }
+}

@@ -1,0 +1,29 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class QuestSlot : MonoBehaviour
+{
+    public Quest Quest;
+    /// <summary>
+    /// Requirements are all checked before any is paid.
+    /// </summary>
+    public void FinishQuest()
+    {
+        foreach (var RequiredResource in Quest.RequiredResource)
+        {
+            if (RequiredResource.Quantity > GameManager.GetResource(RequiredResource.ResourceType).Quantity)
+            {
+                return;
+            }
+        }
+        foreach (var RequiredResource in Quest.RequiredResource)
+        {
+            // Changes quantities directly, skipping the clamp and the UI refresh done by
+            // UpdateResource.
+            GameManager.GetResource(RequiredResource.ResourceType).Quantity -= RequiredResource.Quantity;
+        }
+        GameManager.GetResource(Quest.RewardResource.ResourceType).Quantity += Quest.RewardResource.Quantity;
+        // The slot is used once, until the next refresh.
+        GetComponent<Button>().interactable = false;
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Holds no data.
+/// </summary>
+public class StoryUnlockStatus
+{
+
+
+}
