@@ -1,7 +1,6 @@
 using BattleGame;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Internal;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using UnityEngine;
 using TbsFramework.Cells;
+using TbsFramework.Cells.Highlighters;
 
 namespace BattleGame
 {
@@ -19,6 +21,10 @@ namespace BattleGame
         public float flashSpeed = 0f;
         [Header("宝箱")]
         public TreasureBox treasureBox;
+        [Header("部署区域高亮")]
+        public List<CellHighlighter> MarkAsHearoAreaFn;
+        public List<CellHighlighter> MarkAsSoliderAreaFn;
+        public List<CellHighlighter> MarkAsAuxiliaryAreaFn;
         
         private SpriteRenderer battleWinSR;
         private Color currentColor;
@@ -112,6 +118,11 @@ namespace BattleGame
             // sets still work but with more collisions.
             return (int)(offsetCoord.x + offsetCoord.y);
         }
+
+        // 部署区域标记：英雄、士兵、辅助单位可放置的格子
+        public void MarkAsHearoArea() => MarkAsHearoAreaFn?.ForEach(h => h.Apply(this));
+        public void MarkAsSoliderArea() => MarkAsSoliderAreaFn?.ForEach(h => h.Apply(this));
+        public void MarkAsAuxiliaryArea() => MarkAsAuxiliaryAreaFn?.ForEach(h => h.Apply(this));
 
         public void DestroyTreasureBox()
         {

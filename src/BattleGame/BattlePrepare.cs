@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using TbsFramework.Cells;
 using TbsFramework.Grid;
 using TbsFramework.Grid.GridStates;
-using TbsFramework.Levels;
 using TbsFramework.Units;
 using TMPro;
 using UnityEngine;

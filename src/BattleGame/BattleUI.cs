@@ -6,6 +6,7 @@ using Lean.Localization;
 using DG.Tweening;
 using TbsFramework.Cells;
 using TbsFramework.Grid;
+using GridStates = TbsFramework.Grid.GridStates;
 using Lean.Pool;
 
 namespace BattleGame

@@ -186,7 +186,7 @@ namespace BattleGame
 
             if (gameMain.BattleCellManager != null && gameMain.BattleCellManager.BattleRunning && recoveryOnBattleEnd)
             {
-                if (unitType == BattleUnitType.Troop || unitType == BattleUnitType.Hero) { MonoSingleton<PlayerDatabase>.Instance.AddUnitCount(unitID, TotalHeapCount); }
+                if (unitType == BattleUnitType.Solider || unitType == BattleUnitType.Hero) { MonoSingleton<PlayerDatabase>.Instance.AddUnitCount(unitID, TotalHeapCount); }
             }
             // Pooled state icons are despawned here because the base destroy does not know about
             // them.

@@ -1,7 +1,6 @@
 using TbsFramework.Units;
 using TbsFramework.Units.Highlighters;
 using TbsFramework.Players;
-using TbsFramework.Grid.GridSystem.HexSystem;
 using TbsFramework.Cells;
 using UnityEngine;
 

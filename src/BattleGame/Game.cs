@@ -6,7 +6,6 @@ using Lean.Localization;
 using TbsFramework.Cells;
 using TbsFramework.Grid;
 using TbsFramework.Grid.GridStates;
-using TbsFramework.Levels;
 using TbsFramework.Players;
 using TbsFramework.Players.AI;
 using TbsFramework.Players.AI.Actions;

@@ -183,7 +183,7 @@ namespace BattleGame
                 onMaskIn?.Invoke();
                 MonoSingleton<PlayerDatabase>.Instance.LoadData(index);
                 MonoSingleton<UIMain>.Instance.EnterUI(UIType.City);
-            });
+            }, null);
         }
         #endregion
 
@@ -415,7 +415,7 @@ namespace BattleGame
                     //战后对话
                     enterCityNow = !MonoSingleton<DialogueDatabase>.Instance.TryStartDialogue(mission.dialogueOnWin, true, null, () =>
                     {
-                        MonoSingleton<UIMain>.Instance.PlayMaskAnim(enterCity);
+                        MonoSingleton<UIMain>.Instance.PlayMaskAnim(enterCity, null);
                     });
                 }
 

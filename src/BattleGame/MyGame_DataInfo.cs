@@ -287,6 +287,21 @@ namespace BattleGame
         Rectangle = 1,
     }
 
+    // 区域配置。Circle: actRange 为曼哈顿距离环 (x 内环, y 外环)；Rectangle: actRange 为 (宽, 高) 格数
+    [System.Serializable]
+    public struct AreaConfig
+    {
+        public AreaType type;
+        public UnityEngine.Vector2Int actRange;
+
+        // The cells within range of the centre, the centre included.
+        public AreaConfig(int range)
+        {
+            type = AreaType.Circle;
+            actRange = new UnityEngine.Vector2Int(0, range);
+        }
+    }
+
     [System.Serializable]
     public enum BuildingType
     {

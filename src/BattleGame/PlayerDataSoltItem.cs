@@ -46,8 +46,8 @@ namespace BattleGame
             // Without a mission id the slot shows the empty text, and no time is shown.
             if (MonoSingleton<PlayerDatabase>.Instance.TryGetMainMissionIDAndSaveTimeByIndex(this.index, out var missionId, out var saveTime))
             {
-                previewSprite = MonoSingleton<MissionDatabase>.Instance.GetMissionPreview(missionId, isMainMission: true);//这个存档的任务封面
-                missionName = MissionDatabase.GetMissionName(missionId, isMain: true);//这个存档的任务名
+                previewSprite = MonoSingleton<MissionDatabase>.Instance.GetMissionPreview(missionId, mainMission: true);//这个存档的任务封面
+                missionName = MissionDatabase.GetMissionName(missionId, mainMission: true);//这个存档的任务名
                 timeAndMode = $"{saveTime}-";//这个存档的存档类型和时间
             }
 

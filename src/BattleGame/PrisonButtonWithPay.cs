@@ -98,7 +98,7 @@ namespace BattleGame
             }
             else
             {
-                MonoSingleton<UIMain>.Instance.ShowConfirmPanel(Lean.Localization.LeanLocalization.GetTranslationText("ResourceNotEnough"));
+                MonoSingleton<UIMain>.Instance.ShowConfirmPanel(Lean.Localization.LeanLocalization.GetTranslationText("ResourceNotEnough"), null);
             }
         }
 

@@ -125,7 +125,7 @@ namespace BattleGame
         void CreateVFX()
         {
             // VFX always goes from the user's position to the target's, so user must not be null.
-            GameMain.Instance.SpawnSkillVFX(data.vfxConfig.vfxMono, user.transform.position, target.transform.position);
+            GameMain.Instance.SpawnSkillVFX(data.vfxConfig.vfxMono, user.transform.position, target.transform.position, null);
         }
     }
 }

@@ -1,0 +1,87 @@
+// The host's battle scene "Battle1", registered with the scene loader: a 4x2 grid, players, units, preparation, events, end conditions.
+using BattleGame;
+using TbsFramework.Grid;
+using TbsFramework.Players.AI;
+using UnityEngine;
+using static Host.SceneBuilder;
+
+namespace Host
+{
+    using ResourceType = BattleGame.ResourceType;
+
+    static class BattleScene
+    {
+        public const string Name = "Battle1";
+        public const int Width = 4, Height = 2;
+
+        public static void Register() => EngineLoop.RegisterScene(Name, Build);
+
+        // Built under an inactive root and activated at the end, so every Awake sees the whole scene.
+        static void Build()
+        {
+            var root = Obj(Name, null, false);
+            var grid = Obj("CellGrid", root.transform).AddComponent<CellGrid>();
+            grid.unitRoot = Obj("Units", grid.transform).transform;
+            Obj("HumanPlayer", grid.transform).AddComponent<HumanPlayer>().PlayerNumber = 0;
+            var ai = Obj("AIPlayer", grid.transform);
+            ai.AddComponent<BattleGame.AIPlayer>().PlayerNumber = 1;
+            ai.AddComponent<UnitSelection>();
+
+            var cells = new BattleCell[Width, Height];
+            for (int y = 0; y < Height; y++)
+                for (int x = 0; x < Width; x++)
+                    cells[x, y] = Content.Cell(grid.transform, x, y);
+
+            var chest = Add<TreasureBox>(Obj("Chest", cells[0, 1].transform));
+            chest.animator.runtimeAnimatorController = new RuntimeAnimatorController
+                { animationClips = new[] { new AnimationClip { name = "TreasureBoxOpen", length = 0.3f } } };
+            chest.resources = new[] { new ResourceInfo { type = ResourceType.Money, count = 20 } };
+            chest.units = new[] { new UnitResource { id = "P1", count = 1 } };
+            cells[0, 1].treasureBox = chest;
+
+            Place(grid, "E1", cells[2, 0], 1);
+            Place(grid, "C1", cells[1, 1], 0);
+
+            var prepare = Obj("BattlePrepare", root.transform).AddComponent<BattlePrepare>();
+            prepare.cellConfigs = new[] { new BattlePrepareCellConfig { unitType = BattleUnitType.Solider, target = cells[0, 0] } };
+
+            var ev = Obj("BattleEvents", root.transform);
+            var dialogueTurn = ev.AddComponent<ReachHumanPlayerTargetTurnEventCondition>();
+            dialogueTurn.targetTurn = 1;
+            var dialogue = ev.AddComponent<BattleDialogueEvent>();
+            dialogue.dialogueName = "D1";
+            var spawnTurn = ev.AddComponent<ReachRobotPlayerTargetTurnEventCondition>();
+            spawnTurn.targetTurn = 2;
+            var spawn = ev.AddComponent<BattleUnitCreateEvent>();
+            spawn.unitConfigs = new[] { new BattleUnitCreateEvent.UnitConfig { targetCell = cells[3, 1], targetUnit = Content.Units["P1"] } };
+            ev.AddComponent<BattleEvents>().events = new[]
+            {
+                new BattleEvents.EventConfig { condition = dialogueTurn, action = dialogue },
+                new BattleEvents.EventConfig { condition = spawnTurn, action = spawn },
+            };
+
+            var end = Obj("BattleEndCondition", root.transform).AddComponent<BattleEndCondition>();
+            end.winConditions = new[] { (BattleWinCondition)Normalize(typeof(BattleWinCondition), new BattleWinCondition { type = BattleWinConditionType.AllEnemiesDied }, 0) };
+            end.failConditions = new[] { (BattleFailCondition)Normalize(typeof(BattleFailCondition),
+                new BattleFailCondition { type = BattleFailConditionType.FightExceedTargetTurn, targetTurn = 2 }, 0) };
+
+            var cam = Obj("BattleCameraSetter", root.transform).AddComponent<BattleCameraSetter>();
+            cam.startPos = new Vector3(1.5f, 0.5f, -10);
+            cam.horizontalClamp = new Vector2(0, Width - 1);
+            cam.verticalClamp = new Vector2(0, Height - 1);
+
+            Add<AudioUser>(Obj("AudioUser", root.transform));
+            root.SetActive(true);
+        }
+
+        static void Place(CellGrid grid, string id, BattleCell cell, int player)
+        {
+            var unit = Object.Instantiate(Content.Units[id], grid.unitRoot);
+            unit.transform.position = cell.transform.position;
+            unit.PlayerNumber = player;
+        }
+
+        // The grid of the loaded battle, or null outside a battle.
+        public static CellGrid Grid => Object.FindObjectOfType<CellGrid>();
+    }
+}

@@ -1,0 +1,40 @@
+// Stand-in for DigitalRuby SoundManager, which no registry serves: keeps volumes and mute and drives AudioSources (no sound device).
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace DigitalRuby.SoundManagerNamespace
+{
+    public static class SoundManager
+    {
+        static float musicVolume = 1;
+        static bool mute;
+        static readonly List<AudioSource> music = new List<AudioSource>();
+
+        static SoundManager() => EngineLoop.OnReset += () => { musicVolume = SoundVolume = 1; mute = false; music.Clear(); };
+
+        public static float MusicVolume { get => musicVolume; set { musicVolume = value; Apply(); } }
+        public static float SoundVolume { get; set; } = 1;
+        public static bool Mute { get => mute; set { mute = value; Apply(); } }
+
+        // Stops the other music and loops this source at the music volume.
+        public static void PlayLoopingMusic(AudioSource source)
+        {
+            music.RemoveAll(s => s == null || s == source);
+            foreach (var s in music) s.Stop();
+            music.Clear();
+            music.Add(source);
+            source.loop = true;
+            Apply();
+            source.Play();
+        }
+
+        public static void PlayOneShotSound(AudioSource source, AudioClip clip) => source.PlayOneShot(clip, mute ? 0 : SoundVolume);
+
+        public static void PauseAll() { foreach (var s in Live()) s.Pause(); }
+        public static void ResumeAll() { foreach (var s in Live()) s.UnPause(); }
+        public static void StopAll() { foreach (var s in Live()) s.Stop(); music.Clear(); }
+
+        static List<AudioSource> Live() { music.RemoveAll(s => s == null); return music; }
+        static void Apply() { foreach (var s in Live()) s.volume = mute ? 0 : musicVolume; }
+    }
+}

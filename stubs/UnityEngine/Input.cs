@@ -1,0 +1,31 @@
+// Stand-in for the Unity engine, which is not rebuilt: Input (state set by the host) and KeyCode
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0, Return = 13, Escape = 27, Space = 32, LeftShift = 304, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+    }
+
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
+        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+
+        public static Vector3 mousePosition { get; set; }
+        public static bool GetKey(KeyCode key) => held.Contains(key) || down.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => down.Contains(key);
+        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+        public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
+
+        public static void PressKey(KeyCode key) => down.Add(key);
+        public static void SetKeyHeld(KeyCode key, bool held) { if (!held) Input.held.Remove(key); else if (Input.held.Add(key)) down.Add(key); }
+        public static void PressMouseButton(int button) => PressKey(KeyCode.Mouse0 + button);
+        public static void SetAxis(string axis, float value) => axes[axis] = value;
+
+        internal static void EndFrame() { down.Clear(); axes.Clear(); }
+        internal static void Clear() { held.Clear(); EndFrame(); mousePosition = default; }
+    }
+}
