@@ -57,11 +57,11 @@ namespace Host
             {
                 var t = Obj(name, mine.transform.Find("Main")).transform;
                 var production = Obj("Production", t).transform;
-                Label(production, name);
+                Label(production, "", mode == 0 ? "Mineral" : "Crystal");
                 Label(Obj("Value", production).transform, "");
                 Obj("TMP", Obj("ManPower", t).transform).AddComponent<TextMeshProUGUI>();
-                Button(t, "AddMinerBtn", "+", () => mine.IncreaseMiner(mode));
-                Button(t, "RemoveMinerBtn", "-", () => mine.DecreaseMiner(mode));
+                Button(t, "AddMinerBtn", null, () => mine.IncreaseMiner(mode), "+");
+                Button(t, "RemoveMinerBtn", null, () => mine.DecreaseMiner(mode), "-");
             }
             var up = Obj("升级", mine.transform.Find("Main")).transform;
             foreach (var n in new[] { "Level", "Capacity", "Cost" }) Label(Obj(n, up).transform, "");
@@ -163,11 +163,11 @@ namespace Host
             return t;
         }
 
-        // A button wired as the scene's persistent OnClick would be.
-        static Button Button(Transform parent, string name, string key, UnityAction onClick = null)
+        // A button wired as the scene's persistent OnClick would be; its label from a localization key or as given.
+        static Button Button(Transform parent, string name, string key, UnityAction onClick = null, string text = "")
         {
             var b = Obj(name, parent).AddComponent<Button>();
-            Label(b.transform, "", key);
+            Label(b.transform, text, key);
             if (onClick != null) b.onClick.AddListener(onClick);
             return b;
         }

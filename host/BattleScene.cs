@@ -43,7 +43,11 @@ namespace Host
             Place(grid, "C1", cells[1, 1], 0);
 
             var prepare = Obj("BattlePrepare", root.transform).AddComponent<BattlePrepare>();
-            prepare.cellConfigs = new[] { new BattlePrepareCellConfig { unitType = BattleUnitType.Solider, target = cells[0, 0] } };
+            prepare.cellConfigs = new[]
+            {
+                new BattlePrepareCellConfig { unitType = BattleUnitType.Solider, target = cells[0, 0] },
+                new BattlePrepareCellConfig { unitType = BattleUnitType.Hero, target = cells[1, 0] },
+            };
 
             var ev = Obj("BattleEvents", root.transform);
             var dialogueTurn = ev.AddComponent<ReachHumanPlayerTargetTurnEventCondition>();

@@ -11,6 +11,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 namespace Host
 {
@@ -51,7 +52,9 @@ namespace Host
         static void Settle()
         {
             EngineLoop.Run(SettleTime);
+            if (!Busy()) return;
             for (float t = 0; t < MaxSettle && Busy(); t += EngineLoop.FrameTime) EngineLoop.Step();
+            EngineLoop.Run(SettleTime);
         }
 
         static bool Busy()
@@ -60,8 +63,14 @@ namespace Host
             if (ui == null) return false;
             if (ui.maskImage.gameObject.activeInHierarchy || ui.sceneLoader.activeInHierarchy) return true;
             var grid = BattleScene.Grid;
-            return grid != null && grid.BattleRunning && !grid.GameFinished && grid.CellGridState is CellGridStateBlockInput && !DialogueOpen(ui);
+            if (grid == null || !grid.BattleRunning || grid.GameFinished || DialogueOpen(ui) || ui.confirmPanel.activeInHierarchy) return false;
+            return grid.CellGridState is CellGridStateBlockInput || EndingTurn?.GetValue(grid) is true
+                || Object.FindObjectOfType<BattleEvents>() is BattleEvents e && e.Executing;
         }
+
+        // The grid's "a turn is ending" flag (its automatic actions briefly hand input back between units).
+        static readonly System.Reflection.FieldInfo EndingTurn =
+            typeof(TbsFramework.Grid.CellGrid).GetField("endingTurn", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 
         static bool DialogueOpen(UIMain ui) => ui.DialogueInst != null && ui.DialogueInst.gameObject.activeInHierarchy;
 
@@ -81,11 +90,19 @@ namespace Host
         {
             if (name.Length == 0) { Out.WriteLine("a name is needed"); return null; }
             if (name.StartsWith("@")) return UnitAt(name);
-            var segments = name.Trim('/').Split('/');
+            var m = Regex.Match(name, @"^(.+)#(\d+)$");
+            var segments = (m.Success ? m.Groups[1].Value : name).Trim('/').Split('/');
             var all = EngineLoop.AllGameObjects().Where(g => Matches(g, segments)).ToList();
-            var shown = all.Where(Visible).ToList();
+            var shown = all.Where(Visible).OrderBy(Order).ToList();
+            if (m.Success)
+            {
+                int k = int.Parse(m.Groups[2].Value);
+                if (k >= 1 && k <= shown.Count) return shown[k - 1];
+                Out.WriteLine($"no object named {name}");
+                return null;
+            }
             if (shown.Count == 1 || !visibleOnly && all.Count == 1) return shown.Count == 1 ? shown[0] : all[0];
-            if (shown.Count > 1) Out.WriteLine($"ambiguous name {name}: " + string.Join(", ", shown.Take(5).Select(Path)));
+            if (shown.Count > 1) Out.WriteLine($"ambiguous name {name}: {name}#1 to {name}#{shown.Count}, or a longer path");
             else if (all.Count > 0) Out.WriteLine($"refused: {name} is not on the screen");
             else Out.WriteLine($"no object named {name}");
             return null;
@@ -108,23 +125,45 @@ namespace Host
             return string.Join("/", names);
         }
 
-        // The shortest end of the path that names this object alone among the objects on the screen.
+        // Hierarchy order: sibling indices from the root, roots in creation order.
+        static string Order(GameObject go)
+        {
+            var key = "";
+            for (var t = go.transform; t != null; t = t.parent)
+            {
+                int i = t.parent == null ? EngineLoop.AllGameObjects().ToList().IndexOf(t.gameObject) : IndexIn(t);
+                key = i.ToString("D6") + "/" + key;
+            }
+            return key;
+        }
+
+        static int IndexIn(Transform t)
+        {
+            for (int i = 0; i < t.parent.childCount; i++) if (t.parent.GetChild(i) == t) return i;
+            return -1;
+        }
+
+        // The shortest end of the path that names this object alone among the objects on the screen ("#k": k-th of equal paths).
         static string ShortName(GameObject go, List<GameObject> shown)
         {
             var names = Path(go).Split('/');
-            for (int k = 1; k < names.Length; k++)
+            var same = shown.Where(g => Matches(g, names)).OrderBy(Order).ToList();
+            for (int k = 1; k <= names.Length; k++)
             {
                 var seg = names.Skip(names.Length - k).ToArray();
-                if (shown.Count(g => Matches(g, seg)) == 1) return string.Join("/", seg);
+                if (shown.Count(g => Matches(g, seg)) == same.Count)
+                    return string.Join("/", seg) + (same.Count > 1 ? "#" + (same.IndexOf(go) + 1) : "");
             }
             return string.Join("/", names);
         }
 
-        // Active, not scaled to nothing, and not slid off the screen.
+        // Active, not scaled to nothing, and not slid off the screen (UI positions are screen pixels, as on an overlay canvas,
+        // whose size is kept whatever the resolution).
         static bool Visible(GameObject go)
         {
             if (!go.activeInHierarchy) return false;
-            float w = UIMain.Instance != null ? UIMain.Instance.UIWidth / 2 : 960, h = UIMain.Instance != null ? UIMain.Instance.UIHeight / 2 : 540;
+            var ui = UIMain.Instance;
+            float width = Math.Max(Screen.width, ui != null ? ui.UIWidth : 0), height = Math.Max(Screen.height, ui != null ? ui.UIHeight : 0);
             for (var t = go.transform; t != null; t = t.parent)
             {
                 if (Math.Abs(t.localScale.x) < 0.01f || Math.Abs(t.localScale.y) < 0.01f) return false;
@@ -132,8 +171,8 @@ namespace Host
                 {
                     var p = r.position;
                     float hw = r.sizeDelta.x / 2 * Math.Abs(r.lossyScale.x), hh = r.sizeDelta.y / 2 * Math.Abs(r.lossyScale.y);
-                    if (r.sizeDelta.x > 0 && (p.x - hw >= w - 0.5f || p.x + hw <= -w + 0.5f)) return false;
-                    if (r.sizeDelta.y > 0 && (p.y - hh >= h - 0.5f || p.y + hh <= -h + 0.5f)) return false;
+                    if (r.sizeDelta.x > 0 && (p.x - hw >= width - 0.5f || p.x + hw <= 0.5f)) return false;
+                    if (r.sizeDelta.y > 0 && (p.y - hh >= height - 0.5f || p.y + hh <= 0.5f)) return false;
                 }
             }
             return true;
@@ -160,12 +199,19 @@ namespace Host
                 else if (ui.confirmPanel.activeInHierarchy && !Under(target, ui.confirmPanel)) why = "the confirm panel is open";
                 else if (DialogueOpen(ui) && !Under(target, ui.DialogueInst.gameObject)) why = "a dialogue is playing";
             }
-            for (var t = target.transform; why == null && t != null; t = t.parent)
-                foreach (var c in t.GetComponents<MonoBehaviour>())
-                    if (c.GetType().GetField("lockPanel")?.GetValue(c) is GameObject l && l != null && l.activeInHierarchy) why = name + " is locked";
+            if (why == null && Locked(target)) why = name + " is locked";
             if (why == null && target.GetComponent<Selectable>() is Selectable s && !s.IsInteractable()) why = name + " is not interactable";
             if (why != null) Out.WriteLine("refused: " + why);
             return why != null;
+        }
+
+        // A lock overlay ("lockPanel" of a component here or above) covers the object.
+        static bool Locked(GameObject target)
+        {
+            for (var t = target.transform; t != null; t = t.parent)
+                foreach (var c in SceneBuilder.Comps<MonoBehaviour>(t.gameObject))
+                    if (c.GetType().GetField("lockPanel")?.GetValue(c) is GameObject l && l != null && l.activeInHierarchy) return true;
+            return false;
         }
 
         // ---- input ----
@@ -181,8 +227,11 @@ namespace Host
                 Input.PressMouseButton(button);
                 return true;
             }
-            var handlers = target.GetComponents<IPointerClickHandler>();
+            // As Unity's event system: the click goes to the first object up the hierarchy that takes clicks.
+            var handlers = new IPointerClickHandler[0];
+            for (var t = target.transform; t != null && handlers.Length == 0; t = t.parent) handlers = SceneBuilder.Comps<IPointerClickHandler>(t.gameObject);
             if (button == 0 && handlers.Length == 0) { Out.WriteLine($"refused: {name} is not a button or toggle"); return false; }
+            if (button == 0 && handlers[0] is Selectable sel && !sel.IsInteractable()) { Out.WriteLine($"refused: {name} is not interactable"); return false; }
             EngineLoop.PointerOver = null;
             EngineLoop.PointerOverUI = true;
             if (button == 1) Input.PressMouseButton(1);
@@ -205,8 +254,10 @@ namespace Host
             EngineLoop.PointerOverUI = enter;
             Guard(() =>
             {
-                if (enter) foreach (var h in target.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(new PointerEventData(EventSystem.current));
-                else foreach (var h in target.GetComponents<IPointerExitHandler>()) h.OnPointerExit(new PointerEventData(EventSystem.current));
+                // Entering an object enters its parents too, as in Unity's event system.
+                for (var t = target.transform; t != null; t = t.parent)
+                    if (enter) foreach (var h in SceneBuilder.Comps<IPointerEnterHandler>(t.gameObject)) h.OnPointerEnter(new PointerEventData(EventSystem.current));
+                    else foreach (var h in SceneBuilder.Comps<IPointerExitHandler>(t.gameObject)) h.OnPointerExit(new PointerEventData(EventSystem.current));
             });
             return true;
         }
@@ -259,7 +310,7 @@ namespace Host
         {
             var target = Find(objectName, false);
             if (target == null) return false;
-            foreach (var c in target.GetComponents<MonoBehaviour>())
+            foreach (var c in SceneBuilder.Comps<MonoBehaviour>(target))
             {
                 var f = c.GetType().GetField(field);
                 if (f == null) continue;
@@ -297,41 +348,43 @@ namespace Host
         static void Show()
         {
             var shown = EngineLoop.AllGameObjects().Where(Visible).ToList();
-            var roots = shown.Where(g => g.transform.parent == null).ToList();
-            foreach (var root in roots)
+            var lines = new List<(string section, string line)>();
+            var used = new HashSet<Component>();
+            foreach (var root in shown.Where(g => g.transform.parent == null)) Walk(root, Strip(root.name), lines, used, shown);
+            string last = null;
+            foreach (var (section, line) in lines)
             {
-                var lines = new List<string>();
-                Walk(root, lines, new HashSet<Component>(), shown, root);
+                if (section != last) Out.WriteLine($"[{last = section}]");
+                Out.WriteLine("  " + line);
             }
             ShowBattle();
         }
 
-        // Prints the controls and texts of an object and its children; a child of a "...Layer" or a root opens a section.
-        static void Walk(GameObject go, List<string> lines, HashSet<Component> used, List<GameObject> shown, GameObject section)
+        static bool IsText(Component c) => c is Text || c is TMP_Text && !(c is TextMeshPro);
+        static string TextOf(Component c) => Clean(c is Text t ? t.text : ((TMP_Text)c).text);
+
+        // The controls and texts of an object and its children, in hierarchy order; a child of a "...Layer" opens a section.
+        static void Walk(GameObject go, string section, List<(string, string)> lines, HashSet<Component> used, List<GameObject> shown)
         {
             if (!Visible(go)) return;
-            bool opens = go.transform.parent == null || go.transform.parent.name.EndsWith("Layer");
-            var mine = opens ? new List<string>() : lines;
-            string n = null;
-            string Name() => n ??= ShortName(go, shown);
-            string Label() => string.Join(" / ", go.GetComponentsInChildren<Component>().Where(c => (c is TMP_Text && !(c is TextMeshPro)) || c is Text)
-                .Where(c => Visible(c.gameObject) && used.Add(c)).Select(c => Clean(c is Text t ? t.text : ((TMP_Text)c).text)).Where(s => s.Length > 0));
-            if (go.GetComponent<Button>() is Button b) mine.Add($"button {Name()} \"{Label()}\"" + (b.IsInteractable() ? "" : " (disabled)"));
-            else if (go.GetComponent<Toggle>() is Toggle tg) mine.Add($"toggle {Name()} {(tg.isOn ? "on" : "off")} \"{Label()}\"" + (tg.IsInteractable() ? "" : " (disabled)"));
-            else if (go.GetComponent<Slider>() is Slider sl) mine.Add($"slider {Name()} {sl.value.ToString("0.##", CultureInfo.InvariantCulture)}");
+            if (go.transform.parent != null && go.transform.parent.name.EndsWith("Layer")) section = Strip(go.name);
+            string name = null;
+            string Name() => name ??= ShortName(go, shown);
+            string Label() => string.Join(" / ", go.GetComponentsInChildren<Component>().Where(c => IsText(c) && Visible(c.gameObject) && used.Add(c))
+                .Select(TextOf).Where(t => t.Length > 0));
+            string Off(Selectable sel) => (sel.IsInteractable() ? "" : " (disabled)") + (Locked(go) ? " (locked)" : "");
+            string line = null;
+            if (go.GetComponent<Button>() is Button b) line = $"button {Name()} \"{Label()}\"{Off(b)}";
+            else if (go.GetComponent<Toggle>() is Toggle tg) line = $"toggle {Name()} {(tg.isOn ? "on" : "off")} \"{Label()}\"{Off(tg)}";
+            else if (go.GetComponent<Slider>() is Slider sl) line = $"slider {Name()} {sl.value.ToString("0.##", CultureInfo.InvariantCulture)} \"{Label()}\"{Off(sl)}";
             else if (go.GetComponent<TMP_Dropdown>() is TMP_Dropdown dd)
-                mine.Add($"dropdown {Name()} {dd.value}: {(dd.value < dd.options.Count ? Clean(dd.options[dd.value].text) : "")} [{string.Join(" | ", dd.options.Select(o => Clean(o.text)))}]");
-            else if (go.GetComponent<TMP_InputField>() is TMP_InputField inf) mine.Add($"input {Name()} \"{inf.text}\"");
-            foreach (var c in go.GetComponents<Component>())
-                if ((c is TMP_Text tt && !(c is TextMeshPro) || c is Text) && used.Add(c) && Clean(c is Text x ? x.text : ((TMP_Text)c).text) is string s && s.Length > 0)
-                    mine.Add($"text {Name()}: {s}");
-            foreach (Transform child in go.transform) Walk(child.gameObject, mine, used, shown, section);
-            if (opens && mine.Count > 0)
-            {
-                lines.Add($"[{Strip(go.name)}]");
-                lines.AddRange(mine.Select(l => l.StartsWith("[") || l.StartsWith("  ") ? "  " + l : "  " + l));
-                if (go.transform.parent == null) foreach (var l in lines) Out.WriteLine(l);
-            }
+                line = $"dropdown {Name()} {dd.value}: {(dd.value < dd.options.Count ? Clean(dd.options[dd.value].text) : "")} "
+                    + $"[{string.Join(" | ", dd.options.Select(o => Clean(o.text)))}] \"{Label()}\"{Off(dd)}";
+            else if (go.GetComponent<TMP_InputField>() is TMP_InputField inf) line = $"input {Name()} \"{inf.text}\" \"{Label()}\"{Off(inf)}";
+            if (line != null) lines.Add((section, line));
+            foreach (var c in SceneBuilder.Comps<Component>(go))
+                if (IsText(c) && used.Add(c) && TextOf(c) is string text && text.Length > 0) lines.Add((section, $"text {Name()}: {text}"));
+            foreach (Transform child in go.transform) Walk(child.gameObject, section, lines, used, shown);
         }
 
         static List<BattleCell> Cells()
@@ -370,8 +423,12 @@ namespace Host
             var units = cell.CurrentUnits.Count > 0 ? cell.CurrentUnits : new List<TbsFramework.Units.Unit>(Object.FindObjectsOfType<BattleUnit>()
                 .Where(u => u.Cell == null && u.transform.position.x == cell.transform.position.x && u.transform.position.y == cell.transform.position.y));
             foreach (BattleUnit u in units.OfType<BattleUnit>())
+            {
+                var states = new Dictionary<int, int>();
+                u.GetAllStateEffectLife(states);
                 parts.Add($"{u.unitID} p{u.PlayerNumber} hp {u.HitPoints}/{u.TotalHitPoints} x{u.heapCount} tp {u.tp}/{u.TotalTP} ap {u.ActionPoints} mp {u.MovementPoints}"
-                    + (u.capture ? " captive" : ""));
+                    + (u.capture ? " captive" : "") + (states.Count > 0 ? " states " + string.Join(",", states.Select(e => $"{e.Key}:{e.Value}")) : ""));
+            }
             return string.Join(" ", parts);
         }
     }

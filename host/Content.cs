@@ -30,7 +30,7 @@ namespace Host
             Unit("P1", BattleUnitType.Solider, hp: 10, mp: 2, atk: 10, cost: 10, skills: new[] { 0 }, passives: new[] { 0 }, mine: true);
             Unit("E1", BattleUnitType.Solider, hp: 5, mp: 1, atk: 3, skills: new[] { 0 }, ai: true);
             Unit("C1", BattleUnitType.Solider, hp: 5, mp: 1, atk: 0, capture: true);
-            Unit("F1", BattleUnitType.Solider, hp: 5, mp: 1, atk: 10, skills: new[] { 0 });
+            Unit("F1", BattleUnitType.Hero, hp: 5, mp: 1, atk: 10, skills: new[] { 0, 1 });
             Unit("S1", BattleUnitType.Auxiliary, hp: 1, mp: 1, atk: 0, mine: true);
         }
 
@@ -125,6 +125,24 @@ namespace Host
             stateEffectConfigs = new[] { new SkillStateEffectConfig { applyChange = 1, stateLife = 1, stateID = 1 } },
         });
 
+        // A heal: 5 HP to a friendly unit within 1 cell (or itself), for 25 TP.
+        static Skill Mend => N(new Skill
+        {
+            id = 1,
+            tpCost = 25,
+            targetConfig = new SkillTargetConfig
+            {
+                targetRange = new Vector2Int(0, 1),
+                selectTargetMode = SkillTargetSelectMode.Manual,
+                selectTargetType = SkillTargetType.FriendlyUnit,
+                actTargetType = SkillTargetType.FriendlyUnit,
+                targetCount = 1,
+                workCount = 1,
+            },
+            mainTargetActs = new[] { new SkillAct { mod = new SkillStatMod { statOp = Operator.Add, value = -5, targetSubject = Subject.Target, targetSubjectStat = Stat.HP } } },
+            actWorkArea = new AreaConfig(0),
+        });
+
         static Mission Mission(string id, BuildingType[] buildings = null) => N(new Mission
         {
             id = id,
@@ -148,6 +166,7 @@ namespace Host
                 case UIMain u:
                     u.uiRectTrans = (RectTransform)u.transform;
                     u.uiRectTrans.sizeDelta = new Vector2(1920, 1080);
+                    u.uiRectTrans.position = new Vector3(960, 540, 0);
                     u.popFrame.sizeDelta = new Vector2(400, 200);
                     break;
                 case Dialogue d:
@@ -166,6 +185,11 @@ namespace Host
                     p.itemEndSpaceY = 10;
                     p.itemAnimDuration = 0.2f;
                     break;
+                case UnitDetailPanel d:
+                    d.unitSpriteRectTrans.sizeDelta = new Vector2(400, 600);
+                    d.unitInfoPanelRectTrans.sizeDelta = new Vector2(900, 400);
+                    d.detailPanelAnimDuration = 0.2f;
+                    break;
                 case GameSettingUI s:
                     s.settingOptionPanel.sizeDelta = new Vector2(600, 800);
                     break;
@@ -181,6 +205,7 @@ namespace Host
                     break;
                 case StateEffectWorldUIItem w:
                     w.iconWidth = 1;
+                    w.gameObject.AddComponent<BoxCollider>();
                     break;
                 case City city:
                     foreach (BuildingType t in System.Enum.GetValues(typeof(BuildingType)))
@@ -220,6 +245,7 @@ namespace Host
                     prison.dealOriginal = ResourceType.Capture;
                     prison.dealTarget = ResourceType.Slave;
                     prison.dialoguesName = new[] { "D1" };
+                    prison.prisonToggle.group = prison.dialogueToggle.group = Obj("toggleGroup", prison.transform).AddComponent<ToggleGroup>();
                     var b0 = (PrisonButtonWithUnit)prison.prisonBtns[0];
                     var b1 = (PrisonButtonWithPay)prison.prisonBtns[1];
                     var b2 = (PrisonButtonWithGetUnit)prison.prisonBtns[2];
@@ -287,7 +313,7 @@ namespace Host
                 case SkillDatabase s:
                     // An id no unit owns: the default 0 would make every owner of skill 0 cast it at each turn end.
                     s.specialChargeSkillID = 99;
-                    s.skills = new[] { Attack };
+                    s.skills = new[] { Attack, Mend };
                     s.preHitBackSkillWhileAttackAfterMove = Attack;
                     s.stateEffects = new[]
                     {
@@ -299,7 +325,7 @@ namespace Host
                 case GameSpriteDatabase s:
                     s.unitPortraitConfigs = Units.Values.Select(u => new BattleUnitPortraitConfig
                         { unitPf = u, portrait = Blank<Sprite>(u.unitID), worldSprite = Blank<Sprite>(u.unitID) }).ToArray();
-                    s.skills = new[] { Blank<Sprite>("skill0") };
+                    s.skills = new[] { Blank<Sprite>("skill0"), Blank<Sprite>("skill1") };
                     s.stateEffects = new[] { Blank<Sprite>("state0"), Blank<Sprite>("state1") };
                     s.campSpriteConfigs = new[]
                     {

@@ -18,8 +18,8 @@ namespace Host
             Build<GameMain>("GameMain");
             var ui = Build<UIMain>("Canvas");
             Build<SimpleSceneManager>("SimpleSceneManager");
-            Build<PlayerDatabase>("PlayerDatabase");
             Build<OrderDatabase>("OrderDatabase");
+            Build<PlayerDatabase>("PlayerDatabase");
             Build<MissionDatabase>("MissionDatabase");
             Build<DialogueDatabase>("DialogueDatabase");
             Build<BattleUnitManager>("BattleUnitManager");

@@ -1,12 +1,12 @@
 // The host's scene and prefab maker: fills a component's serialized fields the way a Unity scene or prefab file would.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 namespace Host
 {
@@ -53,15 +53,22 @@ namespace Host
             ["BattlePrepareUI.titleItem"] = "itemPanelRect", ["BattlePrepareUI.itemRoot"] = "itemPanelRect",
             ["UnitDetailPanel.unitSprite"] = "unitSpriteRectTrans", ["UnitDetailPanel.unitSpriteRectTrans"] = "",
             ["UnitDetailPanel.unitInfoPanelRectTrans"] = "", ["UnitDetailPanel.*"] = "unitInfoPanelRectTrans",
+            ["UnitDetailPanel.buyBtn"] = "buyPanel", ["UnitDetailPanel.costItems"] = "buyPanel", ["UnitDetailPanel.unitCountText"] = "buyPanel",
             ["GameSettingUI.*"] = "settingOptionPanel", ["GameSettingUI.settingOptionPanel"] = "",
             ["BattleMenu.*"] = "root", ["BattleMenu.root"] = "",
+            ["BuildingBtn.buildingNameText"] = "actionBtn", ["UnitUIItem.*"] = "actionBtn", ["UnitUIItem.actionBtn"] = "",
+            ["BattlePrepareUnitSetterItem.*"] = "actionBtn", ["BattlePrepareUnitSetterItem.actionBtn"] = "",
+            ["PlayerDataSoltItem.*"] = "actionBtn", ["PlayerDataSoltItem.actionBtn"] = "",
+            ["DialogueBtn.dialoguePreview"] = "enterDialogueBtn",
+            ["Prison.prisonBtns"] = "prisonUnitPanel", ["Prison.dialogueBtnRoot"] = "dialoguePanel",
         };
 
         // Children that start inactive in the scene.
         static readonly HashSet<string> Inactive = new HashSet<string>
         {
             "UIMain.maskImage", "UIMain.totalBlock", "UIMain.sceneLoader", "UIMain.popPanel", "UIMain.confirmPanel", "UIMain.gameFPS",
-            "BattleUI.commandPanelRectTrans", "BattleUI.resultUI", "BattleUI.endTurnLight", "UnitDetailPanel.buyPanel",
+            "BattleUI.commandPanelRectTrans", "BattleUI.resultUI", "BattleUI.endTurnLight", "UnitDetailPanel.buyPanel", "UnitDetailPanel.scaleInBtn",
+            "Prison.dialoguePanel",
         };
 
         static readonly Type[] Art = { typeof(Sprite), typeof(AudioClip), typeof(RuntimeAnimatorController), typeof(TextAsset) };
@@ -133,9 +140,12 @@ namespace Host
                         yield return f;
         }
 
-        static string Key(Component c, FieldInfo f) =>
-            Items.ContainsKey(c.GetType().Name + "." + f.Name) || Skip.Contains(c.GetType().Name + "." + f.Name)
-            || Inactive.Contains(c.GetType().Name + "." + f.Name) ? c.GetType().Name + "." + f.Name : f.DeclaringType.Name + "." + f.Name;
+        // "Type.field" by the component's own type when a table names it so, else by the type declaring the field.
+        static string Key(Component c, FieldInfo f)
+        {
+            string own = c.GetType().Name + "." + f.Name;
+            return Items.ContainsKey(own) || Skip.Contains(own) || Inactive.Contains(own) ? own : f.DeclaringType.Name + "." + f.Name;
+        }
 
         static bool IsRef(Type t) => t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
 
@@ -151,7 +161,7 @@ namespace Host
                 if (r is Component rc) made.Add(rc);
                 f.SetValue(c, r);
             }
-            else if (t.IsArray && IsRef(t.GetElementType()) && ((Array)value).Length == 0 && Items.TryGetValue(key, out var spec))
+            else if (t.IsArray && IsRef(t.GetElementType()) && (value == null || ((Array)value).Length == 0) && Items.TryGetValue(key, out var spec))
             {
                 var et = t.GetElementType();
                 var types = spec as Type[] ?? Enumerable.Repeat(et, (int)spec).ToArray();
@@ -167,7 +177,12 @@ namespace Host
             }
             else if (typeof(Object).IsAssignableFrom(t))
             {
-                if ((value as Object) == null && Art.Contains(t)) f.SetValue(c, Activator.CreateInstance(t));
+                if ((value as Object) == null && Art.Contains(t))
+                {
+                    var art = (Object)Activator.CreateInstance(t);
+                    art.name = f.Name;
+                    f.SetValue(c, art);
+                }
             }
             else f.SetValue(c, Normalize(t, value, 0));
         }
@@ -210,7 +225,10 @@ namespace Host
             return go;
         }
 
-        public static Component Get(GameObject go, Type t) => go.GetComponentsInChildren<Component>(true).FirstOrDefault(c => c.gameObject == go && t.IsInstanceOfType(c));
+        public static Component Get(GameObject go, Type t) => Comps<Component>(go).FirstOrDefault(t.IsInstanceOfType);
+
+        // The components on this object only.
+        public static T[] Comps<T>(GameObject go) => go.GetComponentsInChildren<T>(true).Where(c => ((Component)(object)c).gameObject == go).ToArray();
 
         // Unity's serialized data: strings "", arrays and lists empty, serializable structs and classes filled the same way.
         public static object Normalize(Type t, object value, int depth)

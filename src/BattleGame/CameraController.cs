@@ -26,11 +26,10 @@ namespace BattleGame
 
         private void Update()
         {
-            float h = Input.GetAxis(HorizontalAxis), v = Input.GetAxis(VerticalAxis);
-            if (h != 0 || v != 0)
-            {
-                transform.position = GetClampPosition(transform.position + new Vector3(h, v, 0) * moveSpeed * Time.deltaTime);
-            }
+            // Panned by the default axes (arrow keys / WASD) and held inside the edges every frame,
+            // so a zoom or a new range takes effect at once.
+            Vector3 move = new Vector3(Input.GetAxis(HorizontalAxis), Input.GetAxis(VerticalAxis), 0);
+            transform.position = GetClampPosition(transform.position + move * moveSpeed * Time.deltaTime);
         }
 
         // 分辨率或正交大小改变后，重算视野边缘

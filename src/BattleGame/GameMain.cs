@@ -7,7 +7,6 @@ using Lean.Localization;
 using Lean.Pool;
 using TbsFramework.Cells;
 using TbsFramework.Grid;
-using TbsFramework.Gui;
 using TbsFramework.Players;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -14,7 +14,7 @@ namespace TbsFramework.Cells
         public bool IsObstacle;
         public float MovementCost = 1;
         public List<CellHighlighter> UnMarkFn, MarkAsReachableFn, MarkAsPathFn, MarkAsHighlightedFn, MarkAsSkillAreaFn,
-            MarkAsSkillActAreaFn, MarkAsHearoAreaFn, MarkAsSoliderAreaFn, MarkAsAuxiliaryAreaFn;
+            MarkAsSkillActAreaFn;
 
         internal CellGrid grid;
         List<Unit> currentUnits;
@@ -38,9 +38,6 @@ namespace TbsFramework.Cells
         public void MarkAsHighlighted() => Apply(MarkAsHighlightedFn);
         public void MarkAsSkillArea() => Apply(MarkAsSkillAreaFn);
         public void MarkAsSkillActArea() => Apply(MarkAsSkillActAreaFn);
-        public void MarkAsHearoArea() => Apply(MarkAsHearoAreaFn);
-        public void MarkAsSoliderArea() => Apply(MarkAsSoliderAreaFn);
-        public void MarkAsAuxiliaryArea() => Apply(MarkAsAuxiliaryAreaFn);
 
         void Apply(List<CellHighlighter> highlighters)
         {

@@ -58,7 +58,3 @@ namespace TbsFramework.Players.AI.Evaluators
     }
 }
 
-// Imported by the project but nothing in them is used; a namespace only exists in another assembly through a type.
-namespace TbsFramework.Grid.GridSystem.HexSystem { static class Namespace { } }
-namespace TbsFramework.Levels { static class Namespace { } }
-namespace TbsFramework.Gui { static class Namespace { } }
