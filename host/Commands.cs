@@ -64,13 +64,9 @@ namespace Host
             if (ui.maskImage.gameObject.activeInHierarchy || ui.sceneLoader.activeInHierarchy) return true;
             var grid = BattleScene.Grid;
             if (grid == null || !grid.BattleRunning || grid.GameFinished || DialogueOpen(ui) || ui.confirmPanel.activeInHierarchy) return false;
-            return grid.CellGridState is CellGridStateBlockInput || EndingTurn?.GetValue(grid) is true
+            return grid.CellGridState is CellGridStateBlockInput || grid.EndingTurn
                 || Object.FindObjectOfType<BattleEvents>() is BattleEvents e && e.Executing;
         }
-
-        // The grid's "a turn is ending" flag (its automatic actions briefly hand input back between units).
-        static readonly System.Reflection.FieldInfo EndingTurn =
-            typeof(TbsFramework.Grid.CellGrid).GetField("endingTurn", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 
         static bool DialogueOpen(UIMain ui) => ui.DialogueInst != null && ui.DialogueInst.gameObject.activeInHierarchy;
 
@@ -399,9 +395,11 @@ namespace Host
             if (grid == null) return;
             var cells = Cells();
             string state = grid.CellGridState?.GetType().Name ?? "none";
+            var cam = Camera.main;
+            string view = FormattableString.Invariant($", camera {cam.transform.position.x:0.##},{cam.transform.position.y:0.##} size {cam.orthographicSize:0.##}");
             Out.WriteLine(grid.BattleRunning
-                ? $"[battle] turn {grid.CurrentTurn}, player {grid.CurrentPlayerNumber}, {state}{(grid.GameFinished ? ", finished" : "")}"
-                : $"[battle] preparing, {state}");
+                ? $"[battle] turn {grid.CurrentTurn}, player {grid.CurrentPlayerNumber}, {state}{(grid.GameFinished ? ", finished" : "")}{view}"
+                : $"[battle] preparing, {state}{view}");
             foreach (var row in cells.GroupBy(c => (int)c.OffsetCoord.y).OrderByDescending(g => g.Key))
                 Out.WriteLine($"  y={row.Key}: " + string.Join(" | ", row.OrderBy(c => c.OffsetCoord.x).Select(Describe)));
         }

@@ -38,6 +38,7 @@ namespace TbsFramework.Grid
         CellGridState cellGridState;
         int currentPlayerIndex;
         bool endingTurn;
+        public bool EndingTurn => endingTurn;
 
         public bool CaptureActTiped { get; set; }
         public bool BattleRunning { get; private set; }
