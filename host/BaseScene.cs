@@ -18,6 +18,7 @@ namespace Host
             Content.BuildUnits();
             Build<OrderDatabase>("OrderDatabase");
             Build<PlayerDatabase>("PlayerDatabase").CreateData();
+            PlayerDatabase.Instance.AddUnitCount("E1", 1); // one prisoner held, for the prison's list
 
             // Facilities start inactive: their OnEnable reads the managers made below.
             var panels = Obj("PanelCanvas").transform;
@@ -42,10 +43,11 @@ namespace Host
                 Button(tierInfo, "Button", "Upgrade", castle.Upgrade);
                 Obj("CostText", tierInfo).AddComponent<Text>();
                 var units = Obj("Units", t).transform;
-                var item = Obj(tier == 2 ? "F1" : "P1", units, false);
+                var id = new[] { "P1", "S1", "F1" }[tier]; // S1: the mine's worker
+                var item = Obj(id, units, false);
                 var indicator = item.AddComponent<InformationIndicator>();
                 indicator.IsHero = tier == 2;
-                indicator.UnitInfo = UnitInfo(tier == 2 ? "F1" : "P1");
+                indicator.UnitInfo = UnitInfo(id);
                 if (indicator.IsHero) Obj("Name", item.transform).AddComponent<Text>();
                 Obj(indicator.IsHero ? "Portrait" : "Count", item.transform).AddComponent(indicator.IsHero ? typeof(Image) : typeof(Text));
                 item.AddComponent<Button>().onClick.AddListener(indicator.ShowInfo);
@@ -60,8 +62,9 @@ namespace Host
                 Label(production, "", mode == 0 ? "Mineral" : "Crystal");
                 Label(Obj("Value", production).transform, "");
                 Obj("TMP", Obj("ManPower", t).transform).AddComponent<TextMeshProUGUI>();
-                Button(t, "AddMinerBtn", null, () => mine.IncreaseMiner(mode), "+");
-                Button(t, "RemoveMinerBtn", null, () => mine.DecreaseMiner(mode), "-");
+                // Each with a second persistent call that repaints the panel.
+                Button(t, "AddMinerBtn", null, () => { mine.IncreaseMiner(mode); mine.UpdateUI(); }, "+");
+                Button(t, "RemoveMinerBtn", null, () => { mine.DecreaseMiner(mode); mine.UpdateUI(); }, "-");
             }
             var up = Obj("升级", mine.transform.Find("Main")).transform;
             foreach (var n in new[] { "Level", "Capacity", "Cost" }) Label(Obj(n, up).transform, "");
@@ -122,7 +125,9 @@ namespace Host
             var save = Obj("SaveManager", null, false);
             var slot0 = Obj("Slot0", save.transform).transform;
             for (int i = 0; i < 3; i++) Obj("Text" + i, slot0).AddComponent<TextMeshProUGUI>();
-            save.AddComponent<SaveManager>();
+            var saveManager = save.AddComponent<SaveManager>();
+            Button(save.transform, "SaveBtn", null, () => saveManager.Save(0), "Save");
+            Button(save.transform, "LoadBtn", null, () => saveManager.Load(0), "Load");
             save.SetActive(true);
 
             foreach (var f in facilities) f.gameObject.SetActive(true);
@@ -135,7 +140,7 @@ namespace Host
             var go = Obj(name, parent, false);
             var f = go.AddComponent<T>();
             f.Level = 1;
-            var cost = new UpgradeCost { MaxLevel = maxLevel, Cost = new[] { 10, 20, 30 }.Select(q => new CostList { Cost = new[] { new GameResource(ResourceType.BaseMoney, q) } }).ToArray() };
+            var cost = new UpgradeCost { MaxLevel = maxLevel, Cost = new[] { 10, 20, 30 }.Select(q => new CostList { Cost = new[] { new GameResource(ResourceType.BaseMoney, q), new GameResource(ResourceType.Mineral, q) } }).ToArray() };
             Set(f, "UpgradeCost", cost);
             Obj("Main", go.transform);
             return f;

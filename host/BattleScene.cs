@@ -1,4 +1,4 @@
-// The host's battle scene "Battle1", registered with the scene loader: a 4x2 grid, players, units, preparation, events, end conditions.
+// The host's battle scene "Battle1", registered with the scene loader: a 4x2 grid and a row below it, players, units, preparation, events, end conditions.
 using BattleGame;
 using TbsFramework.Grid;
 using TbsFramework.Players.AI;
@@ -31,6 +31,8 @@ namespace Host
             for (int y = 0; y < Height; y++)
                 for (int x = 0; x < Width; x++)
                     cells[x, y] = Content.Cell(grid.transform, x, y);
+            // A free row below: room to move off the deploy cell without reaching the chest or the captive, and to go round what blocks a path.
+            for (int x = 0; x < Width; x++) Content.Cell(grid.transform, x, -1);
 
             var chest = Add<TreasureBox>(Obj("Chest", cells[0, 1].transform));
             chest.animator.runtimeAnimatorController = new RuntimeAnimatorController
@@ -39,7 +41,7 @@ namespace Host
             chest.units = new[] { new UnitResource { id = "P1", count = 1 } };
             cells[0, 1].treasureBox = chest;
 
-            Place(grid, "E1", cells[2, 0], 1);
+            var enemy = Place(grid, "E1", cells[2, 0], 1);
             Place(grid, "C1", cells[1, 1], 0);
 
             var prepare = Obj("BattlePrepare", root.transform).AddComponent<BattlePrepare>();
@@ -71,18 +73,34 @@ namespace Host
 
             var cam = Obj("BattleCameraSetter", root.transform).AddComponent<BattleCameraSetter>();
             cam.startPos = new Vector3(1.5f, 0.5f, -10);
-            cam.horizontalClamp = new Vector2(0, Width - 1);
-            cam.verticalClamp = new Vector2(0, Height - 1);
+            // The map around the grid: the default view covers it, a view zoomed in can pan over it.
+            cam.horizontalClamp = new Vector2(-6, Width + 5);
+            cam.verticalClamp = new Vector2(-3.5f, Height + 2.5f);
 
-            Add<AudioUser>(Obj("AudioUser", root.transform));
+            Add<AudioUser>(Obj("AudioUser", root.transform)).audioClip = Blank<AudioClip>(Name + "Music");
+
+            // The debug testers, fired by their inspector flags (e.g. `set SkillTester.useSkill true`).
+            var skill = Obj("SkillTester", root.transform).AddComponent<SkillTester>();
+            skill.user = enemy;
+            skill.targetCell = cells[1, 1];
+            var camTester = Add<BattleCameraTester>(Obj("BattleCameraTester", root.transform));
+            camTester.targetPos = new Vector3(3, 1, -10);
+            camTester.moveDuration = 0.2f;
+            var pop = Add<PopInfoTester>(Obj("PopInfoTester", root.transform));
+            pop.startPos = cells[1, 0].transform.position;
+            pop.info = "Test";
+            pop.infoColor = Color.white;
+            Add<DialogueTester>(Obj("DialogueTester", root.transform)).targetDialogue = new TextAsset(Program.ReadData("D1.txt"));
+            Add<PopUpInfoTester>(Obj("PopUpInfoTester", root.transform));
             root.SetActive(true);
         }
 
-        static void Place(CellGrid grid, string id, BattleCell cell, int player)
+        static BattleUnit Place(CellGrid grid, string id, BattleCell cell, int player)
         {
             var unit = Object.Instantiate(Content.Units[id], grid.unitRoot);
             unit.transform.position = cell.transform.position;
             unit.PlayerNumber = player;
+            return unit;
         }
 
         // The grid of the loaded battle, or null outside a battle.

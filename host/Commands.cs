@@ -194,6 +194,9 @@ namespace Host
                 else if (ui.totalBlock.activeInHierarchy) why = "the screen is blocked by an animation";
                 else if (ui.confirmPanel.activeInHierarchy && !Under(target, ui.confirmPanel)) why = "the confirm panel is open";
                 else if (DialogueOpen(ui) && !Under(target, ui.DialogueInst.gameObject)) why = "a dialogue is playing";
+                // The battle's result screen covers the field and the battle's buttons.
+                else if (!ui.confirmPanel.activeInHierarchy && !DialogueOpen(ui) && ui.BattleUIInst != null
+                    && ui.BattleUIInst.resultUI.gameObject.activeInHierarchy && !Under(target, ui.BattleUIInst.resultUI.gameObject)) why = "the result screen covers the battle";
             }
             if (why == null && Locked(target)) why = name + " is locked";
             if (why == null && target.GetComponent<Selectable>() is Selectable s && !s.IsInteractable()) why = name + " is not interactable";
@@ -354,6 +357,7 @@ namespace Host
                 Out.WriteLine("  " + line);
             }
             ShowBattle();
+            ShowAudio();
         }
 
         static bool IsText(Component c) => c is Text || c is TMP_Text && !(c is TextMeshPro);
@@ -396,12 +400,29 @@ namespace Host
             var cells = Cells();
             string state = grid.CellGridState?.GetType().Name ?? "none";
             var cam = Camera.main;
-            string view = FormattableString.Invariant($", camera {cam.transform.position.x:0.##},{cam.transform.position.y:0.##} size {cam.orthographicSize:0.##}");
+            string view = FormattableString.Invariant($", camera {cam.transform.position.x:0.##},{cam.transform.position.y:0.##} size {cam.orthographicSize:0.##}")
+                + (GameMain.Instance.CameraMovable ? "" : " (locked)");
             Out.WriteLine(grid.BattleRunning
                 ? $"[battle] turn {grid.CurrentTurn}, player {grid.CurrentPlayerNumber}, {state}{(grid.GameFinished ? ", finished" : "")}{view}"
                 : $"[battle] preparing, {state}{view}");
             foreach (var row in cells.GroupBy(c => (int)c.OffsetCoord.y).OrderByDescending(g => g.Key))
                 Out.WriteLine($"  y={row.Key}: " + string.Join(" | ", row.OrderBy(c => c.OffsetCoord.x).Select(Describe)));
+            // The floating numbers over the field (world texts, which the screen list leaves out).
+            var floating = Object.FindObjectsOfType<PopInfo>().Select(p => Clean(p.infoText.text)).ToList();
+            if (floating.Count > 0) Out.WriteLine("  floating: " + string.Join(", ", floating));
+        }
+
+        // The music that plays and the one-shot sounds played since the last show.
+        static void ShowAudio()
+        {
+            var audio = AudioManager.Instance;
+            var played = DigitalRuby.SoundManagerNamespace.SoundManager.Played;
+            if (audio == null || audio.bgmPlayer.clip == null && played.Count == 0) return;
+            var music = audio.bgmPlayer.clip == null ? "none" : $"{audio.bgmPlayer.clip.name} {(audio.bgmPlayer.isPlaying ? "playing" : "stopped")}"
+                + FormattableString.Invariant($", volume {audio.bgmPlayer.volume:0.##}");
+            Out.WriteLine($"[audio] music {music}" + (played.Count == 0 ? "" : "; sounds: "
+                + string.Join(", ", played.Select(p => p.clip.name + FormattableString.Invariant($" ({p.volume:0.##})")))));
+            played.Clear();
         }
 
         static string Describe(BattleCell cell)

@@ -74,8 +74,15 @@ namespace Host
                 var brain = u.aiBrain = go.AddComponent<UnitAIBrain>();
                 brain.unit = u;
                 brain.aiType = UnitAIType.Attacker;
-                brain.aiActions = new AIAction[] { go.AddComponent<SkillAIAction>(), go.AddComponent<ChargeAIAction>() };
+                brain.aiActions = new AIAction[] { go.AddComponent<MoveAIAction>(), go.AddComponent<SkillAIAction>(), go.AddComponent<ChargeAIAction>() };
                 foreach (var a in brain.aiActions) a.cellEvaluators = new CellEvaluator[0];
+                // An attacker walks toward the nearest player unit up to 8 cells away and stays when one is within its reach (2);
+                // a patrolman walks toward its patrol point.
+                var chase = go.AddComponent<AttackerCellEvaluator>();
+                chase.maxScoreDistance = 3;
+                chase.maxFollowDistance = 8;
+                chase.maxScore = 1;
+                brain.aiActions[0].cellEvaluators = new CellEvaluator[] { chase, go.AddComponent<PatrolCellEvaluator>() };
             }
             Units[id] = u;
         }
@@ -173,6 +180,7 @@ namespace Host
                     d.rpgTalk.dialogerObj = d.dialogerNameText;
                     d.rpgTalk.textUIObj = d.dialogueContentText;
                     d.dialogueContentPanel.sizeDelta = new Vector2(1920, 300);
+                    d.hideModiftExtraHeight = 300;
                     break;
                 case BattleUI b:
                     b.endConditionDetailPanelRect.sizeDelta = new Vector2(400, 300);
@@ -287,6 +295,7 @@ namespace Host
                     m1.rewardResources = new[] { R(ResourceType.Money, 50), R(ResourceType.Mineral, 20), R(ResourceType.Capture, 5) };
                     m1.rewardUnits = new[] { new UnitResource { id = "S1", count = 3 } };
                     var x1 = Mission("X1");
+                    x1.battleSceneName = RoadScene.Name;
                     x1.necessaryUnitsID = new[] { "P1" };
                     m.mainMissions = new[] { m1, Mission("M2") };
                     m.extraMissions = new[] { x1 };

@@ -14,6 +14,7 @@ namespace Host
             Common();
             Content.BuildUnits();
             BattleScene.Register();
+            RoadScene.Register();
 
             Build<GameMain>("GameMain");
             var ui = Build<UIMain>("Canvas");

@@ -53,6 +53,7 @@ namespace Host
             ["BattlePrepareUI.titleItem"] = "itemPanelRect", ["BattlePrepareUI.itemRoot"] = "itemPanelRect",
             ["UnitDetailPanel.unitSprite"] = "unitSpriteRectTrans", ["UnitDetailPanel.unitSpriteRectTrans"] = "",
             ["UnitDetailPanel.unitInfoPanelRectTrans"] = "", ["UnitDetailPanel.*"] = "unitInfoPanelRectTrans",
+            ["UnitDetailPanel.scaleInBtn"] = "unitSpriteRectTrans", ["UnitDetailPanel.scaleOutBtn"] = "unitSpriteRectTrans",
             ["UnitDetailPanel.buyBtn"] = "buyPanel", ["UnitDetailPanel.costItems"] = "buyPanel", ["UnitDetailPanel.unitCountText"] = "buyPanel",
             ["GameSettingUI.*"] = "settingOptionPanel", ["GameSettingUI.settingOptionPanel"] = "",
             ["BattleMenu.*"] = "root", ["BattleMenu.root"] = "",
@@ -60,6 +61,7 @@ namespace Host
             ["BattlePrepareUnitSetterItem.*"] = "actionBtn", ["BattlePrepareUnitSetterItem.actionBtn"] = "",
             ["PlayerDataSoltItem.*"] = "actionBtn", ["PlayerDataSoltItem.actionBtn"] = "",
             ["DialogueBtn.dialoguePreview"] = "enterDialogueBtn",
+            ["Dialogue.dialogerNameText"] = "dialogueContentPanel", ["Dialogue.dialogueContentText"] = "dialogueContentPanel",
             ["Prison.prisonBtns"] = "prisonUnitPanel", ["Prison.dialogueBtnRoot"] = "dialoguePanel",
         };
 

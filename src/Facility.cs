@@ -23,8 +23,8 @@ public abstract class Facility : MonoBehaviour
             return;
         }
 
-        // Upgrade cost is read from Cost[Level - 1], while Mine and Prison display Cost[Level].
-        var CurrentCost = UpgradeCost.Cost[Level - 1].Cost;
+        // Upgrade cost is read from Cost[Level], the cost the panels display.
+        var CurrentCost = UpgradeCost.Cost[Level].Cost;
         foreach (var Cost in CurrentCost)
         {
             if (GameManager.GetResource(Cost.ResourceType).Quantity < Cost.Quantity)

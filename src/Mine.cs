@@ -50,7 +50,7 @@ public class Mine : Facility
             return;
         }
         //人手不足
-        if (!GameManager.Instance.TryGetUnitCount(UnitId, out var temp) || temp <= 0)
+        if (PlayerDatabase.Instance.GetUnitCount(UnitId) <= 0)
         {
             return;
         }
@@ -63,7 +63,7 @@ public class Mine : Facility
         {
             BaseManager.Instance.CrystalsMiner++;
         }
-        GameManager.Instance.AddUnit(UnitId, -1);
+        PlayerDatabase.Instance.AddUnitCount(UnitId, -1);
 
     }
     public void DecreaseMiner(int Mode)
@@ -81,7 +81,7 @@ public class Mine : Facility
         {
             BaseManager.Instance.CrystalsMiner--;
         }
-        GameManager.Instance.AddUnit(UnitInfo.Info.unitID, 1);
+        PlayerDatabase.Instance.AddUnitCount(UnitInfo.Info.unitID, 1);
 
     }
 

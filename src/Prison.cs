@@ -18,7 +18,7 @@ public class Prison : Facility
         for (int i = 0; i < PrisonerInfo.Length; i++)
         {
             // Names appear only for prisoner types already held; others keep their text.
-            if (GameManager.Instance.TryGetUnitCount(PrisonerInfo[i].Info.unitID, out var temp))
+            if (BattleGame.PlayerDatabase.Instance.UnitResourceInfo.ContainsKey(PrisonerInfo[i].Info.unitID))
             {
                 Texts[i].text = PrisonerInfo[i].Info.name;
             }

@@ -18,11 +18,12 @@ public class QuestSlot : MonoBehaviour
         }
         foreach (var RequiredResource in Quest.RequiredResource)
         {
-            // Changes quantities directly, skipping the clamp and the UI refresh done by
-            // UpdateResource.
+            // Changes quantities directly (the check above keeps them from going below 0), then
+            // repaints the resource bar once.
             GameManager.GetResource(RequiredResource.ResourceType).Quantity -= RequiredResource.Quantity;
         }
         GameManager.GetResource(Quest.RewardResource.ResourceType).Quantity += Quest.RewardResource.Quantity;
+        BaseUIManager.UpdateResource();
         // The slot is used once, until the next refresh.
         GetComponent<Button>().interactable = false;
     }

@@ -16,7 +16,7 @@ namespace BattleGame
         public TextMeshProUGUI titleText;
 
         internal string titleKey;
-        protected virtual void Start()
+        protected virtual void Awake()
         {
             LeanLocalization.OnLocalizationChanged += OnLanguageChange;
         }

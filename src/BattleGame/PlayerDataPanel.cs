@@ -73,7 +73,7 @@ namespace BattleGame
                     else
                     {
                         MonoSingleton<UIMain>.Instance.ShowConfirmPanel(LeanLocalization.GetTranslationText("CoverDataTips"),
-                            () => this.SaveData(soltIndex));//在大框除以外绑定"确定覆盖"操作）
+                            () => this.SaveData(soltIndex), null);//在大框除以外绑定"确定覆盖"操作）
                     }
 
                     break;

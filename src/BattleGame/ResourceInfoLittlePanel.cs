@@ -14,10 +14,11 @@ namespace BattleGame
 
         public string connectSign;
 
-        private void Start()
+        private void Awake()
         {
-            // Subscribes in Start, not OnEnable, so it stays subscribed while disabled; OnEnable
-            // refreshes to catch changes made while hidden.
+            // Subscribes in Awake, not OnEnable, so it stays subscribed while disabled and sees the
+            // deals made on entering the city before Start; OnEnable refreshes to catch changes
+            // made while hidden.
             MonoSingleton<PlayerDatabase>.Instance.onResourceChanged += OnResourceChanged;
         }
         private void OnEnable()

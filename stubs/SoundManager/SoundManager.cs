@@ -10,7 +10,10 @@ namespace DigitalRuby.SoundManagerNamespace
         static bool mute;
         static readonly List<AudioSource> music = new List<AudioSource>();
 
-        static SoundManager() => EngineLoop.OnReset += () => { musicVolume = SoundVolume = 1; mute = false; music.Clear(); };
+        // The one-shot sounds played, with their volume, for the host to print; the host empties it.
+        public static readonly List<(AudioClip clip, float volume)> Played = new List<(AudioClip, float)>();
+
+        static SoundManager() => EngineLoop.OnReset += () => { musicVolume = SoundVolume = 1; mute = false; music.Clear(); Played.Clear(); };
 
         public static float MusicVolume { get => musicVolume; set { musicVolume = value; Apply(); } }
         public static float SoundVolume { get; set; } = 1;
@@ -28,7 +31,11 @@ namespace DigitalRuby.SoundManagerNamespace
             source.Play();
         }
 
-        public static void PlayOneShotSound(AudioSource source, AudioClip clip) => source.PlayOneShot(clip, mute ? 0 : SoundVolume);
+        public static void PlayOneShotSound(AudioSource source, AudioClip clip)
+        {
+            Played.Add((clip, mute ? 0 : SoundVolume));
+            source.PlayOneShot(clip, mute ? 0 : SoundVolume);
+        }
 
         public static void PauseAll() { foreach (var s in Live()) s.Pause(); }
         public static void ResumeAll() { foreach (var s in Live()) s.UnPause(); }

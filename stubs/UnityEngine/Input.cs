@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Return = 13, Escape = 27, Space = 32, LeftShift = 304, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+        None = 0, Return = 13, Escape = 27, Space = 32, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, LeftShift = 304, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
     }
 
     public static class Input
@@ -18,7 +18,10 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
+        // Unset, the default "Horizontal"/"Vertical" axes follow the arrow keys (unsmoothed).
+        public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v
+            : axisName == "Horizontal" ? Keys(KeyCode.RightArrow, KeyCode.LeftArrow) : axisName == "Vertical" ? Keys(KeyCode.UpArrow, KeyCode.DownArrow) : 0f;
+        static float Keys(KeyCode plus, KeyCode minus) => (GetKey(plus) ? 1 : 0) - (GetKey(minus) ? 1 : 0);
 
         public static void PressKey(KeyCode key) => down.Add(key);
         public static void SetKeyHeld(KeyCode key, bool held) { if (!held) Input.held.Remove(key); else if (Input.held.Add(key)) down.Add(key); }

@@ -1,0 +1,65 @@
+// The host's battle scene "Battle2" of the side mission X1: a 6x2 road, the deploy cell at one end and a patrolling enemy at the other.
+using BattleGame;
+using TbsFramework.Grid;
+using TbsFramework.Players.AI;
+using UnityEngine;
+using static Host.SceneBuilder;
+
+namespace Host
+{
+    static class RoadScene
+    {
+        public const string Name = "Battle2";
+
+        public static void Register() => EngineLoop.RegisterScene(Name, Build);
+
+        static void Build()
+        {
+            var root = Obj(Name, null, false);
+            var grid = Obj("CellGrid", root.transform).AddComponent<CellGrid>();
+            grid.unitRoot = Obj("Units", grid.transform).transform;
+            Obj("HumanPlayer", grid.transform).AddComponent<HumanPlayer>().PlayerNumber = 0;
+            var ai = Obj("AIPlayer", grid.transform);
+            ai.AddComponent<BattleGame.AIPlayer>().PlayerNumber = 1;
+            ai.AddComponent<UnitSelection>();
+
+            var cells = new BattleCell[6, 2];
+            for (int y = 0; y < 2; y++)
+                for (int x = 0; x < 6; x++)
+                    cells[x, y] = Content.Cell(grid.transform, x, y);
+
+            var enemy = Object.Instantiate(Content.Units["E1"], grid.unitRoot);
+            enemy.transform.position = cells[5, 1].transform.position;
+            enemy.PlayerNumber = 1;
+            // A patrolman walking to (2,1), turned attacker by a player unit within 3 cells of its way.
+            enemy.aiBrain.aiType = UnitAIType.Patrolman;
+            enemy.aiBrain.patrolPositions = new[] { cells[2, 1].transform.position };
+            enemy.aiBrain.alarmRange = 3;
+
+            Obj("BattlePrepare", root.transform).AddComponent<BattlePrepare>().cellConfigs = new[]
+                { new BattlePrepareCellConfig { unitType = BattleUnitType.Solider, target = cells[0, 0] } };
+            // A dialogue before the preparation, another over the result screen of a win.
+            var ev = Obj("BattleEvents", root.transform);
+            BattleEvents.EventConfig Say(BattleEventCondition condition, string dialogue)
+            {
+                var say = ev.AddComponent<BattleDialogueEvent>();
+                say.dialogueName = dialogue;
+                return new BattleEvents.EventConfig { condition = condition, action = say };
+            }
+            ev.AddComponent<BattleEvents>().events = new[]
+                { Say(ev.AddComponent<BeforeBattlePrepareEventCondition>(), "D2"), Say(ev.AddComponent<BattleWinEventCondition>(), "D1") };
+
+            var end = Obj("BattleEndCondition", root.transform).AddComponent<BattleEndCondition>();
+            end.winConditions = new[] { (BattleWinCondition)Normalize(typeof(BattleWinCondition), new BattleWinCondition { type = BattleWinConditionType.AllEnemiesDied }, 0) };
+            end.failConditions = new[] { (BattleFailCondition)Normalize(typeof(BattleFailCondition),
+                new BattleFailCondition { type = BattleFailConditionType.FightExceedTargetTurn, targetTurn = 4 }, 0) };
+
+            var cam = Obj("BattleCameraSetter", root.transform).AddComponent<BattleCameraSetter>();
+            cam.startPos = new Vector3(2.5f, 0.5f, -10);
+            cam.horizontalClamp = new Vector2(-5, 10);
+            cam.verticalClamp = new Vector2(-3.5f, 4.5f);
+            Add<AudioUser>(Obj("AudioUser", root.transform)).audioClip = Blank<AudioClip>(Name + "Music");
+            root.SetActive(true);
+        }
+    }
+}
