@@ -38,16 +38,11 @@ namespace Host
 
             Obj("BattlePrepare", root.transform).AddComponent<BattlePrepare>().cellConfigs = new[]
                 { new BattlePrepareCellConfig { unitType = BattleUnitType.Solider, target = cells[0, 0] } };
-            // A dialogue before the preparation, another over the result screen of a win.
+            // A dialogue over the result screen of a win.
             var ev = Obj("BattleEvents", root.transform);
-            BattleEvents.EventConfig Say(BattleEventCondition condition, string dialogue)
-            {
-                var say = ev.AddComponent<BattleDialogueEvent>();
-                say.dialogueName = dialogue;
-                return new BattleEvents.EventConfig { condition = condition, action = say };
-            }
-            ev.AddComponent<BattleEvents>().events = new[]
-                { Say(ev.AddComponent<BeforeBattlePrepareEventCondition>(), "D2"), Say(ev.AddComponent<BattleWinEventCondition>(), "D1") };
+            var say = ev.AddComponent<BattleDialogueEvent>();
+            say.dialogueName = "D1";
+            ev.AddComponent<BattleEvents>().events = new[] { new BattleEvents.EventConfig { condition = ev.AddComponent<BattleWinEventCondition>(), action = say } };
 
             var end = Obj("BattleEndCondition", root.transform).AddComponent<BattleEndCondition>();
             end.winConditions = new[] { (BattleWinCondition)Normalize(typeof(BattleWinCondition), new BattleWinCondition { type = BattleWinConditionType.AllEnemiesDied }, 0) };

@@ -177,6 +177,8 @@ namespace BattleGame
                 Action confirmEvent = () =>
                 {
                     MonoSingleton<GameMain>.Instance.SetCameraMoveState(false);
+                    // The abandoned battle's rewards are dropped, as at a battle end, so the next battle starts clean.
+                    MonoSingleton<BattleRewardSystem>.Instance.Clear();
                     if (MonoSingleton<GameMain>.Instance.CurrentMissionIsFirstMainMission)
                     {
                         MonoSingleton<GameMain>.Instance.ExitCurrentBattleEnterStartMenu();

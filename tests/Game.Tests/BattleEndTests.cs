@@ -22,21 +22,27 @@ namespace Game.Tests
         // P1's attack (its passive state is the first command button, skill 0 the second).
         static readonly string[] Attack = { "click battleCommandBtn/actionBtn", "click BattleCommandBtn/actionBtn#2" };
 
-        static string Start() => Run(Deploy.Prepend("click startNewGameBtn").ToArray());
-        static string Do(params string[][] steps) => Run(steps.SelectMany(s => s).ToArray());
+        // Commands that must all be taken: none refused, no name unknown, no error of the game.
+        static string Play(params string[] commands)
+        {
+            var output = Run(commands);
+            Assert.DoesNotMatch("refused|no object|no unit|error", output);
+            return output;
+        }
+
+        static string Start() => Play(Deploy.Prepend("click startNewGameBtn").ToArray());
+        static string Do(params string[][] steps) => Play(steps.SelectMany(s => s).ToArray());
         static string[] C(params string[] commands) => commands;
 
         // Battle1 won in turn 1: P1 hits E1 (10 damage against 5 HP).
         static string WinFirst() => Start() + Do(C("click @0,0"), Attack, C("click Cell_2_0"));
 
-        // Side mission X1 from the city ("Battle2": P1 on (0,0), the patrolman E1 on (5,1)); returns what entering it showed.
-        static string Road()
+        // Side mission X1 from the city ("Battle2": P1 on (0,0), the patrolman E1 on (5,1)).
+        static void Road()
         {
             WinFirst();
-            var entered = Run("click backToCitySceneBtn", "click jumpBtn", "click jumpBtn", "click GateBtn/actionBtn", "click extraMission/startMissionBtn", "show");
-            Run("click jumpBtn");
-            Run(Deploy);
-            return entered;
+            Play("click backToCitySceneBtn", "click jumpBtn", "click jumpBtn", "click GateBtn/actionBtn", "click extraMission/startMissionBtn");
+            Play(Deploy);
         }
 
         static CellGrid Grid => Object.FindObjectOfType<CellGrid>();
@@ -58,23 +64,25 @@ namespace Game.Tests
         {
             // Battle1: P1 and the captive are within E1's reach, so it attacks one of them and stays.
             Start();
-            Run("click endTurnBtn", "click confirmBtn", "click jumpBtn");
+            Play("click endTurnBtn", "click confirmBtn", "click jumpBtn");
             Assert.Equal(new Vector2(2, 0), Enemy.Cell.OffsetCoord);
             Assert.True(At(0, 0).HitPoints < 10 || At(1, 1).HitPoints < 5);
 
             // The road: E1 patrols toward (2,1); P1 coming within 3 cells of it raises its alarm, and as an attacker
             // (MoveAIAction scored by AttackerCellEvaluator) it walks up to P1, to its attack reach.
+            NoErrors();
+            GameHost.StartMain();
             Road();
             var p1 = At(0, 0);
-            Run("click endTurnBtn");
+            Play("click endTurnBtn");
             Assert.Equal(new Vector2(4, 1), Enemy.Cell.OffsetCoord);
             Assert.Equal(UnitAIType.Patrolman, Enemy.aiBrain.aiType);
-            Run("click @0,0", "click moveCommandBtn/actionBtn", "click Cell_2_0");
+            Play("click @0,0", "click moveCommandBtn/actionBtn", "click Cell_2_0");
             Assert.Equal(UnitAIType.Attacker, Enemy.aiBrain.aiType);
-            Run("click endTurnBtn");
+            Play("click endTurnBtn");
             Assert.Equal(2, Enemy.Cell.GetDistance(p1.Cell));
             Assert.Equal(10, p1.HitPoints);
-            Assert.Contains("turn 3, player 0, CellGridStateWaitingForInput", Run("show"));
+            Assert.Contains("turn 3, player 0, CellGridStateWaitingForInput", Play("show"));
             NoErrors();
         }
 
@@ -82,17 +90,17 @@ namespace Game.Tests
         public void J39_EventsPlayADialogueOnTheEnemyTurnAndSpawnAUnitOnTurn2()
         {
             Start();
-            var enemyTurn = Run("click endTurnBtn", "click confirmBtn", "show");
+            var enemyTurn = Play("click endTurnBtn", "click confirmBtn", "show");
             Assert.Contains("turnText: Turn 1(Enemy)", enemyTurn);
             Assert.Contains("dialogueContentText: We hold this line.", enemyTurn);
             Assert.Null(At(3, 1));
 
-            var turn2 = Run("click jumpBtn", "show");
+            var turn2 = Play("click jumpBtn", "show");
             Assert.Contains("turnText: Turn 2(Player)", turn2);
             Assert.Equal(0, At(3, 1).PlayerNumber);
             Assert.Equal("P1", At(3, 1).unitID);
             // Events fire once: the enemy's turn 2 shows no dialogue.
-            Assert.DoesNotContain("dialogueContentText", Run("click endTurnBtn", "show"));
+            Assert.DoesNotContain("dialogueContentText", Play("click endTurnBtn", "show"));
             NoErrors();
         }
 
@@ -100,12 +108,12 @@ namespace Game.Tests
         public void J40_J41_AMoveOntoTheChestOpensItAndFreesTheCaptiveNextToIt()
         {
             Start();
-            var prompt = Run("click @1,1", "click chargeCommandBtn/actionBtn", "show");
+            var prompt = Play("click @1,1", "click chargeCommandBtn/actionBtn", "show");
             Assert.Contains("confirmInfoText: This captive acts once freed. Go on?", prompt);
-            Run("click confirmBtn");
+            Play("click confirmBtn");
             Assert.Equal(25, At(1, 1).tp);
 
-            var moved = Run("click @0,0", "click moveCommandBtn/actionBtn", "click Cell_0_1", "show");
+            var moved = Play("click @0,0", "click moveCommandBtn/actionBtn", "click Cell_0_1", "show");
             Assert.Contains("infoText#1: [Money]+20", moved);
             Assert.Contains("infoText#2: Soldier+1", moved);
             Assert.Null(((BattleCell)At(0, 1).Cell).treasureBox);
@@ -122,13 +130,13 @@ namespace Game.Tests
         public void J41_TheCaptivePromptComesOncePerBattleAndCancelSkipsTheAction()
         {
             Start();
-            Run("click @1,1", "click chargeCommandBtn/actionBtn", "click cancelBtn");
+            Play("click @1,1", "click chargeCommandBtn/actionBtn", "click cancelBtn");
             var captive = At(1, 1);
             Assert.Equal(0, captive.tp);
             Assert.Equal(1, captive.ActionPoints);
             Assert.True(Grid.CaptureActTiped);
 
-            var again = Run("click @1,1", "click chargeCommandBtn/actionBtn", "show");
+            var again = Play("click @1,1", "click chargeCommandBtn/actionBtn", "show");
             Assert.DoesNotContain("confirmInfoText", again);
             Assert.Equal(25, captive.tp);
             Assert.Equal(0, captive.ActionPoints);
@@ -138,17 +146,14 @@ namespace Game.Tests
         [Fact]
         public void J42_ASideMissionWinPlaysItsWinEventOverTheResultAndOffersCityAndRestart()
         {
-            var entered = Road();
-            Assert.Contains("[battle] preparing, CellGridStateBlockInput", entered);
-            Assert.Contains("dialogueContentText: The fort is ours. The city awaits.", entered);
-
+            Road();
             // E1 patrols a step, P1 walks up and alarms it, E1 comes within 2 cells; P1 strikes it down.
-            Run("click endTurnBtn", "click @0,0", "click moveCommandBtn/actionBtn", "click Cell_2_0", "click endTurnBtn");
+            Play("click endTurnBtn", "click @0,0", "click moveCommandBtn/actionBtn", "click Cell_2_0", "click endTurnBtn");
             var e = Enemy.Cell.OffsetCoord;
             var end = Do(C("click @2,0"), Attack, C($"click @{e.x},{e.y}", "show"));
             Assert.Contains("resultTitleText: Victory", end);
             Assert.Contains("dialogueContentText: We hold this line.", end);
-            var buttons = Run("click jumpBtn", "show");
+            var buttons = Play("click jumpBtn", "show");
             Assert.Contains("button backToCitySceneBtn \"Back to city\"", buttons);
             Assert.Contains("button restartBtn \"Restart\"", buttons);
             Assert.DoesNotContain("backToStartMenuBtn", buttons);
@@ -160,9 +165,9 @@ namespace Game.Tests
         public void J43_AWinPaysMissionChestAndCaptiveRewardsOnce()
         {
             Start();
-            Run("click @1,1", "click chargeCommandBtn/actionBtn", "click confirmBtn", "click @0,0", "click moveCommandBtn/actionBtn", "click Cell_0_1",
+            Play("click @1,1", "click chargeCommandBtn/actionBtn", "click confirmBtn", "click @0,0", "click moveCommandBtn/actionBtn", "click Cell_0_1",
                 "click endTurnBtn", "click jumpBtn", "click @1,1", "click battleCommandBtn/actionBtn", "click BattleCommandBtn/actionBtn#1", "click @2,0", "wait 1");
-            var result = Run("show");
+            var result = Play("show");
             Assert.Contains("resultTitleText: Victory", result);
             // 100 - 10 (deploy) + 50 (mission) + 20 (chest); the chest's P1, the freed F1 and the mission's S1 join the roster.
             Assert.Equal(160, Money);
@@ -176,13 +181,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J44_BackToTheCityPlaysTheWinDialoguesThenDealsAndAutosaves()
+        public void J44_BackToTheCityPlaysTheWinDialoguesThenOpensTheCityAndAutosaves()
         {
             WinFirst();
-            Assert.Contains("dialogerNameText: Freed Knight", Run("click backToCitySceneBtn", "show"));
-            Assert.Contains("dialogueContentText: We hold this line.", Run("click jumpBtn", "show"));
+            Assert.Contains("dialogerNameText: Freed Knight", Play("click backToCitySceneBtn", "show"));
+            Assert.Contains("dialogueContentText: We hold this line.", Play("click jumpBtn", "show"));
             Assert.False(File.Exists(Path.Combine(DataDir, PlayerDatabase.SaveDataFileNameStart + "0")));
-            var city = Run("click jumpBtn", "show");
+            var city = Play("click jumpBtn", "show");
             Assert.Contains("[City]", city);
             Assert.Contains("[Money]140", city);
             // P1 came back from the field; the first mission's win moved the story on and was saved.
@@ -196,18 +201,18 @@ namespace Game.Tests
         public void J45_LosingTheFirstMissionLeadsOnlyBackToTheStartMenu()
         {
             Start();
-            var result = Run("click endTurnBtn", "click confirmBtn", "click jumpBtn", "click endTurnBtn", "show");
+            var result = Play("click endTurnBtn", "click confirmBtn", "click jumpBtn", "click endTurnBtn", "show");
             Assert.Contains("resultTitleText: Defeat", result);
             Assert.Contains("button backToStartMenuBtn \"Main menu\"", result);
             Assert.DoesNotContain("backToCitySceneBtn", result);
             Assert.DoesNotContain("restartBtn", result);
             Assert.Equal("M1", Player.MainMissionId);
 
-            var menu = Run("click backToStartMenuBtn", "show");
+            var menu = Play("click backToStartMenuBtn", "show");
             Assert.Contains("[StartMenu]", menu);
             Assert.DoesNotContain("[battle]", menu);
             // A new game starts clean: no reward left over, the default money.
-            Assert.Contains("totalMoneyText: Money[Money]：100", Run("click startNewGameBtn", "show"));
+            Assert.Contains("totalMoneyText: Money[Money]：100", Play("click startNewGameBtn", "show"));
             Assert.Equal(new Dictionary<string, int> { ["Money"] = 50, ["Mineral"] = 20, ["Capture"] = 5, ["S1"] = 3 }, Rewards());
             NoErrors();
         }
@@ -217,26 +222,24 @@ namespace Game.Tests
         {
             Road();
             Assert.Equal(1, Player.GetUnitCount("P1"));
-            var result = Run("click endTurnBtn", "click endTurnBtn", "click endTurnBtn", "click endTurnBtn", "show");
+            var result = Play("click endTurnBtn", "click endTurnBtn", "click endTurnBtn", "click endTurnBtn", "show");
             Assert.Contains("resultTitleText: Defeat", result);
             Assert.Contains("button backToCitySceneBtn", result);
 
-            // The reloaded scene's events run again: the dialogue before the preparation.
-            Assert.Contains("dialogueContentText: The fort is ours. The city awaits.", Run("click restartBtn", "show"));
-            var again = Run("click jumpBtn", "show");
+            var again = Play("click restartBtn", "show");
             Assert.Contains("[battle] preparing, CellGridStateOnBattlePrepare", again);
             Assert.Contains("Cell_5_1 E1 p1 hp 5/5", again);
             Assert.Contains("totalMoneyText: Money[Money]：130", again);
             Assert.Equal(2, Player.GetUnitCount("P1"));
             Assert.Single(Object.FindObjectsOfType<CellGrid>());
-            Assert.Contains("turn 1, player 0", Run(Deploy.Append("show").ToArray()));
+            Assert.Contains("turn 1, player 0", Play(Deploy.Append("show").ToArray()));
             NoErrors();
         }
 
         [Fact]
         public void ForeachRangeCellPicksTheCellsOfACircleAndOfARectangle()
         {
-            Run("click startNewGameBtn");
+            Play("click startNewGameBtn");
             var centre = Grid.Cells.Single(c => c.OffsetCoord.Equals(new Vector2(2, 1)));
             string Pick(AreaConfig area, System.Func<Cell, bool> skip = null)
             {
@@ -254,7 +257,7 @@ namespace Game.Tests
         [Fact]
         public void EventConditionsFollowThePreparationTheUnitCountsAndTheResult()
         {
-            Run("click startNewGameBtn");
+            Play("click startNewGameBtn");
             var go = new GameObject("conditions");
             var before = go.AddComponent<BeforeBattlePrepareEventCondition>();
             var after = go.AddComponent<AfterBattlePrepareEventCondition>();
@@ -263,7 +266,7 @@ namespace Game.Tests
             Assert.True(before.CheckCondition());
             Assert.False(after.CheckCondition() || die.CheckCondition());
 
-            Run(Deploy);
+            Play(Deploy);
             Assert.False(before.CheckCondition() || after.CheckCondition());
             // Every target must be gone (triggerUnitCount 0) and E1 lives; one of two is enough with 1, an unknown id counting as gone,
             // but not before the trigger turn.
@@ -294,7 +297,7 @@ namespace Game.Tests
             var spawn = new GameObject("spawn").AddComponent<BattleUnitCreateEvent>();
             spawn.unitConfigs = new[] { new BattleUnitCreateEvent.UnitConfig { targetCell = cell, targetUnit = f1 } };
             GameMain.Instance.StartCoroutine(spawn.Run());
-            Run("wait 2");
+            Play("wait 2");
             Assert.Equal("F1", At(0, 0).unitID);
             Assert.Equal(1, Grid.currentUnitAmount["F1"]);
             Assert.NotEqual(cell, p1.Cell);

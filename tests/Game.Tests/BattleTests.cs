@@ -15,6 +15,7 @@ namespace Game.Tests
         public BattleTests() => GameHost.StartMain();
 
         static readonly string[] Deploy = { "click startNewGameBtn", "click Cell_0_0", "click BattlePrepareUnitSetterItem/actionBtn" };
+        static readonly string[] Kill = { "click @0,0", "click battleCommandBtn/actionBtn", "click BattleCommandBtn/actionBtn#2", "click @2,0" };
         static string StartBattle() => Run(Deploy.Concat(new[] { "click startBattleBtn", "click confirmBtn" }).ToArray());
 
         static CellGrid Grid => GameMain.Instance.BattleCellManager;
@@ -166,7 +167,7 @@ namespace Game.Tests
             Grid.TurnEnded += (_, _) => turns.Add((Grid.CurrentPlayerNumber, Grid.CurrentTurn));
             // The captive's automatic charge asks once whether it may act.
             Assert.Contains("text confirmInfoText: This captive acts once freed. Go on?", Run("click endTurnBtn", "show"));
-            Assert.Contains("text dialogueContentText: We hold this line.", Run("click confirmBtn", "show"));
+            Assert.Contains("button jumpBtn \"Skip\"", Run("click confirmBtn", "show"));
             Assert.Equal(new[] { (1, 1) }, turns);
 
             var shown = Run("click jumpBtn", "show").Replace("\r", "");
@@ -190,6 +191,29 @@ namespace Game.Tests
             var shown = Run("click confirmBtn", "show");
             Assert.Contains("button startNewGameBtn \"New Game\"", shown);
             Assert.DoesNotContain("[battle]", shown);
+
+            // The abandoned battle's rewards are not paid with the next one's.
+            StartBattle();
+            var won = Run(Kill.Append("show").ToArray());
+            Assert.Contains("text resourceCountText#1: 50", won);
+            NoErrors();
+        }
+
+        [Fact]
+        public void J37_RetreatFromALaterMissionBringsTheSquadsBackToTheCity()
+        {
+            StartBattle();
+            Run(Kill.Append("click backToCitySceneBtn").ToArray());
+            for (int i = 0; i < 5 && Run("show").Contains("jumpBtn"); i++) Run("click jumpBtn");
+            Run("click GateBtn/actionBtn", "click mainMission/startMissionBtn", "click Cell_0_0", "click BattlePrepareUnitSetterItem/actionBtn",
+                "click startBattleBtn", "click confirmBtn");
+            Assert.Equal(1, Player.UnitResourceInfo["P1"]);
+
+            Assert.Contains("text confirmInfoText: Retreat to the city?", Run("click battleMenuBtn", "click exitBattleBtn", "show"));
+            var city = Run("click confirmBtn", "show");
+            Assert.Contains("button GateBtn/actionBtn \"Gate\"", city);
+            Assert.DoesNotContain("[battle]", city);
+            Assert.Equal(2, Player.UnitResourceInfo["P1"]);
             NoErrors();
         }
 

@@ -32,8 +32,7 @@ namespace Game.Tests
             Assert.Contains("text unitPhysicAttackText: Physical attack：3", hovered);
             Assert.Contains("text unitMoveAndHeapAndCostText: Move：1/1 | Squad：[Squad]1 | Money：0[Money]", hovered);
             Assert.DoesNotContain("unitNameText", Run("key Escape", "show"));
-            var prepared = Run(Deploy);
-            prepared = Run("show");
+            var prepared = Run(Deploy.Append("show").ToArray());
             Assert.Contains("text unitNameText: Soldier", prepared);
             Assert.Contains("Money：10[Money]", prepared);
             Assert.DoesNotContain("unitNameText", Run("rclick Cell_0_0", "show"));

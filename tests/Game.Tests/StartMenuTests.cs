@@ -155,11 +155,11 @@ namespace Game.Tests
         {
             var all = Screen.resolutions;
             Resolution R(int w, int h) => new Resolution { width = w, height = h };
-            Screen.resolutions = new[] { R(640, 400), R(800, 500), R(1280, 1024), R(1366, 768), R(1920, 1080), R(1920, 1080), R(2560, 1080) };
+            Screen.resolutions = new[] { R(640, 400), R(800, 500), R(1280, 1024), R(1600, 900), R(1920, 1080), R(1920, 1080), R(2560, 1080) };
             try
             {
                 GameHost.StartMain();
-                Assert.Contains("dropdown resolutionDropdown 0: 1920 x 1080 [1920 x 1080 | 1366 x 768 | 800 x 500] \"Resolution\"", Run("click settingBtn", "show"));
+                Assert.Contains("dropdown resolutionDropdown 0: 1920 x 1080 [1920 x 1080 | 1600 x 900 | 800 x 500] \"Resolution\"", Run("click settingBtn", "show"));
                 Assert.Equal((1920, 1080), (Screen.width, Screen.height));
                 Run("set resolutionDropdown 2");
                 Assert.Equal((800, 500), (Screen.width, Screen.height));
