@@ -71,20 +71,19 @@ namespace DG.Tweening
             }, p =>
             {
                 var prev = t.position;
-                var pos = OnPath(w, cum, pathType == PathType.CatmullRom, p);
+                var pos = OnPath(w, cum, p);
                 t.position = pos;
                 if (tw.lookAt && pos != prev) t.right = (pos - prev).normalized;
             });
         }
 
-        static Vector3 OnPath(Vector3[] w, float[] cum, bool curve, float p)
+        static Vector3 OnPath(Vector3[] w, float[] cum, float p)
         {
             if (p >= 1) return w[w.Length - 1];
             float at = p * cum[cum.Length - 1];
             int i = 0;
             while (i < w.Length - 2 && cum[i + 1] < at) i++;
             float seg = cum[i + 1] - cum[i], u = seg > 0 ? (at - cum[i]) / seg : 1;
-            if (!curve) return L(w[i], w[i + 1], u);
             Vector3 a = w[Math.Max(i - 1, 0)], b = w[i], c = w[i + 1], e = w[Math.Min(i + 2, w.Length - 1)];
             return (b * 2f + (c - a) * u + (a * 2f - b * 5f + c * 4f - e) * (u * u) + (b * 3f - a - c * 3f + e) * (u * u * u)) * 0.5f;
         }

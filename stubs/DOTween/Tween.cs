@@ -7,8 +7,8 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
     public enum Ease { Linear, InOutBack }
-    public enum PathType { Linear, CatmullRom }
-    public enum PathMode { Full3D, TopDown2D }
+    public enum PathType { CatmullRom }
+    public enum PathMode { TopDown2D }
 
     // Progress is linear whatever the Ease; the start value is read when the delay has passed.
     public class Tween

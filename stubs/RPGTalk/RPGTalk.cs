@@ -19,8 +19,6 @@ public class RPGTalk : MonoBehaviour
     public string lineToStart = "0";
     public string lineToBreak = "0";
     public bool autoPass;
-    public float secondsAutoPass = 3f;
-    public KeyCode passWithKey = KeyCode.Space;
     public TextMeshProUGUI dialogerObj;
     public TextMeshProUGUI textUIObj;
     public Func<bool> passKeyDownEvent;
@@ -55,7 +53,6 @@ public class RPGTalk : MonoBehaviour
         PassCurrent();
     }
 
-    // Moves to the next line, or ends the talk after the last one.
     public void PassCurrent()
     {
         if (!talking) return;
@@ -81,6 +78,6 @@ public class RPGTalk : MonoBehaviour
         if (!talking) return;
         shownFor += Time.deltaTime;
         bool pass = passKeyDownEvent != null && passKeyDownEvent();
-        if (pass || Input.GetKeyDown(passWithKey) || autoPass && shownFor >= secondsAutoPass) PassCurrent();
+        if (pass || Input.GetKeyDown(KeyCode.Space) || autoPass && shownFor >= 3f) PassCurrent();
     }
 }

@@ -19,23 +19,17 @@ namespace DigitalRuby.SoundManagerNamespace
         public static float SoundVolume { get; set; } = 1;
         public static bool Mute { get => mute; set { mute = value; Apply(); } }
 
-        // Stops the other music and loops this source at the music volume.
         public static void PlayLoopingMusic(AudioSource source)
         {
             music.RemoveAll(s => s == null || s == source);
             foreach (var s in music) s.Stop();
             music.Clear();
             music.Add(source);
-            source.loop = true;
             Apply();
             source.Play();
         }
 
-        public static void PlayOneShotSound(AudioSource source, AudioClip clip)
-        {
-            Played.Add((clip, mute ? 0 : SoundVolume));
-            source.PlayOneShot(clip, mute ? 0 : SoundVolume);
-        }
+        public static void PlayOneShotSound(AudioSource source, AudioClip clip) => Played.Add((clip, mute ? 0 : SoundVolume));
 
         public static void PauseAll() { foreach (var s in Live()) s.Pause(); }
         public static void ResumeAll() { foreach (var s in Live()) s.UnPause(); }

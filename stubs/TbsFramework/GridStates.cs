@@ -48,14 +48,7 @@ namespace TbsFramework.Grid.GridStates
 
     public class DebugInfo
     {
-        public readonly string Metadata;
-        public readonly Color Color;
-
-        public DebugInfo(string metadata, Color color)
-        {
-            Metadata = metadata;
-            Color = color;
-        }
+        public DebugInfo(string metadata, Color color) { }
     }
 
     public class CellGridStateAbilitySelected : CellGridState

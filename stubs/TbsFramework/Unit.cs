@@ -1,5 +1,4 @@
 // Replacement for TbsFramework, written from this project's calls
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using TbsFramework.Cells;
@@ -28,8 +27,6 @@ namespace TbsFramework.Units
 
         internal bool removed;
 
-        public event EventHandler UnitSelected, UnitDeselected;
-
         public bool recoveryOnBattleEnd { get; set; }
         public Cell Cell { get; set; }
         public int TotalHitPoints { get; private set; }
@@ -51,7 +48,6 @@ namespace TbsFramework.Units
         public virtual void OnTurnStart()
         {
             currentTurnIsMove = false;
-            acted = false;
             MovementPoints = TotalMovementPoints;
             ActionPoints = TotalActionPoints;
             MarkAsFriendly();
@@ -74,20 +70,12 @@ namespace TbsFramework.Units
         public void MarkAsFriendly() => SetState(new UnitStateMarkedAsFriendly(this));
         public void MarkAsFinished() => SetState(new UnitStateMarkedAsFinished(this));
 
-        public virtual void OnUnitSelected()
-        {
-            SetState(new UnitStateMarkedAsSelected(this));
-            InvokeUnitSelected();
-        }
+        public virtual void OnUnitSelected() => SetState(new UnitStateMarkedAsSelected(this));
+        public virtual void OnUnitDeselected() => MarkAsFriendly();
 
-        public virtual void OnUnitDeselected()
-        {
-            MarkAsFriendly();
-            InvokeUnitDeselected();
-        }
-
-        protected void InvokeUnitSelected() => UnitSelected?.Invoke(this, EventArgs.Empty);
-        protected void InvokeUnitDeselected() => UnitDeselected?.Invoke(this, EventArgs.Empty);
+        // The framework's UnitSelected/UnitDeselected events, which nothing here subscribes to.
+        protected void InvokeUnitSelected() { }
+        protected void InvokeUnitDeselected() { }
 
         // Hovering or clicking a unit acts on the grid through its cell.
         CellGridState InputState => Cell == null ? null : Cell.InputState;

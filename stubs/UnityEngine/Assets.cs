@@ -3,10 +3,7 @@ namespace UnityEngine
 {
     public class Sprite : Object { }
 
-    public class Renderer : Component
-    {
-        public bool enabled { get; set; } = true;
-    }
+    public class Renderer : Component { }
 
     public class SpriteRenderer : Renderer
     {
@@ -27,7 +24,6 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public float speed { get; set; } = 1f;
         public void Play(string stateName) { }
     }
 
@@ -40,21 +36,18 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public float length { get; set; }
+        public float length { get; }
     }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = clip != null;
         public void Stop() => isPlaying = false;
         public void Pause() => isPlaying = false;
         public void UnPause() => isPlaying = clip != null;
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
     }
 
     public static class Gizmos

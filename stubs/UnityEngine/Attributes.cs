@@ -3,7 +3,6 @@ using System;
 
 namespace UnityEngine
 {
-    [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
@@ -18,6 +17,5 @@ namespace UnityEngine
 
     public class MinAttribute : Attribute { public MinAttribute(float min) { } }
 
-    [AttributeUsage(AttributeTargets.Class)]
     public class CreateAssetMenuAttribute : Attribute { public string menuName { get; set; } }
 }

@@ -12,7 +12,7 @@ namespace UnityEngine
         public T GetComponent<T>() => go.GetComponent<T>();
         public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>(false);
     }
 
     public class Behaviour : Component
@@ -36,8 +36,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) => Coroutine.Stop(c => c.owner == this && c.method == methodName);
-        public void StopCoroutine(IEnumerator routine) => Coroutine.Stop(c => c.owner == this && c.root == routine);
-        public void StopCoroutine(Coroutine routine) => Coroutine.Stop(c => c.owner == this && c == routine);
         public void StopAllCoroutines() => Coroutine.Stop(c => c.owner == this);
         public static void print(object message) => Debug.Log(message);
     }

@@ -18,7 +18,6 @@ namespace UnityEngine
         internal static readonly List<Coroutine> all = new List<Coroutine>();
 
         internal MonoBehaviour owner;
-        internal IEnumerator root;
         internal string method;
         internal bool done;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -34,7 +33,7 @@ namespace UnityEngine
                 EngineLoop.Report(new InvalidOperationException($"Coroutine couldn't be started because the game object '{owner.name}' is inactive!"));
                 return null;
             }
-            var c = new Coroutine { owner = owner, root = routine, method = method };
+            var c = new Coroutine { owner = owner, method = method };
             c.stack.Push(routine);
             all.Add(c);
             c.Advance();

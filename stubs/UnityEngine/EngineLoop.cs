@@ -107,7 +107,6 @@ namespace UnityEngine
             try { build(); } catch (Exception e) { Report(e); } finally { buildingScene = prev; }
         }
 
-        // ---- messages ----
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
         // the most derived declaration of a parameterless instance method, whatever its access
@@ -166,7 +165,6 @@ namespace UnityEngine
             foreach (var c in g.components.ToArray()) if (c is MonoBehaviour b && !b.destroyed) Send(b, message);
         }
 
-        // ---- lifecycle ----
         static void Wake(MonoBehaviour b)
         {
             if (!b.awoken) { b.awoken = true; Send(b, "Awake"); }
@@ -263,7 +261,6 @@ namespace UnityEngine
             foreach (var t in g.transform.children) MarkAsset(t.go);
         }
 
-        // ---- destruction ----
         internal static void DestroyNow(Object o)
         {
             if (o is null || o.destroyed) return;

@@ -11,8 +11,6 @@ namespace UnityEngine
         internal bool isAsset;
         internal string scene = EngineLoop.buildingScene;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             objName = name;
@@ -39,7 +37,7 @@ namespace UnityEngine
 
         public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
+        public T GetComponentInChildren<T>(bool includeInactive)
         {
             var all = GetComponentsInChildren<T>(includeInactive);
             return all.Length > 0 ? all[0] : default;
@@ -59,18 +57,6 @@ namespace UnityEngine
             foreach (var child in g.transform.children) Collect(child.go, includeInactive, list);
         }
 
-        public static GameObject Find(string name)
-        {
-            var parts = name.Trim('/').Split('/');
-            foreach (var g in EngineLoop.objects.ToArray())
-            {
-                if (!g.activeInHierarchy) continue;
-                var t = g.transform;
-                int i = parts.Length - 1;
-                while (i >= 0 && t != null && t.go.objName == parts[i]) { t = t.parentT; i--; }
-                if (i < 0 && !(name.StartsWith("/") && t != null)) return g;
-            }
-            return null;
-        }
+        public static GameObject Find(string name) => EngineLoop.objects.Find(g => g.activeInHierarchy && g.objName == name);
     }
 }

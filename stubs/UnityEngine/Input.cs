@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Return = 13, Escape = 27, Space = 32, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, LeftShift = 304, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+        Escape = 27, Space = 32, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, LeftShift = 304, Mouse0 = 323, Mouse1 = 324
     }
 
     public static class Input
@@ -13,7 +13,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
-        public static Vector3 mousePosition { get; set; }
         public static bool GetKey(KeyCode key) => held.Contains(key) || down.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
@@ -29,6 +28,6 @@ namespace UnityEngine
         public static void SetAxis(string axis, float value) => axes[axis] = value;
 
         internal static void EndFrame() { down.Clear(); axes.Clear(); }
-        internal static void Clear() { held.Clear(); EndFrame(); mousePosition = default; }
+        internal static void Clear() { held.Clear(); EndFrame(); }
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
         internal static T Instantiate<T>(T original, Transform parent, bool worldSpace) where T : Object
         {
             var root = original as GameObject ?? (original as Component)?.go;
-            if (root == null) return (T)original.CloneAsset();
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             var clone = CloneTree(root, map);
             foreach (var pair in map.ToArray())

@@ -14,11 +14,11 @@ using System.Text.Json.Nodes;
 namespace UnityEngine
 {
     // Serialized: public or [SerializeField] instance fields (base class first), not readonly or [NonSerialized],
-    // of types int/uint/long/float/double/bool/string/enum (as its number), [Serializable] project classes and
+    // of types int/long/float/bool/string/enum (as its number), [Serializable] project classes and
     // structs, and arrays or List<T> of those. Properties, dictionaries, DateTime and other system types are skipped.
     public static class JsonUtility
     {
-        public static string ToJson(object obj, bool prettyPrint = false)
+        public static string ToJson(object obj, bool prettyPrint)
         {
             var ms = new MemoryStream();
             using (var w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = prettyPrint, IndentSize = 4, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
@@ -54,8 +54,6 @@ namespace UnityEngine
             if (t == typeof(string)) w.WriteStringValue((string)v ?? "");
             else if (t == typeof(bool)) w.WriteBooleanValue((bool)v);
             else if (t == typeof(float)) w.WriteNumberValue((float)v);
-            else if (t == typeof(double)) w.WriteNumberValue((double)v);
-            else if (t == typeof(ulong)) w.WriteNumberValue((ulong)v);
             else if (t.IsPrimitive || t.IsEnum) w.WriteNumberValue(Convert.ToInt64(v));
             else if (Element(t) is Type e)
             {

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine, which is not rebuilt: UnityEngine.Object (fake null, Instantiate, Destroy, Find)
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -21,7 +22,6 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
-        public static T Instantiate<T>(T original) where T : Object => Cloner.Instantiate(original, null, true);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Cloner.Instantiate(original, parent, false);
         public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object =>
             Cloner.Instantiate(original, parent, instantiateInWorldSpace);
@@ -29,33 +29,14 @@ namespace UnityEngine
         public static void Destroy(Object obj) { if (!IsNull(obj)) EngineLoop.destroyQueue.Add(obj); }
         public static void DestroyImmediate(Object obj) => EngineLoop.DestroyNow(obj);
 
-        // a root object kept out of every scene, so scene unloads leave it (EngineLoop.Reset still destroys it)
-        public static void DontDestroyOnLoad(Object target) =>
-            EngineLoop.SetScene((target as Component)?.go ?? (GameObject)target, "DontDestroyOnLoad");
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (var g in EngineLoop.objects.ToArray())
-            {
-                if (g.destroyed || !g.activeInHierarchy) continue;
-                if (g is T t) return t;
-                foreach (var c in g.components) if (c is T tc) return tc;
-            }
-            return null;
-        }
+        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             var list = new List<T>();
             foreach (var g in EngineLoop.objects.ToArray())
-            {
-                if (g.destroyed || !g.activeInHierarchy) continue;
-                if (g is T t) list.Add(t);
-                foreach (var c in g.components) if (c is T tc) list.Add(tc);
-            }
+                if (g.activeInHierarchy) list.AddRange(g.components.OfType<T>());
             return list.ToArray();
         }
-
-        internal Object CloneAsset() => (Object)MemberwiseClone();
     }
 }

@@ -5,8 +5,6 @@ namespace UnityEngine
     {
         public static float deltaTime => EngineLoop.FrameTime;
         public static float unscaledDeltaTime => EngineLoop.FrameTime;
-        public static float time => (float)EngineLoop.time;
         public static float realtimeSinceStartup => (float)EngineLoop.time;
-        public static int frameCount => EngineLoop.frame;
     }
 }

@@ -21,20 +21,14 @@ namespace UnityEngine
 
         public Vector3 lossyScale => parentT == null ? localScale : Mul(parentT.lossyScale, localScale);
 
-        public Transform parent { get => parentT; set => SetParent(value); }
+        public Transform parent => parentT;
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays) => EngineLoop.SetParent(this, p, worldPositionStays);
 
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
-        public Transform Find(string n)
-        {
-            var t = this;
-            foreach (var part in n.Split('/'))
-                if ((t = t.children.Find(c => c.go.objName == part)) == null) return null;
-            return t;
-        }
+        public Transform Find(string n) => children.Find(c => c.go.objName == n);
 
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 

@@ -1,13 +1,11 @@
 // Stand-in for the Unity engine, which is not rebuilt: EventSystem, pointer events, UIBehaviour and CanvasGroup
 using System.Collections.Generic;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1;
-        public bool interactable = true;
     }
 }
 
@@ -27,7 +25,6 @@ namespace UnityEngine.EventSystems
         public static EventSystem current => systems.Count > 0 ? systems[0] : null;
         public GameObject currentSelectedGameObject { get; private set; }
         public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
-        // The host says whether the pointer is over UI (EngineLoop.PointerOverUI).
         public bool IsPointerOverGameObject() => EngineLoop.PointerOverUI;
         protected override void OnEnable() => systems.Add(this);
         protected override void OnDisable() => systems.Remove(this);

@@ -27,17 +27,7 @@ namespace UnityEngine.UI
     {
         public bool interactable = true;
 
-        // Unity also refuses interaction when a CanvasGroup on the object or a parent is not interactable.
-        public virtual bool IsInteractable()
-        {
-            if (!interactable) return false;
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                CanvasGroup g = t.GetComponent<CanvasGroup>();
-                if (g != null && g.enabled && !g.interactable) return false;
-            }
-            return true;
-        }
+        public virtual bool IsInteractable() => interactable;
 
         // A real click presses the pointer on the object first, which selects it.
         protected bool Press()
@@ -65,7 +55,7 @@ namespace UnityEngine.UI
         public ToggleEvent onValueChanged => m_OnValueChanged ??= new ToggleEvent();
         public bool isOn { get => m_IsOn; set => Set(value, true); }
         public void SetIsOnWithoutNotify(bool value) => Set(value, false);
-        public ToggleGroup group { get => m_Group; set => SetToggleGroup(value, true); }
+        public ToggleGroup group { set => SetToggleGroup(value, true); }
 
         protected override void OnEnable() => SetToggleGroup(m_Group, false);
         protected override void OnDisable() => SetToggleGroup(null, false);
@@ -83,9 +73,9 @@ namespace UnityEngine.UI
         {
             if (m_IsOn == value) return;
             m_IsOn = value;
-            // In a group that does not allow switching off, the last toggle that is on stays on (and still reports true).
+            // In a group the last toggle that is on stays on (and still reports true).
             if (m_Group != null && m_Group.isActiveAndEnabled && IsActive()
-                && (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff)))
+                && (m_IsOn || !m_Group.AnyTogglesOn()))
             {
                 m_IsOn = true;
                 m_Group.NotifyToggleOn(this, sendCallback);
@@ -98,7 +88,6 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : UIBehaviour
     {
-        public bool allowSwitchOff;
         internal readonly List<Toggle> toggles = new List<Toggle>();
 
         internal bool AnyTogglesOn() => toggles.Exists(t => t.isOn);
@@ -118,7 +107,7 @@ namespace UnityEngine.UI
 
         void EnsureValidState()
         {
-            if (!allowSwitchOff && !AnyTogglesOn() && toggles.Count != 0)
+            if (!AnyTogglesOn() && toggles.Count != 0)
             {
                 toggles[0].isOn = true;
                 NotifyToggleOn(toggles[0], true);
@@ -132,7 +121,6 @@ namespace UnityEngine.UI
     public class Slider : Selectable
     {
         public class SliderEvent : UnityEvent<float> { }
-        public float minValue, maxValue = 1;
         [SerializeField] float m_Value;
         SliderEvent m_OnValueChanged;
         public SliderEvent onValueChanged => m_OnValueChanged ??= new SliderEvent();
@@ -141,7 +129,7 @@ namespace UnityEngine.UI
             get => m_Value;
             set
             {
-                float v = Mathf.Clamp(value, minValue, maxValue);
+                float v = Mathf.Clamp01(value);
                 if (v == m_Value) return;
                 m_Value = v;
                 onValueChanged.Invoke(v);
