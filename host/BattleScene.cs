@@ -16,21 +16,27 @@ namespace Host
 
         public static void Register() => EngineLoop.RegisterScene(Name, Build);
 
-        // Built under an inactive root and activated at the end, so every Awake sees the whole scene.
-        static void Build()
+        // The CellGrid with its human player 0 and AI player 1, over a width x height board of cells one unit apart.
+        internal static BattleCell[,] Board(GameObject root, int width, int height, out CellGrid grid)
         {
-            var root = Obj(Name, null, false);
-            var grid = Obj("CellGrid", root.transform).AddComponent<CellGrid>();
+            grid = Obj("CellGrid", root.transform).AddComponent<CellGrid>();
             grid.unitRoot = Obj("Units", grid.transform).transform;
             Obj("HumanPlayer", grid.transform).AddComponent<HumanPlayer>().PlayerNumber = 0;
             var ai = Obj("AIPlayer", grid.transform);
             ai.AddComponent<BattleGame.AIPlayer>().PlayerNumber = 1;
             ai.AddComponent<UnitSelection>();
-
-            var cells = new BattleCell[Width, Height];
-            for (int y = 0; y < Height; y++)
-                for (int x = 0; x < Width; x++)
+            var cells = new BattleCell[width, height];
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
                     cells[x, y] = Content.Cell(grid.transform, x, y);
+            return cells;
+        }
+
+        // Built under an inactive root and activated at the end, so every Awake sees the whole scene.
+        static void Build()
+        {
+            var root = Obj(Name, null, false);
+            var cells = Board(root, Width, Height, out var grid);
             // A free row below: room to move off the deploy cell without reaching the chest or the captive, and to go round what blocks a path.
             for (int x = 0; x < Width; x++) Content.Cell(grid.transform, x, -1);
 

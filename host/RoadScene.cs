@@ -1,7 +1,5 @@
 // The host's battle scene "Battle2" of the side mission X1: a 6x2 road, the deploy cell at one end and a patrolling enemy at the other.
 using BattleGame;
-using TbsFramework.Grid;
-using TbsFramework.Players.AI;
 using UnityEngine;
 using static Host.SceneBuilder;
 
@@ -16,17 +14,7 @@ namespace Host
         static void Build()
         {
             var root = Obj(Name, null, false);
-            var grid = Obj("CellGrid", root.transform).AddComponent<CellGrid>();
-            grid.unitRoot = Obj("Units", grid.transform).transform;
-            Obj("HumanPlayer", grid.transform).AddComponent<HumanPlayer>().PlayerNumber = 0;
-            var ai = Obj("AIPlayer", grid.transform);
-            ai.AddComponent<BattleGame.AIPlayer>().PlayerNumber = 1;
-            ai.AddComponent<UnitSelection>();
-
-            var cells = new BattleCell[6, 2];
-            for (int y = 0; y < 2; y++)
-                for (int x = 0; x < 6; x++)
-                    cells[x, y] = Content.Cell(grid.transform, x, y);
+            var cells = BattleScene.Board(root, 6, 2, out var grid);
 
             var enemy = Object.Instantiate(Content.Units["E1"], grid.unitRoot);
             enemy.transform.position = cells[5, 1].transform.position;
