@@ -23,7 +23,7 @@ namespace Host
             // Facilities start inactive: their OnEnable reads the managers made below.
             var panels = Obj("PanelCanvas").transform;
             var castle = Facility<global::Castle>("城堡", panels, 3);
-            var mine = Facility<Mine>("矿坑", panels, 2);
+            var mine = Facility<Mine>("矿坑", panels, 3);
             var prison = Facility<global::Prison>("监牢", panels, 2);
             Obj("Gate", panels).AddComponent<GateManager>();
             Obj("UnitRecruit", panels).AddComponent<UnitRecruit>();
@@ -48,7 +48,8 @@ namespace Host
                 var indicator = item.AddComponent<InformationIndicator>();
                 indicator.IsHero = tier == 2;
                 indicator.UnitInfo = UnitInfo(id);
-                if (indicator.IsHero) Obj("Name", item.transform).AddComponent<Text>();
+                // A hero's own label takes the castle's count; its first child takes its name.
+                if (indicator.IsHero) { item.AddComponent<Text>(); Obj("Name", item.transform).AddComponent<Text>(); }
                 Obj(indicator.IsHero ? "Portrait" : "Count", item.transform).AddComponent(indicator.IsHero ? typeof(Image) : typeof(Text));
                 item.AddComponent<Button>().onClick.AddListener(indicator.ShowInfo);
                 item.SetActive(true);
@@ -140,7 +141,7 @@ namespace Host
             var go = Obj(name, parent, false);
             var f = go.AddComponent<T>();
             f.Level = 1;
-            var cost = new UpgradeCost { MaxLevel = maxLevel, Cost = new[] { 10, 20, 30 }.Select(q => new CostList { Cost = new[] { new GameResource(ResourceType.BaseMoney, q), new GameResource(ResourceType.Mineral, q) } }).ToArray() };
+            var cost = new UpgradeCost { MaxLevel = maxLevel, Cost = new[] { 10, 20, 30, 40 }.Select(q => new CostList { Cost = new[] { new GameResource(ResourceType.BaseMoney, q), new GameResource(ResourceType.Mineral, q) } }).ToArray() };
             Set(f, "UpgradeCost", cost);
             Obj("Main", go.transform);
             return f;
