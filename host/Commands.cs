@@ -22,7 +22,18 @@ namespace Host
         const float SettleTime = 0.5f, MaxSettle = 30f;
         static readonly string[] Icons = { "NaiFuDiSi", "LiLiSi", "HeKaDi", "Money", "Capture", "Mineral", "MagicPower", "Slave", "Squad" };
 
+        // Shift typed with `key` stays held through the next command, as a player holds it while clicking.
+        static KeyCode? heldModifier;
+
         public static void Execute(string line)
+        {
+            var modifier = heldModifier;
+            heldModifier = null;
+            try { ExecuteLine(line); }
+            finally { if (modifier is KeyCode held) Input.SetKeyHeld(held, false); }
+        }
+
+        static void ExecuteLine(string line)
         {
             var parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0) return;
@@ -268,7 +279,8 @@ namespace Host
                 Out.WriteLine($"unknown key {name} ({string.Join(", ", Enum.GetNames(typeof(KeyCode)))})");
                 return false;
             }
-            Input.PressKey(key);
+            if (key == KeyCode.LeftShift) { Input.SetKeyHeld(key, true); heldModifier = key; }
+            else Input.PressKey(key);
             return true;
         }
 

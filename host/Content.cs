@@ -258,6 +258,7 @@ namespace Host
                     var b1 = (PrisonButtonWithPay)prison.prisonBtns[1];
                     var b2 = (PrisonButtonWithGetUnit)prison.prisonBtns[2];
                     b0.targetUnitId = b1.targetUnitId = b2.targetUnitId = "E1";
+                    b0.lockPanel.SetActive(false); // its lock is shown by its unit icon; nothing opens a lock panel on it
                     foreach (var b in prison.prisonBtns) b.targetDialogueName = "D1";
                     b1.cost = 10;
                     b1.parents = new PrisonButton[] { b0 };

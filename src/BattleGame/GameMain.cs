@@ -162,7 +162,11 @@ namespace BattleGame
             mainCameraCtrl.OnResolutionChange(newSize);
             MoveCameraTo(mainCameraCtrl.transform.position, resolutionChangeMoveCameraDuration);
 
-            MonoSingleton<UIMain>.Instance.BattleUIInst?.AfterResolutionChange();
+            // The battle UI is gone once a battle ends; ?. would not see a destroyed object.
+            if (MonoSingleton<UIMain>.Instance.BattleUIInst != null)
+            {
+                MonoSingleton<UIMain>.Instance.BattleUIInst.AfterResolutionChange();
+            }
             MonoSingleton<UIMain>.Instance.DialogueInst?.AfterResolutionChange();
             MonoSingleton<UIMain>.Instance.UnitDetailPanelInst?.HideUnitDetail();
             MonoSingleton<UIMain>.Instance.ClosePopInfo();

@@ -214,9 +214,7 @@ namespace Game.Tests
         {
             LoadCity(() => { WonM1(); Db.SetUnitCount("S1", 7); });
             Run("click MineCavityBtn/actionBtn");
-            Input.SetKeyHeld(KeyCode.LeftShift, true);
-            var mine = Run("click dealPanels0/pushBtn", "show");
-            Input.SetKeyHeld(KeyCode.LeftShift, false);
+            var mine = Run("key LeftShift", "click dealPanels0/pushBtn", "show");
             Assert.Contains("text dealPanels0/dealInfoText: x5(5[Slave] x 1[Mineral] = 5[Mineral])", mine);
             Assert.Contains("button dealPanels1/pushBtn \"+\" (disabled)", mine);
             Assert.Equal(2, Db.GetUnitCount("S1"));
@@ -307,6 +305,16 @@ namespace Game.Tests
             Assert.Equal(0, Db.GetOrderCoolingCDByArrayIndex(Normal, 0));
             Assert.All(PlayerDatabase.PlayerResourceTypes, t => Assert.Equal(0, Res(t)));
             NoErrors();
+        }
+
+        // J07 in the city after a battle: the battle UI is gone, yet the new size applies and is kept.
+        [Fact]
+        public void ResolutionChangesInTheCityAfterABattle()
+        {
+            WinFirstBattle();
+            Run("click settingBtn", "set resolutionDropdown 2");
+            NoErrors();
+            Assert.Equal(2, PlayerPrefs.GetInt("Resolution", 0));
         }
 
         // J26
