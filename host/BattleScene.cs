@@ -32,6 +32,15 @@ namespace Host
             return cells;
         }
 
+        // Won when every enemy died, lost once the fight passes lastTurn.
+        internal static void EndCondition(GameObject root, int lastTurn)
+        {
+            var end = Obj("BattleEndCondition", root.transform).AddComponent<BattleEndCondition>();
+            end.winConditions = new[] { (BattleWinCondition)Normalize(typeof(BattleWinCondition), new BattleWinCondition { type = BattleWinConditionType.AllEnemiesDied }, 0) };
+            end.failConditions = new[] { (BattleFailCondition)Normalize(typeof(BattleFailCondition),
+                new BattleFailCondition { type = BattleFailConditionType.FightExceedTargetTurn, targetTurn = lastTurn }, 0) };
+        }
+
         // Built under an inactive root and activated at the end, so every Awake sees the whole scene.
         static void Build()
         {
@@ -72,10 +81,7 @@ namespace Host
                 new BattleEvents.EventConfig { condition = spawnTurn, action = spawn },
             };
 
-            var end = Obj("BattleEndCondition", root.transform).AddComponent<BattleEndCondition>();
-            end.winConditions = new[] { (BattleWinCondition)Normalize(typeof(BattleWinCondition), new BattleWinCondition { type = BattleWinConditionType.AllEnemiesDied }, 0) };
-            end.failConditions = new[] { (BattleFailCondition)Normalize(typeof(BattleFailCondition),
-                new BattleFailCondition { type = BattleFailConditionType.FightExceedTargetTurn, targetTurn = 2 }, 0) };
+            EndCondition(root, 2);
 
             var cam = Obj("BattleCameraSetter", root.transform).AddComponent<BattleCameraSetter>();
             cam.startPos = new Vector3(1.5f, 0.5f, -10);

@@ -32,10 +32,7 @@ namespace Host
             say.dialogueName = "D1";
             ev.AddComponent<BattleEvents>().events = new[] { new BattleEvents.EventConfig { condition = ev.AddComponent<BattleWinEventCondition>(), action = say } };
 
-            var end = Obj("BattleEndCondition", root.transform).AddComponent<BattleEndCondition>();
-            end.winConditions = new[] { (BattleWinCondition)Normalize(typeof(BattleWinCondition), new BattleWinCondition { type = BattleWinConditionType.AllEnemiesDied }, 0) };
-            end.failConditions = new[] { (BattleFailCondition)Normalize(typeof(BattleFailCondition),
-                new BattleFailCondition { type = BattleFailConditionType.FightExceedTargetTurn, targetTurn = 4 }, 0) };
+            BattleScene.EndCondition(root, 4);
 
             var cam = Obj("BattleCameraSetter", root.transform).AddComponent<BattleCameraSetter>();
             cam.startPos = new Vector3(2.5f, 0.5f, -10);

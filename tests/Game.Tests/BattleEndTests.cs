@@ -18,9 +18,6 @@ namespace Game.Tests
     {
         public BattleEndTests() => GameHost.StartMain();
 
-        static readonly string[] Deploy = { "click Cell_0_0", "click BattlePrepareUnitSetterItem/actionBtn", "click startBattleBtn", "click confirmBtn" };
-        // P1's attack (its passive state is the first command button, skill 0 the second).
-        static readonly string[] Attack = { "click battleCommandBtn/actionBtn", "click BattleCommandBtn/actionBtn#2" };
 
         // Commands that must all be taken: none refused, no name unknown, no error of the game.
         static string Play(params string[] commands)
@@ -30,7 +27,7 @@ namespace Game.Tests
             return output;
         }
 
-        static string Start() => Play(Deploy.Prepend("click startNewGameBtn").ToArray());
+        static string Start() => Play(Deploy.Concat(Begin).Prepend("click startNewGameBtn").ToArray());
         static string Do(params string[][] steps) => Play(steps.SelectMany(s => s).ToArray());
         static string[] C(params string[] commands) => commands;
 
@@ -42,7 +39,7 @@ namespace Game.Tests
         {
             WinFirst();
             Play("click backToCitySceneBtn", "click jumpBtn", "click jumpBtn", "click GateBtn/actionBtn", "click extraMission/startMissionBtn");
-            Play(Deploy);
+            Play(Deploy.Concat(Begin).ToArray());
         }
 
         static CellGrid Grid => Object.FindObjectOfType<CellGrid>();
@@ -232,7 +229,7 @@ namespace Game.Tests
             Assert.Contains("totalMoneyText: Money[Money]：130", again);
             Assert.Equal(2, Player.GetUnitCount("P1"));
             Assert.Single(Object.FindObjectsOfType<CellGrid>());
-            Assert.Contains("turn 1, player 0", Play(Deploy.Append("show").ToArray()));
+            Assert.Contains("turn 1, player 0", Play(Deploy.Concat(Begin).Append("show").ToArray()));
             NoErrors();
         }
 
@@ -266,7 +263,7 @@ namespace Game.Tests
             Assert.True(before.CheckCondition());
             Assert.False(after.CheckCondition() || die.CheckCondition());
 
-            Play(Deploy);
+            Play(Deploy.Concat(Begin).ToArray());
             Assert.False(before.CheckCondition() || after.CheckCondition());
             // Every target must be gone (triggerUnitCount 0) and E1 lives; one of two is enough with 1, an unknown id counting as gone,
             // but not before the trigger turn.

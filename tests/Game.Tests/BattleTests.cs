@@ -14,9 +14,8 @@ namespace Game.Tests
     {
         public BattleTests() => GameHost.StartMain();
 
-        static readonly string[] Deploy = { "click startNewGameBtn", "click Cell_0_0", "click BattlePrepareUnitSetterItem/actionBtn" };
-        static readonly string[] Kill = { "click @0,0", "click battleCommandBtn/actionBtn", "click BattleCommandBtn/actionBtn#2", "click @2,0" };
-        static string StartBattle() => Run(Deploy.Concat(new[] { "click startBattleBtn", "click confirmBtn" }).ToArray());
+        static readonly string[] Kill = Attack.Prepend("click @0,0").Append("click @2,0").ToArray();
+        static string StartBattle() => Run(Deploy.Concat(Begin).Prepend("click startNewGameBtn").ToArray());
 
         static CellGrid Grid => GameMain.Instance.BattleCellManager;
         static BattleCell Cell(int x, int y) => (BattleCell)Grid.Cells.First(c => c.OffsetCoord.Equals(new Vector2(x, y)));

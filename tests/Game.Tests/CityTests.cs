@@ -20,8 +20,7 @@ namespace Game.Tests
         const ResourceType Money = ResourceType.Money, Mineral = ResourceType.Mineral, Capture = ResourceType.Capture, Slave = ResourceType.Slave;
 
         // Deploy a soldier, start, kill the one enemy, back to the city.
-        static readonly string[] WinBattle = { "click Cell_0_0", "click BattlePrepareUnitSetterItem/actionBtn", "click startBattleBtn", "click confirmBtn",
-            "click @0,0", "click battleCommandBtn/actionBtn", "click BattleCommandBtn/actionBtn#2", "click Cell_2_0", "click backToCitySceneBtn" };
+        static readonly string[] WinBattle = Deploy.Concat(Begin).Append("click @0,0").Concat(Attack).Append("click Cell_2_0").Append("click backToCitySceneBtn").ToArray();
 
         // New game, the first battle won and its two dialogues skipped.
         static void WinFirstBattle()

@@ -19,6 +19,12 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
         }
 
+        // The first battle's preparation: a soldier placed on the deploy cell (0,0), then the battle started.
+        protected static readonly string[] Deploy = { "click Cell_0_0", "click BattlePrepareUnitSetterItem/actionBtn" };
+        protected static readonly string[] Begin = { "click startBattleBtn", "click confirmBtn" };
+        // The selected unit's first skill (its passive state is the first command button, skill 0 the second).
+        protected static readonly string[] Attack = { "click battleCommandBtn/actionBtn", "click BattleCommandBtn/actionBtn#2" };
+
         // Runs the commands in order and returns all they printed.
         protected static string Run(params string[] commands) => string.Concat(commands.Select(GameHost.Run));
 

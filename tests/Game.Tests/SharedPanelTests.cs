@@ -9,8 +9,6 @@ namespace Game.Tests
     // The shared panels, audio, dialogue and the debug testers (J47-J51).
     public class SharedPanelTests : GameTest
     {
-        static readonly string[] Deploy = { "click Cell_0_0", "click BattlePrepareUnitSetterItem/actionBtn" };
-        static readonly string[] StartBattle = { "click startBattleBtn", "click confirmBtn" };
 
         // A new game in the first battle's preparation, then the commands.
         static string NewGame(params string[] commands)
@@ -89,7 +87,7 @@ namespace Game.Tests
             Assert.Contains("button confirmBtn \"OK\"", ask);
             Assert.Contains("button cancelBtn \"Cancel\"", ask);
             Assert.Contains("[battle] preparing", Run("click cancelBtn", "show"));
-            Assert.Contains("[battle] turn 1, player 0", Run(StartBattle.Append("show").ToArray()));
+            Assert.Contains("[battle] turn 1, player 0", Run(Begin.Append("show").ToArray()));
 
             var chest = Run("click @0,0", "click moveCommandBtn/actionBtn", "click Cell_0_1", "show");
             Assert.Contains("text infoText#1: [Money]+20", chest);
@@ -141,7 +139,7 @@ namespace Game.Tests
             Assert.Contains("[audio] music Battle1Music playing, volume 0", Run("set muteToggle on", "show"));
             Run("set muteToggle off", "click settingOptionPanel/closeBtn");
             Run(Deploy);
-            Run(StartBattle);
+            Run(Begin);
             Assert.Contains("sounds: unitMoveSound (0.5)", Run("click @0,0", "click moveCommandBtn/actionBtn", "click Cell_0_1", "show"));
             Assert.Contains("[audio] music Battle1Music stopped", Run("click battleMenuBtn", "click exitBattleBtn", "click confirmBtn", "show"));
             Assert.Equal(0.4f, PlayerPrefs.GetFloat("Music", 0));
@@ -153,7 +151,7 @@ namespace Game.Tests
         public void Dialogue_OfTheBattleEvent_StepsByClickAndKey_HidesItsPanel_EndsOnceAndGivesTheMusicBack()
         {
             NewGame(Deploy);
-            Run(StartBattle);
+            Run(Begin);
             var first = Run("click endTurnBtn", "click confirmBtn", "show");
             Assert.Contains("text dialogerNameText: Soldier", first);
             Assert.Contains("text dialogueContentText: We hold this line.", first);
