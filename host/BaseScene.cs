@@ -12,7 +12,16 @@ namespace Host
 {
     static class BaseScene
     {
-        public static void Build()
+        public const string Name = "Base";
+
+        // Registered with the scene loader and loaded as the first scene, so the title's New game can load it again.
+        public static void Load()
+        {
+            EngineLoop.RegisterScene(Name, Build);
+            UnityEngine.SceneManagement.SceneManager.LoadScene(Name);
+        }
+
+        static void Build()
         {
             MainScene.Common();
             Content.BuildUnits();
@@ -122,13 +131,14 @@ namespace Host
             heading.AddComponent<Text>();
             heading.AddComponent<GetTranslationText>().Key = "BaseTitle";
             heading.SetActive(true);
+            Button(title.transform, "NewGameBtn", "StartNewGameBtnText", title.NewGame);
             Button(title.transform, "QuitBtn", "Quit", title.Quit);
             var save = Obj("SaveManager", null, false);
             var slot0 = Obj("Slot0", save.transform).transform;
             for (int i = 0; i < 3; i++) Obj("Text" + i, slot0).AddComponent<TextMeshProUGUI>();
             var saveManager = save.AddComponent<SaveManager>();
-            Button(save.transform, "SaveBtn", null, () => saveManager.Save(0), "Save");
-            Button(save.transform, "LoadBtn", null, () => saveManager.Load(0), "Load");
+            Button(slot0, "SaveBtn", null, () => saveManager.Save(0), "Save");
+            Button(slot0, "LoadBtn", null, () => saveManager.Load(0), "Load");
             save.SetActive(true);
 
             foreach (var f in facilities) f.gameObject.SetActive(true);

@@ -16,7 +16,7 @@ namespace Host
 
         public static void StartMain() => Start(MainScene.Build);
 
-        public static void StartBase() => Start(BaseScene.Build);
+        public static void StartBase() => Start(BaseScene.Load);
 
         public static string Run(string commandLine)
         {

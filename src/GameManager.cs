@@ -15,7 +15,7 @@ public class GameManager : MonoBehaviour
 
     //保存获得的单位
     private Dictionary<string, int> RecruitedUnits = new Dictionary<string, int>();
-    private int CurrentLevel;
+    public int CurrentLevel;
 
     void Awake()
     {

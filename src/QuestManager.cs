@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Rotates three quest tiers on separate timers: normal, large and special.
@@ -69,7 +70,8 @@ public class QuestManager : MonoBehaviour
             // here.
             var index = Random.Range(0, Quests.Length);
             CurrentQuests[i] = Quests[index];
-
+            // The tier's slot is offered again, used or not.
+            BaseUIManager.Instance.QuestUI.GetChild(Pointers[QuestType] + i).GetComponent<Button>().interactable = true;
         }
 
         BaseUIManager.UpdateQuest();

@@ -24,7 +24,7 @@ public class QuestSlot : MonoBehaviour
         }
         GameManager.GetResource(Quest.RewardResource.ResourceType).Quantity += Quest.RewardResource.Quantity;
         BaseUIManager.UpdateResource();
-        // The slot is used once, until the next refresh.
+        // The slot is used once, until its tier's next refresh (QuestManager.RefreshQuest).
         GetComponent<Button>().interactable = false;
     }
 }

@@ -26,7 +26,8 @@ public class SaveFile : ScriptableObject
 
 
     /// <summary>
-    /// DateTime and jagged arrays are not serialized by Unity.
+    /// Unity does not serialize DateTime and jagged arrays: SaveManager keeps the Timestamp as the
+    /// file's write time and writes the CurrentQuests after the JSON, one quest a line.
     /// </summary>
     public DateTime Timestamp;
     public int CurrentLevel;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Title menu actions.
@@ -12,8 +13,11 @@ public class TitleControl : MonoBehaviour
     {
         Application.Quit();
     }
+    /// <summary>
+    /// Loads the active scene afresh: every object of it starts again as at launch.
+    /// </summary>
     public void NewGame()
     {
-
+        SceneManager.LoadScene(SceneManager.GetActiveScene().name);
     }
 }

@@ -20,7 +20,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
         internal static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
-        internal static string buildingScene;
+        internal static string buildingScene, activeScene;
         internal static double time;
         internal static int frame;
         internal static bool inFrame;
@@ -73,7 +73,7 @@ namespace UnityEngine
             PointerOver = lastPointer = null;
             PointerOverUI = QuitRequested = false;
             Errors.Clear();
-            buildingScene = null;
+            buildingScene = activeScene = null;
             Invoke(OnReset);
         }
 

@@ -129,7 +129,7 @@ namespace UnityEngine
             return copy;
         }
 
-        static object Create(Type t) =>
+        internal static object Create(Type t) =>
             t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                 ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
 

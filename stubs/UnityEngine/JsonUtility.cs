@@ -26,7 +26,7 @@ namespace UnityEngine
             return Encoding.UTF8.GetString(ms.ToArray());
         }
 
-        // Like Unity, a new object is made with its default constructor, then the JSON fields are written into it.
+        // Like Unity, a new object is made with its default constructor (uninitialized if it has none), then the JSON fields are written into it.
         public static T FromJson<T>(string json) => (T)Read(JsonNode.Parse(json), typeof(T), null);
 
         // Fields missing from the JSON keep their values.
@@ -80,7 +80,7 @@ namespace UnityEngine
                 for (int i = 0; i < a.Count; i++) arr.SetValue(Read(a[i], e, null), i);
                 return t.IsArray ? arr : Activator.CreateInstance(t, arr);
             }
-            var o = old ?? Activator.CreateInstance(t, true);
+            var o = old ?? Cloner.Create(t);
             Overwrite(n.AsObject(), o);
             return o;
         }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine, which is not rebuilt: scene loading (scenes are builders registered by the host) and AsyncOperation
+// Stand-in for the Unity engine, which is not rebuilt: scene loading (scenes are builders registered by the host), the active scene and AsyncOperation
 using System;
 using System.Collections.Generic;
 
@@ -7,6 +7,7 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal string scene;
+        internal bool single;   // LoadScene: every object goes first, and the scene becomes the active one
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
@@ -21,6 +22,11 @@ namespace UnityEngine
                 else if (op.allowSceneActivation)
                 {
                     loading.Remove(op);
+                    if (op.single)
+                    {
+                        foreach (var g in EngineLoop.objects.ToArray()) if (g.transform.parentT == null) EngineLoop.DestroyNow(g);
+                        EngineLoop.activeScene = op.scene;
+                    }
                     EngineLoop.BuildScene(op.scene);
                     op.progress = 1f;
                     op.isDone = true;
@@ -34,8 +40,23 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Additive }
 
+    public struct Scene
+    {
+        public string name { get; internal set; }
+    }
+
     public static class SceneManager
     {
+        public static Scene GetActiveScene() => new Scene { name = EngineLoop.activeScene };
+
+        // As in Unity, the load completes at the next frame.
+        public static void LoadScene(string sceneName)
+        {
+            var op = LoadSceneAsync(sceneName, LoadSceneMode.Additive);
+            op.single = true;
+            op.progress = 0.9f;
+        }
+
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             if (!EngineLoop.sceneBuilders.ContainsKey(sceneName))

@@ -107,10 +107,19 @@ namespace Game.Tests
             Assert.Contains("Quest5 \"Q3 | Slave 1 -> BaseMoney 50\"", shown);
             var timers = Object.FindObjectOfType<QuestManager>().ReturnQuestTimer();
             Assert.Equal(new[] { 2, 4, 3 }, timers);
-            Run("click NewDayBtn", "click NewDayBtn", "click NewDayBtn");
+            // A used slot comes back when its own tier refreshes, and only then.
+            var slots = Object.FindObjectsOfType<QuestSlot>().Select(q => q.GetComponent<UnityEngine.UI.Button>()).ToArray();
+            string Used() => string.Concat(slots.Select((b, i) => b.interactable ? "" : i.ToString()));
+            Run("click Quest0", "click Quest3", "click Quest5", "click NewDayBtn", "click NewDayBtn");
+            Assert.Equal("035", Used());
+            Run("click NewDayBtn");
             Assert.Equal(new[] { 2, 1, 0 }, timers); // normal refreshed on day 4
-            Run("click NewDayBtn", "click NewDayBtn");
+            Assert.Equal("35", Used());
+            Run("click NewDayBtn");
+            Assert.Equal("3", Used());
+            Run("click NewDayBtn");
             Assert.Equal(new[] { 0, 4, 2 }, timers); // special on day 5, large on day 6
+            Assert.Equal("", Used());
         }
 
         [Fact]
@@ -146,18 +155,37 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J59_SaveAndLoadDoNothing()
+        public void J59_SaveKeepsTheBaseInItsSlotAndLoadBringsItBackInANewSession()
         {
-            var before = Run("show");
-            Run("click SaveBtn", "click LoadBtn");
-            Assert.Equal(before, Run("show"));
+            Run("click 2/TierInformation/Button", "click S1", "click 招募", "click 招募", "click MineBtn", "click 升级/UpgradeBtn",
+                "click 矿物/AddMinerBtn", "click 魔石/AddMinerBtn", "click NewDayBtn");
+            QuestManager.CurrentQuest[2][0].Name = "Q9";
+            Assert.Contains($"Text0: {DateTime.Now:yyyy.MM.dd}", Run("click SaveBtn", "show"));
+            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(DataDir, "SaveFile0")));
+
+            GameHost.StartBase();
+            Assert.Contains("Text2: SaveFile0", Run("show"));
+            var castle = Run("click LoadBtn", "show");
+            Assert.Contains("2/TierInformation/Button \"Upgrade\" (disabled)", castle);
+            Assert.Contains("Quest5 \"Q9 | Slave 1 -> BaseMoney 50\"", castle);
+            Assert.Equal(new[] { 1, 3, 2 }, Object.FindObjectOfType<QuestManager>().ReturnQuestTimer());
+            var mine = Run("click MineBtn", "show");
+            foreach (var line in new[] { "Level/Text: LV:2", "矿物/ManPower/TMP: x1", "魔石/ManPower/TMP: x1" })
+                Assert.Contains(line, mine);
             NoErrors();
         }
 
         [Fact]
-        public void J60_LabelsAreTranslatedAndQuitEndsTheProgram()
+        public void J60_LabelsAreTranslatedNewGameStartsAnewAndQuitEndsTheProgram()
         {
             Assert.Contains("Heading: Base", Run("show"));
+            Run("click 2/TierInformation/Button", "click NewDayBtn");
+            Assert.Equal(99979, Res(ResourceType.BaseMoney));
+            var fresh = Run("click NewGameBtn", "show");
+            Assert.Contains("BaseMoney/Value: 99999", fresh);
+            Assert.Contains("2/TierInformation/Button \"Upgrade\"\n", fresh);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(fresh, "QuitBtn")); // the old scene is gone
+            NoErrors();
             Assert.False(GameHost.Finished);
             Run("click QuitBtn");
             Assert.True(GameHost.Finished);
