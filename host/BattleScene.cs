@@ -1,4 +1,5 @@
 // The host's battle scene "Battle1", registered with the scene loader: a 4x2 grid and a row below it, players, units, preparation, events, end conditions.
+using System.Linq;
 using BattleGame;
 using TbsFramework.Grid;
 using TbsFramework.Players.AI;
@@ -32,13 +33,15 @@ namespace Host
             return cells;
         }
 
-        // Won when every enemy died, lost once the fight passes lastTurn.
-        internal static void EndCondition(GameObject root, int lastTurn)
+        // Won when every enemy died, lost once the fight passes lastTurn (or, with allAllies, once every unit of player 0 fell).
+        internal static void EndCondition(GameObject root, int lastTurn, bool allAllies = false)
         {
             var end = Obj("BattleEndCondition", root.transform).AddComponent<BattleEndCondition>();
             end.winConditions = new[] { (BattleWinCondition)Normalize(typeof(BattleWinCondition), new BattleWinCondition { type = BattleWinConditionType.AllEnemiesDied }, 0) };
             end.failConditions = new[] { (BattleFailCondition)Normalize(typeof(BattleFailCondition),
                 new BattleFailCondition { type = BattleFailConditionType.FightExceedTargetTurn, targetTurn = lastTurn }, 0) };
+            if (allAllies) end.failConditions = end.failConditions.Append((BattleFailCondition)Normalize(typeof(BattleFailCondition),
+                new BattleFailCondition { type = BattleFailConditionType.AllAlliesDied }, 0)).ToArray();
         }
 
         // Built under an inactive root and activated at the end, so every Awake sees the whole scene.
@@ -81,7 +84,7 @@ namespace Host
                 new BattleEvents.EventConfig { condition = spawnTurn, action = spawn },
             };
 
-            EndCondition(root, 2);
+            EndCondition(root, 2, true);
 
             var cam = Obj("BattleCameraSetter", root.transform).AddComponent<BattleCameraSetter>();
             cam.startPos = new Vector3(1.5f, 0.5f, -10);

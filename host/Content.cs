@@ -259,16 +259,20 @@ namespace Host
                     var b2 = (PrisonButtonWithGetUnit)prison.prisonBtns[2];
                     b0.targetUnitId = b1.targetUnitId = b2.targetUnitId = "E1";
                     b0.lockPanel.SetActive(false); // its lock is shown by its unit icon; nothing opens a lock panel on it
-                    foreach (var b in prison.prisonBtns) b.targetDialogueName = "D1";
+                    // The final scene has its own dialogue: its "bought" flag tells whether the unit was claimed.
+                    foreach (var b in prison.prisonBtns) b.targetDialogueName = b == b2 ? "D3" : "D1";
                     b1.cost = 10;
                     b1.parents = new PrisonButton[] { b0 };
                     b1.children = new PrisonButton[] { b2 };
                     b2.parents = new PrisonButton[] { b1 };
                     break;
                 case TestUI test:
-                    var enter = Obj("enterBattle1Btn", test.transform).AddComponent<Button>();
-                    Obj("Text", enter.transform).AddComponent<TextMeshProUGUI>().text = BattleScene.Name;
-                    test.battleSceneConfigs = new[] { new TestUI.BattleSceneConfig { enterBtn = enter, battleSceneNames = new[] { BattleScene.Name } } };
+                    test.battleSceneConfigs = new[] { BattleScene.Name, RoadScene.Name }.Select(name =>
+                    {
+                        var enter = Obj("enter" + name + "Btn", test.transform).AddComponent<Button>();
+                        Obj("Text", enter.transform).AddComponent<TextMeshProUGUI>().text = name;
+                        return new TestUI.BattleSceneConfig { enterBtn = enter, battleSceneNames = new[] { name } };
+                    }).ToArray();
                     break;
                 case PlayerDatabase p:
                     p.playerDefaultMainMissionId = "M1";
@@ -308,7 +312,7 @@ namespace Host
                         name = name, preview = Blank<Sprite>(name), file = new TextAsset(Program.ReadData(name + ".txt")),
                         bgAnim = bg ? Blank<RuntimeAnimatorController>(name) : null,
                     };
-                    d.dialogues = new[] { D("D1", true), D("D2", false) };
+                    d.dialogues = new[] { D("D1", true), D("D2", false), D("D3", false) };
                     break;
                 case BattleUnitManager m:
                     m.slaveUnitID = "S1";

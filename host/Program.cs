@@ -1,4 +1,4 @@
-// The start: builds the main game (or with "base" the older base-building scene) and reads commands from standard input.
+// The start: builds the main game (or with "base" the older base-building scene, with "test" the debug screen) and reads commands from standard input.
 using System;
 using System.IO;
 using System.Linq;
@@ -17,6 +17,15 @@ namespace Host
         public static void StartMain() => Start(MainScene.Build);
 
         public static void StartBase() => Start(BaseScene.Load);
+
+        // The debug screen (TestUI) in place of the start menu.
+        public static void StartTest()
+        {
+            StartMain();
+            UIMain.Instance.LeaveUI(UIType.StartMenu);
+            UIMain.Instance.EnterUI(UIType.TestUI);
+            EngineLoop.Run(1f);
+        }
 
         public static string Run(string commandLine)
         {
@@ -64,6 +73,7 @@ namespace Host
         static void Main(string[] args)
         {
             if (args.Length > 0 && args[0] == "base") GameHost.StartBase();
+            else if (args.Length > 0 && args[0] == "test") GameHost.StartTest();
             else GameHost.StartMain();
             string line;
             while (!GameHost.Finished && (line = Console.ReadLine()) != null) Console.Write(GameHost.Run(line));

@@ -176,7 +176,8 @@ namespace BattleGame
 
         public bool TryGetMission(string missionId, bool mainMission, out Mission mission)
         {
-            return (mainMission ? mainMissionStore : extraMissionStore).TryGetValue(missionId, out mission);
+            // A battle entered with no mission (TestUI's) has a null id, which finds none.
+            return (mainMission ? mainMissionStore : extraMissionStore).TryGetValue(missionId ?? "", out mission);
         }
 
         /// <summary>

@@ -408,8 +408,8 @@ namespace BattleGame
                 this.UnlockPrisonUnit(mission.unlockPrisonUnitsIdOnWin);
                 this.UnlockPrisonUnitFinalDialogue(mission.unlockPrisonUnitFinalDialogueUnitsIdOnWin);
             }
-            // Recorded even when the mission is not in the database; each id is kept only once.
-            if (Array.IndexOf(playerData.wonMissionsId, missionId) == -1)
+            // Recorded even when the mission is not in the database (not with no mission id); each id is kept only once.
+            if (missionId != null && Array.IndexOf(playerData.wonMissionsId, missionId) == -1)
             {
                 //不包含才加入
                 var oldLength = playerData.wonMissionsId.Length;

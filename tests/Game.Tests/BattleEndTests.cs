@@ -159,6 +159,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J42_TheFirstBattleIsLostWhenEveryAllyFalls()
+        {
+            Assert.Contains("Lose: | - The fight lasts past turn 2 | - Every ally falls", Play("click startNewGameBtn", "click startBattleBtn", "click confirmBtn", "show"));
+            // Nothing deployed: the captive is player 0's only unit, and two shots fell it.
+            Assert.Contains("resultTitleText: Defeat", Play("set SkillTester.useSkill true", "set SkillTester.useSkill true", "show"));
+            NoErrors();
+        }
+
+        [Fact]
         public void J43_AWinPaysMissionChestAndCaptiveRewardsOnce()
         {
             Start();

@@ -260,12 +260,14 @@ namespace Game.Tests
             Assert.Contains("is locked", Run("click PrisonButtonWithGetUnit/startCGBtn"));
             Run("click PrisonButtonWithPay/startCGBtn");
             Assert.Equal(90, Res(Money));
+            // A later visit: M2 won (10 for the deployed soldier), back in the city.
+            Run(WinBattle.Prepend("click mainMission/startMissionBtn").Prepend("click GateBtn/actionBtn").Prepend("rclick Prison").Append("click PrisonBtn/actionBtn").ToArray());
             Assert.Contains("[Dialogue]", Run("click PrisonButtonWithGetUnit/startCGBtn", "show"));
             Assert.Contains("Raider+1", Run("click jumpBtn", "show"));
             Assert.Contains("[Dialogue]", Run("click PrisonButtonWithPay/startCGBtn", "show"));
             Run("click jumpBtn", "click PrisonButtonWithGetUnit/startCGBtn", "click jumpBtn");
             Assert.Equal(1, Db.GetUnitCount("E1"));
-            Assert.Equal(90, Res(Money));
+            Assert.Equal(80, Res(Money));
             NoErrors();
         }
 

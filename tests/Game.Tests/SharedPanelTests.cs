@@ -218,5 +218,26 @@ namespace Game.Tests
             Assert.DoesNotContain("[Dialogue]", Run("set DialogueTester.closeDialogue true", "show"));
             NoErrors();
         }
+
+        [Fact]
+        public void TestUI_SetsMoneyAndBuysUnits_AndItsBattleHasNoMissionToRewardOrAdvance()
+        {
+            GameHost.StartTest();
+            Assert.Contains("input moneyIF \"100\"", Run("show"));
+            var detail = Run("set unitIDIF P1", "show");
+            Assert.Contains("input unitIDIF \"Soldier\"", detail);
+            Assert.Contains("button buyBtn", detail);
+            Assert.Contains("text unitInfoText: Soldier - 3", Run("click buyBtn", "show"));
+            var refused = Run("set moneyIF -5", "click enterBattle1Btn", "show");
+            Assert.Contains("text confirmInfoText: 军费不能为负数", refused);
+            Assert.DoesNotContain("cancelBtn", refused);
+            Run("click confirmBtn", "set moneyIF 50", "click enterBattle1Btn");
+            Assert.Contains("resultTitleText: Victory", Run(Deploy.Concat(Begin).Append("click @0,0").Concat(Attack).Append("click Cell_2_0").Append("show").ToArray()));
+            // 50 less the deployed soldier's 10, no mission reward; the story stays at M1 and no mission is recorded as won.
+            Assert.Equal(40, PlayerDatabase.Instance.GetResourceValue(BattleGame.ResourceType.Money));
+            Assert.Equal("M1", PlayerDatabase.Instance.MainMissionId);
+            Assert.False(PlayerDatabase.Instance.IsMissionWon(null));
+            NoErrors();
+        }
     }
 }
