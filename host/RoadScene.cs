@@ -19,9 +19,9 @@ namespace Host
             var enemy = Object.Instantiate(Content.Units["E1"], grid.unitRoot);
             enemy.transform.position = cells[5, 1].transform.position;
             enemy.PlayerNumber = 1;
-            // A patrolman walking to (2,1), turned attacker by a player unit within 3 cells of its way.
+            // A patrolman walking between (2,1) and (5,1), turned attacker by a player unit within 3 cells of its way.
             enemy.aiBrain.aiType = UnitAIType.Patrolman;
-            enemy.aiBrain.patrolPositions = new[] { cells[2, 1].transform.position };
+            enemy.aiBrain.patrolPositions = new[] { cells[2, 1].transform.position, cells[5, 1].transform.position };
             enemy.aiBrain.alarmRange = 3;
 
             Obj("BattlePrepare", root.transform).AddComponent<BattlePrepare>().cellConfigs = new[]

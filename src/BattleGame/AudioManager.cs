@@ -81,7 +81,7 @@ namespace BattleGame
         {
             // Pushes the playing track so PlayCacheBGM can return to it, such as after a battle
             // theme.
-            if(cacheCurrentBGM && bgmPlayer.clip != null)
+            if(cacheCurrentBGM && bgmPlayer.isPlaying)
             {
                 cacheBGMs.Push(bgmPlayer.clip);
             }

@@ -155,15 +155,15 @@ namespace BattleGame
                 //结束当前回合
                 GridStates.CellGridState currentState = gameMain.BattleCellManager.CellGridState;
                 // The turn ends only on the human player's turn, and only while waiting for input
-                // or with an ability selected. The button is disabled either way.
+                // or with an ability selected; the button is disabled only then.
                 if (gameMain.IsHumanPlayerTurn)
                 {
                     if (currentState is CellGridStateWaitingForInput || currentState is GridStates.CellGridStateAbilitySelected)
                     {
                         gameMain.BattleCellManager.EndTurn();
+                        endTurnBtn.interactable = false;
                     }
                 }
-                endTurnBtn.interactable = false;
             });
 
             //controll

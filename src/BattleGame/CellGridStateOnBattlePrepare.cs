@@ -67,8 +67,9 @@ namespace BattleGame
                 // A click on a cell that is not deployable clears the UI target.
                 battlePrepareUI.SetTargetCell(null, BattleUnitType.Solider);
             }
-            else if (Input.GetMouseButtonDown(1) || Input.GetMouseButton(1))
+            else if ((Input.GetMouseButtonDown(1) || Input.GetMouseButton(1)) && cell is BattleCell battleCell && battlePrepare.TryGetCellType(battleCell, out _))
             {
+                // Right button empties a deployment cell only, as the left button picks only those.
                 battlePrepareUI.RemoveCellUnit(cell);
 
                 MonoSingleton<UIMain>.Instance.UnitDetailPanelInst?.HideUnitDetail();

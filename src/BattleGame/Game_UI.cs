@@ -189,7 +189,7 @@ namespace BattleGame
                         MonoSingleton<GameMain>.Instance.ExitCurrentBattleEnterCity(false);
                     }
                 };
-                MonoSingleton<UIMain>.Instance.ShowConfirmPanel(info, confirmEvent);
+                MonoSingleton<UIMain>.Instance.ShowConfirmPanel(info, confirmEvent, null);
             });
 
             continueBtnText = continueBtn.GetComponentInChildren<TextMeshProUGUI>();

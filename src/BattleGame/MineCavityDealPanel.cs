@@ -149,7 +149,7 @@ namespace BattleGame
 
         public void OnMineCavityLevelUp()
         {
-            UpdateButtonState();
+            OnUnitResourceChanged();
         }
 
         /// <summary>

@@ -39,6 +39,12 @@ namespace BattleGame
                 return false;
             }
 
+            // A patrolman standing on its patrol point takes the next one.
+            if (battleUnit.aiBrain.aiType == UnitAIType.Patrolman && unit.Cell == battleUnit.aiBrain.CurrentPatrolTarget)
+            {
+                battleUnit.aiBrain.SetRandomNextPatrolCell();
+            }
+
             var ai = player as AIPlayer;
             bool debugMode = ai != null && ai.DebugMode;
             int evaluatorCount = cellEvaluators.Length;

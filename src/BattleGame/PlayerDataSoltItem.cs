@@ -28,6 +28,12 @@ namespace BattleGame
         {
             // index is read when the button is clicked, so Init may run before or after Start.
             this.actionBtn.onClick.AddListener(() => this.clickEvent?.Invoke(this.index));
+            LeanLocalization.OnLocalizationChanged += this.UpdateInfo;
+        }
+
+        private void OnDestroy()
+        {
+            LeanLocalization.OnLocalizationChanged -= this.UpdateInfo;
         }
 
         public void Init(int index, Action<int> clickEvent)

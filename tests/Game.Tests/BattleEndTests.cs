@@ -81,6 +81,15 @@ namespace Game.Tests
             Assert.Equal(10, p1.HitPoints);
             Assert.Contains("turn 3, player 0, CellGridStateWaitingForInput", Play("show"));
             NoErrors();
+
+            // Unalarmed, E1 reaches its patrol point (2,1) and then heads for the next one, its start (5,1).
+            GameHost.StartMain();
+            Road();
+            Play("set E1.alarmRange 0", "click endTurnBtn", "click endTurnBtn", "click endTurnBtn");
+            Assert.Equal(new Vector2(2, 1), Enemy.Cell.OffsetCoord);
+            Play("click endTurnBtn");
+            Assert.Equal(new Vector2(3, 1), Enemy.Cell.OffsetCoord);
+            NoErrors();
         }
 
         [Fact]

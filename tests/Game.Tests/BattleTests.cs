@@ -48,6 +48,9 @@ namespace Game.Tests
             Assert.Contains("Cell_0_0 {hover} P1 p0 hp 10/10", placed);
             Assert.Equal(1, Player.UnitResourceInfo["P1"]);
 
+            // A right click on a unit the scene placed, not on a deployment cell, does nothing.
+            Assert.Contains("text totalMoneyText: Money[Money]：90", Run("rclick Cell_2_0", "show"));
+            Assert.NotNull(Cell(2, 0).CurrentUnit);
             var removed = Run("rclick Cell_0_0", "show");
             Assert.Contains("text totalMoneyText: Money[Money]：100", removed);
             Assert.Contains("text usedMoneyText: -0", removed);
@@ -160,7 +163,8 @@ namespace Game.Tests
         [Fact]
         public void J36_EndTurnChargesIdleUnitsPlaysTheEnemyAndCountsRounds()
         {
-            StartBattle();
+            // End turn clicked while preparing does nothing and leaves the button enabled for turn 1.
+            Run(Deploy.Concat(Begin).Prepend("click endTurnBtn").Prepend("click startNewGameBtn").ToArray());
             var p1 = UnitAt(0, 0);
             var turns = new List<(int player, int turn)>();
             Grid.TurnEnded += (_, _) => turns.Add((Grid.CurrentPlayerNumber, Grid.CurrentTurn));
@@ -187,7 +191,10 @@ namespace Game.Tests
             Assert.Contains("[GameSettingUI]", Run("click battleMenuBtn", "click settingBtn", "show"));
 
             Assert.Contains("text confirmInfoText: Give up and return to the main menu?", Run("click battleMenuBtn", "click exitBattleBtn", "show"));
-            var shown = Run("click confirmBtn", "show");
+            var kept = Run("click cancelBtn", "show");
+            Assert.DoesNotContain("confirmInfoText", kept);
+            Assert.Contains("[battle] turn 1", kept);
+            var shown = Run("click exitBattleBtn", "click confirmBtn", "show");
             Assert.Contains("button startNewGameBtn \"New Game\"", shown);
             Assert.DoesNotContain("[battle]", shown);
 

@@ -195,9 +195,10 @@ namespace Game.Tests
         [Fact]
         public void MineLevelsUpForItsCostUntilTheLastLevel()
         {
-            LoadCity(() => { WonM1(); Db.SetResourceValue(Mineral, 25); });
-            var mine = Run("click MineCavityBtn/actionBtn", "click levelUpBtn", "show");
+            LoadCity(() => { WonM1(); Db.SetResourceValue(Mineral, 25); Db.SetUnitCount("S1", 1); });
+            var mine = Run("click MineCavityBtn/actionBtn", "click dealPanels0/pushBtn", "click levelUpBtn", "show");
             Assert.Contains("text levelText: Lv 2", mine);
+            Assert.Contains("text dealPanels0/dealInfoText: x1(1[Slave] x 2[Mineral] = 2[Mineral])", mine);
             Assert.Contains("text maxCapacityText: Capacity：10", mine);
             Assert.Contains("button levelUpBtn \"Max level\"", mine);
             Assert.Equal(15, Res(Mineral));

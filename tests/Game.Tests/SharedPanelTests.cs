@@ -142,6 +142,11 @@ namespace Game.Tests
             Run(Begin);
             Assert.Contains("sounds: unitMoveSound (0.5)", Run("click @0,0", "click moveCommandBtn/actionBtn", "click Cell_0_1", "show"));
             Assert.Contains("[audio] music Battle1Music stopped", Run("click battleMenuBtn", "click exitBattleBtn", "click confirmBtn", "show"));
+            // The win talk's music cue keeps no stopped music to bring back in the city.
+            Run(Deploy.Concat(Begin).Prepend("click startNewGameBtn").Append("click @0,0").Concat(Attack).Append("click Cell_2_0").ToArray());
+            var city = Run("click backToCitySceneBtn", "click jumpBtn", "click passBtn_1", "click jumpBtn", "show");
+            Assert.Contains("[City]", city);
+            Assert.DoesNotContain("Battle1Music playing", city);
             Assert.Equal(0.4f, PlayerPrefs.GetFloat("Music", 0));
             NoErrors();
         }

@@ -133,6 +133,8 @@ namespace Game.Tests
                 Assert.Equal((1280, 720, false), (Screen.width, Screen.height, Screen.fullScreen));
                 Assert.Equal(0, QualitySettings.GetQualityLevel());
                 Assert.True(UIMain.Instance.gameFPS.gameObject.activeInHierarchy);
+                Assert.Contains("button dataSolts1/actionBtn \"空 / 手动存档\"", Run("click loadBtn", "show"));
+                Run("click clostBtn");
                 var shown = Run("click settingBtn", "show");
                 Assert.Contains("button startNewGameBtn \"新游戏\"", shown);
                 Assert.Contains("button exitBtn \"退出\"", shown);
