@@ -14,10 +14,7 @@ public class Castle : Facility
         for (int i = 0; i < UpgradeCost.MaxLevel; i++)
         {
             Transform TierUI = Main.GetChild(i);
-            if (i != Level + 1)
-            {
-                TierUI.Find("TierInformation").Find("Button").GetComponent<Button>().interactable = false;
-            }
+            TierUI.Find("TierInformation").Find("Button").GetComponent<Button>().interactable = i == Level + 1;
             // Cost text reads Cost[i - 1], so tier i shows the cost list one index below it; tier
             // 0 never reaches here while Level is at least 0.
             if (i >= Level + 1)

@@ -69,9 +69,9 @@ namespace BattleGame
             // that is already populated.
             OnLanguageChange();
 
-            dropdown.value = defaultValue;
-            // The callback is invoked explicitly because setting the value may not fire
-            // onValueChanged when the value has not changed.
+            dropdown.SetValueWithoutNotify(defaultValue);
+            // The value is set without notifying and the callback is invoked once here, whether
+            // or not the value changed.
             onValueChanged?.Invoke(defaultValue);
         }
 

@@ -82,9 +82,10 @@ namespace BattleGame
 				enemy = enemies[i];
 				if (EnemyIsAvailable(enemy, target))
 				{
-					// Distance is the path length, in cells, from the enemy to the target.
+					// Distance is the path length, in cells, from the enemy to the target; an enemy
+					// with no path (an empty one) does not count.
 					pathDistance = enemy.FindPath(cellGrid.Cells, target).Count;
-					if (pathDistance < min)
+					if (pathDistance > 0 && pathDistance < min)
 					{
 						min = pathDistance;
 					}

@@ -305,16 +305,15 @@ namespace BattleGame
             float distance = itemEndSpaceY - itemStartSpaceY;
             // The spacing change runs over a quarter of itemAnimDuration.
             float speed = distance / (itemAnimDuration * 0.25f);
-            // The speed already carries the sign of the distance, so multiplying by sign again
-            // makes the step always positive.
+            // The speed already carries the sign of the distance; equal spacings end after one frame.
             float sign = System.Math.Sign(distance);
             itemRoot.spacing = Vector2.up * itemStartSpaceY;
             do
             {
-                itemRoot.spacing += Vector2.up * Time.deltaTime * speed * sign;
+                itemRoot.spacing += Vector2.up * Time.deltaTime * speed;
                 yield return null;
             }
-            while (System.Math.Sign(itemEndSpaceY - itemRoot.spacing.y) == sign);
+            while (sign != 0 && System.Math.Sign(itemEndSpaceY - itemRoot.spacing.y) == sign);
             // Snaps to the exact end value, because the last frame steps past it.
             itemRoot.spacing = Vector2.up * itemEndSpaceY;
         }

@@ -280,9 +280,9 @@ namespace BattleGame
 
             battleCommandBtn.UpdateBtn(commandTarget, false, skillDatabase.battleCommandID, true, () =>
             {
-                // The skill layer counts as closed when its world scale is below 1. Clicking
+                // The skill layer counts as closed when its own scale is below 1. Clicking
                 // toggles it.
-                SetCommandLayer2State(commandLayer2Trans.lossyScale.x < 1, openLayer2AnimDuration);
+                SetCommandLayer2State(commandLayer2Trans.localScale.x < 1, openLayer2AnimDuration);
             });
 
             chargeCommandBtn.UpdateBtn(commandTarget, false, skillDatabase.chargeSkillID, false, () =>

@@ -191,6 +191,7 @@ namespace BattleGame
             // Pooled state icons are despawned here because the base destroy does not know about
             // them.
             for (int i = 0, len = stateEffectUIItems.Count; i < len; i++) { LeanPool.Despawn(stateEffectUIItems[i]); }
+            stateEffectUIItems.Clear();
 
             base.OnDestroyed(aggressor, damage);
             MonoSingleton<UIMain>.Instance.BattleUIInst.UpdateEndConditionDetail();
@@ -629,8 +630,8 @@ namespace BattleGame
         void UpdateTPUI()
         {
             if (tpChangeTween != null) { tpChangeTween.Kill(); }
-            // Divides by TotalTP; a TotalTP of 0 gives a non-finite scale.
-            tpChangeTween = tpValueTrans.DOScaleX((float)tp / TotalTP, hpChangeDuration);
+            // A TotalTP of 0 shows an empty bar.
+            tpChangeTween = tpValueTrans.DOScaleX(TotalTP > 0 ? (float)tp / TotalTP : 0, hpChangeDuration);
         }
 
         void UpdateHeapUI()

@@ -82,6 +82,8 @@ namespace BattleGame
 
         public void ClearSelected()
         {
+            // The dropped cell gets back its deployment tint.
+            if (selectedCell != null) { battlePrepare.RecoveryCellState(selectedCell); }
             selectedCell = null;
         }
     }

@@ -55,6 +55,7 @@ namespace BattleGame
         private Tween dialogueBGColorImageTween;
         private Tween dialogueBGTween;
         private Tween dialogueContentPanelTween;
+        private Action dialogueContentPanelOnComplete;
 
         private bool dialogueing;
 
@@ -428,11 +429,12 @@ namespace BattleGame
             // The hidden position adds another 200 beyond the panel height, so the panel clears
             // the bottom edge.
             var modifyY = active ? uiWidthHalf - dialogueContentPanelHalfHeight + dialoguePanelExtraModifyHeight : uiWidthHalf + dialogueContentPanelHalfHeight + 200;
+            // A slide with no callback of its own carries on the one an interrupted slide still owes.
+            if (onComplete == null) { onComplete = dialogueContentPanelOnComplete; }
+            dialogueContentPanelOnComplete = onComplete;
             dialogueContentPanelTween?.Kill();
             dialogueContentPanelTween = dialogueContentPanel.DOLocalMoveY(-modifyY, dialogueContentPanelAnimDuration);
-            // Killing the previous tween drops its callback, so an interrupted slide never runs
-            // its onComplete.
-            dialogueContentPanelTween.onComplete += () => { onComplete?.Invoke(); };
+            dialogueContentPanelTween.onComplete += () => { dialogueContentPanelOnComplete = null; onComplete?.Invoke(); };
         }
 
         /// <summary>

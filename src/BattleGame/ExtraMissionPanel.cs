@@ -51,7 +51,8 @@ namespace BattleGame
                 inst.toggle.group = toggleGroup;
                 inst.onToggleChanged = b =>
                 {
-                    onMissionSelected?.Invoke(missionIndex);
+                    // Only the toggle turned on reports its mission.
+                    if (b) { onMissionSelected?.Invoke(missionIndex); }
                 };
                 toggleInsts.Add(inst);
             }

@@ -20,9 +20,8 @@ namespace BattleGame
                 // Frames counted over a 0.5 second window are doubled; 30 frames show 60.
                 fpsText.text = ((int)(frame / CountDelta)).ToString();
                 frame = 0;
-                // Stepping from the previous deadline rather than now keeps the windows evenly
-                // spaced; on the first frames nextCalcTime lags, so early readings are low.
-                nextCalcTime += CountDelta;
+                // The next window starts now, so a long frame or pause does not leave it behind.
+                nextCalcTime = Time.realtimeSinceStartup + CountDelta;
             }
         }
     }

@@ -65,6 +65,7 @@ namespace BattleGame
             if (showingSkillInfo)
             {
                 ShowSkillInfo();
+                HideSkillSelectedCells();
                 ShowSkillSelectdCells();
             }
         }

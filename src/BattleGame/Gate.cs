@@ -47,7 +47,8 @@ namespace BattleGame
             extraMission.onMissionSelected = SelecteExtraMission;
 
             mainMissionId = playerDatabase.MainMissionId;
-            extraMissionsId = playerDatabase.ExtraMissionsId;
+            // Side mission IDs with no mission entry are left out, so indices match the cached list.
+            extraMissionsId = System.Array.FindAll(playerDatabase.ExtraMissionsId, id => missionDatabase.TryGetMission(id, false, out _));
 
             int length = extraMissionsId.Length;
             mainMission.startMissionBtn.interactable = !MainMissionIsCompleted;
@@ -155,8 +156,7 @@ namespace BattleGame
                 return;
             }
 
-            // Indexes the cached list, which skips IDs that have no mission. With skipped IDs,
-            // indices can drift from extraMissionsId.
+            // Indexes the cached list, which holds one entry per extraMissionsId.
             var missionInfo = extraMissionsInfo[currentSelectedExtraMissionIndex];
             extraMission.UpdateMissionInfo(missionInfo[0], missionInfo[1], missionInfo[2]);
         }

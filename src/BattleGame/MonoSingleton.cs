@@ -26,11 +26,10 @@ namespace BattleGame
 
         public virtual void OnDestroy()
         {
-            // Instance is not reset to null here, so the static field keeps pointing at the
-            // destroyed object.
-            if (Instance != null)
+            // Only the registered instance clears the slot, so a replaced one leaves its successor.
+            if (Instance == this)
             {
-                Destroy(Instance);
+                Instance = null;
             }
         }
     }

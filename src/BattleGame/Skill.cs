@@ -5,8 +5,7 @@ using UnityEngine;
 namespace BattleGame
 {
     /// <summary>
-    /// Skill data. Equality uses only id, but the hash mixes every field, so two equal skills can
-    /// hash differently in hashed collections.
+    /// Skill data. Equality and the hash use only id.
     /// </summary>
     [Serializable]
     public struct Skill : IEquatable<Skill>
@@ -55,20 +54,7 @@ namespace BattleGame
         }
         public override int GetHashCode()
         {
-            System.HashCode hashCode = new System.HashCode();
-            hashCode.Add(id);
-            hashCode.Add(tpCost);
-            hashCode.Add(targetConfig);
-            // Arrays hash by reference, not content.
-            hashCode.Add(mainTargetActs);
-            hashCode.Add(extraTargetActs);
-            hashCode.Add(leachActs);
-            hashCode.Add(actWorkArea);
-            hashCode.Add(stateEffectConfigs);
-            hashCode.Add(summonAfterKillConfig);
-            hashCode.Add(userAnimConfig);
-            hashCode.Add(vfxConfigs);
-            return hashCode.ToHashCode();
+            return id.GetHashCode();
         }
     }
 

@@ -297,7 +297,7 @@ namespace BattleGame
 						yield return new WaitForSeconds(PlaySkillUserAnim(user, userPos, Vector3.zero, userAnimConfig, true));
 						// Ordinary counterattacks run after each pass ends, so one unit can
 						// counter once for every pass it was hit in.
-						yield return HitBackerStartHitBack(user, hitBackers, false, useSpecialHitBackSkill);
+						yield return HitBackerStartHitBack(user, hitBackers.FindAll(skillActResultStore.ContainsKey), false, useSpecialHitBackSkill);
 					}
 				}
 			}
@@ -310,7 +310,7 @@ namespace BattleGame
 			float skillAnimExtra = animConfig.skillAnimExtra;
 			if (unit != null)
 			{
-				defaultAnimTime = finishSkill ? animConfig.skillUseAnimTime : animConfig.skillFinishAnimTime;
+				defaultAnimTime = finishSkill ? animConfig.skillFinishAnimTime : animConfig.skillUseAnimTime;
 				switch (mode)
 				{
 					case SkillUserAnimMode.None:
@@ -359,11 +359,9 @@ namespace BattleGame
 			int cellCount = skillActCells.Count;
 			for (int i = 0; i < cellCount; i++)
 			{
-				// CurrentUnits is checked for a unit, but the stored key is CurrentUnit cast to
-				// BattleUnit. A unit that is not a BattleUnit becomes a null key.
-				if (skillActCells[i].CurrentUnits.Count > 0)
+				// Only a cell whose current unit is a BattleUnit gets results.
+				if (skillActCells[i].CurrentUnit is BattleUnit unit)
 				{
-					BattleUnit unit = skillActCells[i].CurrentUnit as BattleUnit;
 					SkillActResult[] skillActResults = new SkillActResult[actCount];
 					for (int j = 0; j < actCount; j++)
 					{

@@ -43,6 +43,10 @@ namespace TMPro
                 onValueChanged.Invoke(m_Value);
             }
         }
+        public void SetValueWithoutNotify(int input)
+        {
+            if (m_Options.Count > 0) m_Value = Mathf.Clamp(input, 0, m_Options.Count - 1);
+        }
     }
 
     public class TMP_InputField : Selectable
