@@ -82,8 +82,6 @@ namespace BattleGame
 
         public void ClearSelected()
         {
-            // The dropped cell gets back its deployment tint.
-            if (selectedCell != null) { battlePrepare.RecoveryCellState(selectedCell); }
             selectedCell = null;
         }
     }

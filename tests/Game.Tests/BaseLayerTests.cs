@@ -157,6 +157,9 @@ namespace Game.Tests
         [Fact]
         public void J59_SaveKeepsTheBaseInItsSlotAndLoadBringsItBackInANewSession()
         {
+            // Loading the level saved before an upgrade opens that tier's button again.
+            Assert.Contains("2/TierInformation/Button \"Upgrade\"\n", Run("click SaveBtn", "click 2/TierInformation/Button", "click LoadBtn", "show"));
+
             Run("click 2/TierInformation/Button", "click S1", "click 招募", "click 招募", "click MineBtn", "click 升级/UpgradeBtn",
                 "click 矿物/AddMinerBtn", "click 魔石/AddMinerBtn", "click NewDayBtn");
             QuestManager.CurrentQuest[2][0].Name = "Q9";

@@ -64,6 +64,17 @@ namespace Game.Tests
             Play("click endTurnBtn", "click confirmBtn", "click jumpBtn");
             Assert.Equal(new Vector2(2, 0), Enemy.Cell.OffsetCoord);
             Assert.True(At(0, 0).HitPoints < 10 || At(1, 1).HitPoints < 5);
+            NoErrors();
+
+            // The attacker scores a cell by the nearest path of an enemy; an enemy with no path to the cell is not near it.
+            // Obstacles on (1,0), (2,1), (3,0) wall in the captive and the corner (3,1); P1 reaches E1 in 4 cells, (2,-1) in 3.
+            GameHost.StartMain();
+            Start();
+            foreach (var (x, y) in new[] { (1, 0), (2, 1), (3, 0) }) Play($"set Cell_{x}_{y}.IsObstacle true");
+            var chase = Enemy.GetComponent<AttackerCellEvaluator>();
+            chase.Precalculate(Enemy, Grid.Players[1], Grid);
+            float Score(int x, int y) => chase.Evaluate(Grid.Cells.First(c => c.OffsetCoord.Equals(new Vector2(x, y))), Enemy, Grid.Players[1], Grid);
+            Assert.Equal((1f, 0f), (Score(2, -1), Score(3, 1)));
 
             // The road: E1 patrols toward (2,1); P1 coming within 3 cells of it raises its alarm, and as an attacker
             // (MoveAIAction scored by AttackerCellEvaluator) it walks up to P1, to its attack reach.

@@ -33,6 +33,12 @@ namespace Game.Tests
             Assert.Contains("button startBattleBtn \"Start battle\"", shown);
             Assert.Contains("text totalMoneyText: Money[Money]：100", shown);
             Assert.Contains("text turnText: Preparing...", shown);
+
+            // The item list's spacing animation ends at the end spacing, also when that is below the start.
+            var prepare = UIMain.Instance.BattleUIInst.prepareUI;
+            prepare.itemEndSpaceY = -10;
+            Run("click Cell_0_0", "wait 1");
+            Assert.Equal(-10, prepare.itemRoot.spacing.y);
             NoErrors();
         }
 
@@ -88,6 +94,11 @@ namespace Game.Tests
                 "button BattleCommandBtn/actionBtn#1 \"\" (disabled)\n", "button BattleCommandBtn/actionBtn#2 \"\"\n", "text popInfoText: Strike | Hits an enemy within 2 cells." })
                 Assert.Contains(line, shown.Replace("\r", ""));
             Assert.Contains("Cell_2_0 {skill-range} E1", shown);
+
+            // On a canvas scaled below 1 the battle command still closes the skill layer it opened.
+            UIMain.Instance.transform.localScale = Vector3.one * 0.5f;
+            Assert.DoesNotContain("BattleCommandBtn/actionBtn#2", Run("leave BattleCommandBtn/actionBtn#2", "click battleCommandBtn/actionBtn", "show"));
+            Assert.Contains("BattleCommandBtn/actionBtn#2", Run("click battleCommandBtn/actionBtn", "show"));
             NoErrors();
         }
 
@@ -146,6 +157,20 @@ namespace Game.Tests
             Run("click endTurnBtn");
             Assert.Equal((1, 0), (Grid.CurrentTurn, Grid.CurrentPlayerNumber));
             Assert.Equal(new[] { true }, ends);
+            NoErrors();
+        }
+
+        [Fact]
+        public void SkillRules_TheStartAnimationTimeComesBeforeTheHit_SkillsEqualByIdHashAlike()
+        {
+            StartBattle();
+            var skills = SkillDatabase.Instance;
+            skills.skills[0].userAnimConfig = new SkillUserAnimConfig { skillUseAnimTime = 0, skillFinishAnimTime = 3 };
+            skills.StartCoroutine(skills.UseSkill(UnitAt(0, 0), Cell(2, 0), 0));
+            Run("wait 0.5");
+            Assert.Null(Cell(2, 0).CurrentUnit);
+
+            Assert.Single(new HashSet<Skill> { new Skill { id = 7, tpCost = 1 }, new Skill { id = 7, tpCost = 2 } });
             NoErrors();
         }
 

@@ -191,6 +191,19 @@ namespace Game.Tests
             NoErrors();
         }
 
+        // J18: a side mission id with no mission is left out of the gate's list, before X1 or alone.
+        [Fact]
+        public void ExtraMissionIdsWithNoMissionAreLeftOut()
+        {
+            LoadCity(() => { Db.playerDefaultExtraMissionsId = new[] { "X9" }; Db.CreateData(); WonM1(); });
+            Run("click GateBtn/actionBtn", "click ExtraMissionToggle");
+            Assert.Contains("[battle] preparing", Run("click extraMission/startMissionBtn", "show"));
+
+            LoadCity(() => { Db.playerDefaultExtraMissionsId = new[] { "X9" }; Db.CreateData(); Db.UnlockBuilding(BuildingType.Gate); });
+            Assert.Contains("button extraMission/startMissionBtn \"Start\" (disabled)", Run("click GateBtn/actionBtn", "show"));
+            NoErrors();
+        }
+
         // J19
         [Fact]
         public void MineLevelsUpForItsCostUntilTheLastLevel()

@@ -203,6 +203,10 @@ namespace Game.Tests
 
             Assert.False(DialogueDatabase.Instance.TryStartDialogue("nope", true, () => started++, () => done++));
             Assert.Equal((2, 2), (started, done));
+
+            // Hiding the panel while it still slides in keeps the talk that starts once it is in.
+            Assert.True(DialogueDatabase.Instance.TryStartDialogue("D1", true, null, null));
+            Assert.Contains("text dialogueContentText: We hold this line.", Run("click hidePanelBtn", "click showPanelBtn", "show"));
             NoErrors();
         }
 

@@ -30,6 +30,11 @@ namespace Game.Tests
             Assert.Contains("[StartMenu]\n  button startNewGameBtn \"New Game\"\n  button loadBtn \"Load\"\n  button settingBtn \"Settings\"\n  button exitBtn \"Exit\"", s.Replace("\r", ""));
             Assert.DoesNotContain("PlayerDataPanel", s);
             Assert.DoesNotContain("GameSettingUI", s);
+
+            // A second instance of a singleton takes its place and keeps it when the replaced one is destroyed.
+            var colors = new GameObject("colors").AddComponent<GameColorDatabase>();
+            Run("wait 0.1");
+            Assert.True(GameColorDatabase.Instance == colors && colors != null);
             NoErrors();
         }
 
