@@ -26,10 +26,11 @@ namespace BattleGame
 
         public virtual void OnDestroy()
         {
-            // Only the registered instance clears the slot, so a replaced one leaves its successor.
+            // Instance is not reset to null here, so the static field keeps pointing at the
+            // destroyed object. A replaced instance leaves its successor alone.
             if (Instance == this)
             {
-                Instance = null;
+                Destroy(Instance);
             }
         }
     }
