@@ -39,7 +39,7 @@ namespace TMPro
             set
             {
                 if (value == m_Value || m_Options.Count == 0) return;
-                m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
+                SetValueWithoutNotify(value);
                 onValueChanged.Invoke(m_Value);
             }
         }
