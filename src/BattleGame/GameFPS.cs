@@ -20,8 +20,11 @@ namespace BattleGame
                 // Frames counted over a 0.5 second window are doubled; 30 frames show 60.
                 fpsText.text = ((int)(frame / CountDelta)).ToString();
                 frame = 0;
-                // The next window starts now, so a long frame or pause does not leave it behind.
-                nextCalcTime = Time.realtimeSinceStartup + CountDelta;
+                // Stepping from the previous deadline keeps the windows evenly spaced; a deadline
+                // left behind by a long frame or pause starts the next window from now.
+                nextCalcTime += CountDelta;
+                if (nextCalcTime <= Time.realtimeSinceStartup)
+                    nextCalcTime = Time.realtimeSinceStartup + CountDelta;
             }
         }
     }

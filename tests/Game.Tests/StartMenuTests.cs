@@ -146,7 +146,7 @@ namespace Game.Tests
                 Assert.Contains("slider musicSlider 0.3 \"音乐\"", shown);
                 Assert.Contains("dropdown qualityDropdown 0: 低 [低 | 中 | 高 | 极高] \"画质\"", shown);
                 Assert.Contains("dropdown languageDropdown 1: 中文", shown);
-                Assert.Contains("text fpsText:", shown);
+                Assert.Contains("text fpsText: 50", shown);
             }
             Applied();
             Assert.DoesNotContain("[GameSettingUI]", Run("click closeBtn", "show"));
