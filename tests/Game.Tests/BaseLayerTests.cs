@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-    // The older base-building layer (src/*.cs), played in the host's base scene (J52-J60).
+    // The older base-building layer (src/*.cs), played in the host's base scene.
     public class BaseLayerTests : GameTest
     {
         public BaseLayerTests() => GameHost.StartBase();
@@ -18,7 +18,7 @@ namespace Game.Tests
         static BaseManager Base => BaseManager.Instance;
 
         [Fact]
-        public void J52_ResourcesStartAt99999OnTheBarAndClampAt0()
+        public void ResourcesStartAt99999OnTheBarAndClampAt0()
         {
             // Day 1 already turned 10 prisoners (prison level 1) into slaves.
             var bar = Run("show");
@@ -33,7 +33,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J53_FacilitiesShowLevelCostsUnitsAndUpgradeOnlyWhenAffordable()
+        public void FacilitiesShowLevelCostsUnitsAndUpgradeOnlyWhenAffordable()
         {
             var castle = Run("show");
             Assert.Contains("2/TierInformation/CostText: Gold 20 | Ore 20", castle);
@@ -59,7 +59,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J54_RecruitedWorkersGoDownTheMineAndComeBack()
+        public void RecruitedWorkersGoDownTheMineAndComeBack()
         {
             Run("click S1", "click 招募", "click 招募", "click MineBtn", "click 矿物/AddMinerBtn", "click 魔石/AddMinerBtn");
             var shown = Run("click 魔石/AddMinerBtn", "show"); // no worker left
@@ -83,7 +83,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J55_ANewDayMinesAndTurnsPrisonersIntoSlavesAtThePrisonsRate()
+        public void ANewDayMinesAndTurnsPrisonersIntoSlavesAtThePrisonsRate()
         {
             Base.MineralsMiner = 3;
             Base.CrystalsMiner = 2;
@@ -99,7 +99,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J56_QuestsRotateOnTheirThreeTimers()
+        public void QuestsRotateOnTheirThreeTimers()
         {
             var shown = Run("show");
             Assert.Contains("Quest2 \"Q1 | BaseMoney 10 -> Mineral 5\"", shown);
@@ -123,7 +123,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J57_AQuestSlotTradesOnceAndOnlyWhenAffordable()
+        public void AQuestSlotTradesOnceAndOnlyWhenAffordable()
         {
             var bar = Run("click Quest5", "show");
             Assert.Contains("BaseMoney/Value: 100049", bar);
@@ -138,7 +138,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J58_TheInformationPanelRecruitsHeapCountUnits()
+        public void TheInformationPanelRecruitsHeapCountUnits()
         {
             Object.FindObjectsOfType<InformationIndicator>().First(i => i.name == "P1").UnitInfo.Info.heapCount = 3;
             var info = Run("click P1", "show");
@@ -155,7 +155,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J59_SaveKeepsTheBaseInItsSlotAndLoadBringsItBackInANewSession()
+        public void SaveKeepsTheBaseInItsSlotAndLoadBringsItBackInANewSession()
         {
             // Loading the level saved before an upgrade opens that tier's button again.
             Assert.Contains("2/TierInformation/Button \"Upgrade\"\n", Run("click SaveBtn", "click 2/TierInformation/Button", "click LoadBtn", "show"));
@@ -179,7 +179,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J60_LabelsAreTranslatedNewGameStartsAnewAndQuitEndsTheProgram()
+        public void LabelsAreTranslatedNewGameStartsAnewAndQuitEndsTheProgram()
         {
             Assert.Contains("Heading: Base", Run("show"));
             Run("click 2/TierInformation/Button", "click NewDayBtn");

@@ -13,7 +13,7 @@ namespace Game.Tests
 {
     using ResourceType = BattleGame.ResourceType;
 
-    // A battle's second half (J38-J46): the AI turn, battle events, chest, captives, win and loss, rewards, and what follows.
+    // A battle's second half: the AI turn, battle events, chest, captives, win and loss, rewards, and what follows.
     public class BattleEndTests : GameTest
     {
         public BattleEndTests() => GameHost.StartMain();
@@ -57,7 +57,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J38_TheEnemyWalksTowardThePlayerWhenOutOfReachAndAttacksWhenInIt()
+        public void TheEnemyWalksTowardThePlayerWhenOutOfReachAndAttacksWhenInIt()
         {
             // Battle1: P1 and the captive are within E1's reach, so it attacks one of them and stays.
             Start();
@@ -104,7 +104,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J39_EventsPlayADialogueOnTheEnemyTurnAndSpawnAUnitOnTurn2()
+        public void EventsPlayADialogueOnTheEnemyTurnAndSpawnAUnitOnTurn2()
         {
             Start();
             var enemyTurn = Play("click endTurnBtn", "click confirmBtn", "show");
@@ -122,7 +122,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J40_J41_AMoveOntoTheChestOpensItAndFreesTheCaptiveNextToIt()
+        public void AMoveOntoTheChestOpensItAndFreesTheCaptiveNextToIt()
         {
             Start();
             var prompt = Play("click @1,1", "click chargeCommandBtn/actionBtn", "show");
@@ -144,7 +144,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J41_TheCaptivePromptComesOncePerBattleAndCancelSkipsTheAction()
+        public void TheCaptivePromptComesOncePerBattleAndCancelSkipsTheAction()
         {
             Start();
             Play("click @1,1", "click chargeCommandBtn/actionBtn", "click cancelBtn");
@@ -161,7 +161,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J42_ASideMissionWinPlaysItsWinEventOverTheResultAndOffersCityAndRestart()
+        public void ASideMissionWinPlaysItsWinEventOverTheResultAndOffersCityAndRestart()
         {
             Road();
             // E1 patrols a step, P1 walks up and alarms it, E1 comes within 2 cells; P1 strikes it down.
@@ -179,7 +179,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J42_TheFirstBattleIsLostWhenEveryAllyFalls()
+        public void TheFirstBattleIsLostWhenEveryAllyFalls()
         {
             Assert.Contains("Lose: | - The fight lasts past turn 2 | - Every ally falls", Play("click startNewGameBtn", "click startBattleBtn", "click confirmBtn", "show"));
             // Nothing deployed: the captive is player 0's only unit, and two shots fell it.
@@ -188,7 +188,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J43_AWinPaysMissionChestAndCaptiveRewardsOnce()
+        public void AWinPaysMissionChestAndCaptiveRewardsOnce()
         {
             Start();
             Play("click @1,1", "click chargeCommandBtn/actionBtn", "click confirmBtn", "click @0,0", "click moveCommandBtn/actionBtn", "click Cell_0_1",
@@ -207,7 +207,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J44_BackToTheCityPlaysTheWinDialoguesThenOpensTheCityAndAutosaves()
+        public void BackToTheCityPlaysTheWinDialoguesThenOpensTheCityAndAutosaves()
         {
             WinFirst();
             Assert.Contains("dialogerNameText: Freed Knight", Play("click backToCitySceneBtn", "show"));
@@ -224,7 +224,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J45_LosingTheFirstMissionLeadsOnlyBackToTheStartMenu()
+        public void LosingTheFirstMissionLeadsOnlyBackToTheStartMenu()
         {
             Start();
             var result = Play("click endTurnBtn", "click confirmBtn", "click jumpBtn", "click endTurnBtn", "show");
@@ -244,7 +244,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J46_RestartAfterASideMissionLossReloadsItInPreparationWithTheSquadBack()
+        public void RestartAfterASideMissionLossReloadsItInPreparationWithTheSquadBack()
         {
             Road();
             Assert.Equal(1, Player.GetUnitCount("P1"));

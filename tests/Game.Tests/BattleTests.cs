@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // A battle from preparation through the player's turn (J27-J37), in the host's scene Battle1, and the grid framework under it.
+    // A battle from preparation through the player's turn, in the host's scene Battle1, and the grid framework under it.
     public class BattleTests : GameTest
     {
         public BattleTests() => GameHost.StartMain();
@@ -23,7 +23,7 @@ namespace Game.Tests
         static PlayerDatabase Player => PlayerDatabase.Instance;
 
         [Fact]
-        public void J27_EnteringABattleShowsPreparationAtTheStartPosition()
+        public void EnteringABattleShowsPreparationAtTheStartPosition()
         {
             var shown = Run("click startNewGameBtn", "show");
             Assert.DoesNotContain("[StartMenu]", shown);
@@ -43,7 +43,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J28_J29_PlacingAUnitCostsMoneyAndSquadsAndARightClickGivesThemBack()
+        public void PlacingAUnitCostsMoneyAndSquadsAndARightClickGivesThemBack()
         {
             var list = Run("click startNewGameBtn", "click Cell_0_0", "show");
             Assert.Contains("button BattlePrepareUnitSetterItem/actionBtn \"Soldier / [Squad]2/1 / [Money]10\"", list);
@@ -67,7 +67,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J30_J31_StartingWritesThePlayerDataAndTheObjectivesPanelToggles()
+        public void StartingWritesThePlayerDataAndTheObjectivesPanelToggles()
         {
             var shown = StartBattle() + Run("show");
             Assert.Contains("text turnText: Turn 1(Player)", shown);
@@ -85,7 +85,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J32_SelectingOwnUnitOpensItsCommandsAndAnEnemyOpensNone()
+        public void SelectingOwnUnitOpensItsCommandsAndAnEnemyOpensNone()
         {
             StartBattle();
             Assert.DoesNotContain("moveCommandBtn", Run("click @2,0", "show"));
@@ -103,7 +103,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J33_AMoveGoesRoundWhatBlocksChargesItsCostAndMovesTheUnitsCell()
+        public void AMoveGoesRoundWhatBlocksChargesItsCostAndMovesTheUnitsCell()
         {
             StartBattle();
             var p1 = UnitAt(0, 0);
@@ -138,7 +138,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J34_ASkillKillsTheLastEnemyAndEndsTheBattleOnce()
+        public void ASkillKillsTheLastEnemyAndEndsTheBattleOnce()
         {
             StartBattle();
             var ends = new List<bool>();
@@ -175,7 +175,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J35_ChargeRaisesTPAndFinishesTheUnit()
+        public void ChargeRaisesTPAndFinishesTheUnit()
         {
             StartBattle();
             var shown = Run("click @0,0", "click chargeCommandBtn/actionBtn", "show");
@@ -186,7 +186,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J36_EndTurnChargesIdleUnitsPlaysTheEnemyAndCountsRounds()
+        public void EndTurnChargesIdleUnitsPlaysTheEnemyAndCountsRounds()
         {
             // End turn clicked while preparing does nothing and leaves the button enabled for turn 1.
             Run(Deploy.Concat(Begin).Prepend("click endTurnBtn").Prepend("click startNewGameBtn").ToArray());
@@ -208,7 +208,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J37_BattleMenuContinuesOpensSettingsAndRetreatsToTheStartMenu()
+        public void BattleMenuContinuesOpensSettingsAndRetreatsToTheStartMenu()
         {
             StartBattle();
             Assert.Contains("button exitBattleBtn \"Retreat\"", Run("click battleMenuBtn", "show"));
@@ -231,7 +231,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J37_RetreatFromALaterMissionBringsTheSquadsBackToTheCity()
+        public void RetreatFromALaterMissionBringsTheSquadsBackToTheCity()
         {
             StartBattle();
             Run(Kill.Append("click backToCitySceneBtn").ToArray());

@@ -12,7 +12,7 @@ namespace Game.Tests
 {
     using ResourceType = BattleGame.ResourceType;
 
-    // The city (J13-J26), reached by winning the first battle or by loading a save that PlayerDatabase wrote.
+    // The city, reached by winning the first battle or by loading a save that PlayerDatabase wrote.
     public class CityTests : GameTest
     {
         static PlayerDatabase Db => PlayerDatabase.Instance;
@@ -48,7 +48,6 @@ namespace Game.Tests
             return Run("click loadBtn", "click dataSolts1/actionBtn", "show");
         }
 
-        // J13
         [Fact]
         public void FirstWinOpensTheCity_OneBuildingPopsUpAtATime_RightClickAndCloseButtonCloseIt()
         {
@@ -67,7 +66,7 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J13: the buttons of buildings not yet unlocked
+        // The buttons of buildings not yet unlocked
         [Fact]
         public void LockedBuildingsCannotBeOpened()
         {
@@ -78,7 +77,7 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J14 (+ J17 start, J25 cooling): the deals run once on the way back, the resource strip shows them, then the autosave
+        // The deals run once on the way back, the resource strip shows them, then the autosave
         [Fact]
         public void AWonBattlePaysTheMineAndPrisonOnceCoolsTheOrdersAndAutosaves()
         {
@@ -102,7 +101,7 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J14: cycles overdue pay that many times; the prison converts no more than it holds
+        // Cycles overdue pay that many times; the prison converts no more than it holds
         [Fact]
         public void OverdueDealsPayPerCycleAndThePrisonIsLimitedByItsStock()
         {
@@ -126,7 +125,6 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J15
         [Fact]
         public void CastleTierUnlocksInOrderForItsCost_AndIsRefusedWhenShort()
         {
@@ -142,7 +140,7 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J16: castle and training camp rows; a right click hides the detail before the panel
+        // Castle and training camp rows; a right click hides the detail before the panel
         [Fact]
         public void RecruitingFromCastleAndCampAddsTheUnitForItsCost_AndTheBuyButtonIsOffWhenShort()
         {
@@ -162,7 +160,6 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J17
         [Fact]
         public void GateStartsTheCurrentMainMission_AndClosesOnceTheLastIsWon()
         {
@@ -178,7 +175,7 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J18: X1 needs a soldier
+        // X1 needs a soldier
         [Fact]
         public void ExtraMissionIsRefusedWithoutItsUnit_AndStartsOnceOneIsRecruited()
         {
@@ -191,7 +188,7 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J18: a side mission id with no mission is left out of the gate's list, before X1 or alone.
+        // A side mission id with no mission is left out of the gate's list, before X1 or alone.
         [Fact]
         public void ExtraMissionIdsWithNoMissionAreLeftOut()
         {
@@ -204,7 +201,6 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J19
         [Fact]
         public void MineLevelsUpForItsCostUntilTheLastLevel()
         {
@@ -221,7 +217,7 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J20: Shift moves ten at a time, limited by the capacity
+        // Shift moves ten at a time, limited by the capacity
         [Fact]
         public void SlavesGoToTheMineWithinItsCapacityAndComeBack()
         {
@@ -237,7 +233,6 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J21
         [Fact]
         public void PrisonUpgradesForItsCostUntilTheLastLevel()
         {
@@ -250,7 +245,7 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J22: a saved "on" is shown without restarting the cycle
+        // A saved "on" is shown without restarting the cycle
         [Fact]
         public void PrisonConversionStartsAndStops_AndASavedStateKeepsItsCycle()
         {
@@ -265,7 +260,6 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J23
         [Fact]
         public void CaptiveScenesArePaidForReplayedAndTheFinalOneGivesTheUnitOnce()
         {
@@ -285,7 +279,6 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J24
         [Fact]
         public void RecollectionsReplayAnUnlockedDialogue_AndALockedOneIsNotClickable()
         {
@@ -297,7 +290,6 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J25
         [Fact]
         public void DealingAnOrderTradesAndCoolsItsSlot_RefreshKeepsOrdersDistinct_AndAShortDealPaysNothing()
         {
@@ -322,7 +314,7 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J07 in the city after a battle: the battle UI is gone, yet the new size applies and is kept.
+        // A resolution change in the city after a battle: the battle UI is gone, yet the new size applies and is kept.
         [Fact]
         public void ResolutionChangesInTheCityAfterABattle()
         {
@@ -332,7 +324,6 @@ namespace Game.Tests
             Assert.Equal(2, PlayerPrefs.GetInt("Resolution", 0));
         }
 
-        // J26
         [Fact]
         public void CityMenuSavesToASlotLoadsItOpensSettingsAndGoesBackToTheStartMenu()
         {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The shared panels, audio, dialogue and the debug testers (J47-J51).
+    // The shared panels, audio, dialogue and the debug testers.
     public class SharedPanelTests : GameTest
     {
 
@@ -20,7 +20,6 @@ namespace Game.Tests
 
         static int Active<T>() where T : Component => Object.FindObjectsOfType<T>().Length;
 
-        // J47
         [Fact]
         public void UnitDetail_ShowsTheHoveredUnitAndThePreparedOne_EscapeAndRightClickHideIt()
         {
@@ -79,7 +78,6 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J48
         [Fact]
         public void PopUps_ConfirmCancelAndConfirm_ChestSideLines_FloatingNumbers()
         {
@@ -129,7 +127,6 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J49
         [Fact]
         public void Audio_BattleMusicFollowsTheSettings_OneShotsPlayAtSoundVolume_LeavingTheBattleStopsIt()
         {
@@ -151,7 +148,6 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J50
         [Fact]
         public void Dialogue_OfTheBattleEvent_StepsByClickAndKey_HidesItsPanel_EndsOnceAndGivesTheMusicBack()
         {
@@ -210,7 +206,6 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J51
         [Fact]
         public void Testers_EachFiresOnceWhenItsFlagIsSet()
         {

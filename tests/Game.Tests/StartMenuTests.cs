@@ -12,7 +12,7 @@ namespace Game.Tests
 {
     using ResourceType = BattleGame.ResourceType;
 
-    // The start menu, saves, settings and quit (J01-J12).
+    // The start menu, saves, settings and quit.
     public class StartMenuTests : GameTest
     {
         static PlayerDatabase Db => PlayerDatabase.Instance;
@@ -21,7 +21,6 @@ namespace Game.Tests
         int SavedMoney(int slot) => JsonUtility.FromJson<PlayerData>(DataTool.DecryptString(File.ReadAllText(Path.Combine(DataDir, "SaveData_" + slot))))
             .resourceInfos.First(r => r.type == ResourceType.Money).count;
 
-        // J01
         [Fact]
         public void Boot_ShowsTheStartMenuWithItsFourButtons()
         {
@@ -38,7 +37,6 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J02
         [Fact]
         public void NewGame_CreatesPlayerDataAndEntersTheFirstMissionInPreparation()
         {
@@ -54,7 +52,7 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J03: a save written by PlayerDatabase.SaveData is read by the next program's PlayerDatabase.Awake; an empty slot does nothing.
+        // A save written by PlayerDatabase.SaveData is read by the next program's PlayerDatabase.Awake; an empty slot does nothing.
         [Fact]
         public void LoadFromStartMenu_AfterRestart_EntersTheCityWithTheSave()
         {
@@ -84,7 +82,7 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J04 (and J05 from the city): the autosave on entering the city, then manual saves from its save button.
+        // The autosave on entering the city, then manual saves from its save button.
         [Fact]
         public void SaveInCity_WritesAnEmptySlotAtOnce_AndOverwritesOnlyOnConfirm()
         {
@@ -119,7 +117,7 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J05-J10: every setting reaches its target, the open texts switch language, and all survive a restart.
+        // Every setting reaches its target, the open texts switch language, and all survive a restart.
         [Fact]
         public void Settings_ApplyAtOnce_AndSurviveARestart()
         {
@@ -156,7 +154,7 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J07: only 16:10 to 16:9 sizes, not both under 800x600, each once, are offered; an option sets its own size.
+        // Only 16:10 to 16:9 sizes, not both under 800x600, each once, are offered; an option sets its own size.
         [Fact]
         public void Resolution_OffersTheAcceptedSizesOnly()
         {
@@ -175,7 +173,7 @@ namespace Game.Tests
             finally { Screen.resolutions = all; }
         }
 
-        // J11: zoom in battle only and within range, panning while the controller is on, the auto-action lock kept in PlayerPrefs.
+        // Zoom in battle only and within range, panning while the controller is on, the auto-action lock kept in PlayerPrefs.
         [Fact]
         public void Camera_ZoomsAndPansInBattle_AndTheLockIsKept()
         {
@@ -204,7 +202,6 @@ namespace Game.Tests
             NoErrors();
         }
 
-        // J12
         [Fact]
         public void Exit_EndsTheProgram()
         {
