@@ -61,12 +61,12 @@ public class GameManager : MonoBehaviour
 
         GameResource Resource = GetResource(ResourceType);
         // Resource totals clamp at 0: 50 plus -80 stores 0.
-        int temp = Resource.Quantity + Value;
-        if (temp < 0)
+        int NewQuantity = Resource.Quantity + Value;
+        if (NewQuantity < 0)
         {
-            temp = 0;
+            NewQuantity = 0;
         }
-        Resource.Quantity = temp;
+        Resource.Quantity = NewQuantity;
 
         // Every change repaints the resource UI, so BaseUIManager.Instance must already exist.
         BaseUIManager.UpdateResource();

@@ -30,10 +30,10 @@ public class SaveManager : MonoBehaviour
                 continue;
             }
             SaveFile SaveFile = ReadSaveFile(Index);
-            var temp = SaveSlotList[Index].GetComponentsInChildren<TextMeshProUGUI>();
-            var TimestampUI = temp[0];
-            var LevelUI = temp[1];
-            var FileNameUI = temp[2];
+            var SlotTexts = SaveSlotList[Index].GetComponentsInChildren<TextMeshProUGUI>();
+            var TimestampUI = SlotTexts[0];
+            var LevelUI = SlotTexts[1];
+            var FileNameUI = SlotTexts[2];
 
             TimestampUI.text = SaveFile.Timestamp.ToString("yyyy.MM.dd");
             LevelUI.text = SaveFile.CurrentLevel.ToString();

@@ -68,12 +68,11 @@ namespace BattleGame
                     // found; if none is found, the spawn goes ahead on the occupied cell.
                     for (int j = 0; j < 100; j++)
                     {
-                        var config1 = new AreaConfig(j);
+                        var area = new AreaConfig(j);
                         var targetCellUnitMoveState = targetCellUnit.currentTurnIsMove;
                         var targetCellUnitAP = targetCellUnit.ActionPoints;
-                        // The predicate seems to exclude taken cells, leaving the free ones in
-                        // emptyCells.
-                        MonoSingleton<GameMain>.Instance.ForeachRangeCell(targetCell.transform.position, config1, c => c.IsTaken, c => emptyCells.Add(c));
+                        // The predicate skips taken cells, leaving the free ones in emptyCells.
+                        MonoSingleton<GameMain>.Instance.ForeachRangeCell(targetCell.transform.position, area, c => c.IsTaken, c => emptyCells.Add(c));
                         if (emptyCells.Count > 0)
                         {
                             var toCell = emptyCells[0];
@@ -160,16 +159,15 @@ namespace BattleGame
 
             for (int i = 0, eventCount = events.Length; i < eventCount; i++)
             {
-                // Shadows the field; writes go through this.events[i] because EventConfig is a
-                // struct copy.
-                var events = this.events[i];
-                if (events.executed) continue;
+                // Writes go through this.events[i] because eventConfig is a struct copy.
+                var eventConfig = this.events[i];
+                if (eventConfig.executed) continue;
 
-                if (events.condition.CheckCondition())
+                if (eventConfig.condition.CheckCondition())
                 {
                     this.events[i].executed = true;
 
-                    yield return events.action.Run();
+                    yield return eventConfig.action.Run();
                 }
             }
 

@@ -34,9 +34,9 @@ namespace BattleGame
             cellInfos = new Dictionary<BattleCell, BattleUnitType>(length);
             for (int i = 0; i < length; i++)
             {
-                BattleCell materialCell = cellConfigs[i].target;
+                BattleCell cell = cellConfigs[i].target;
                 BattleUnitType unitType = cellConfigs[i].unitType;
-                cellInfos[materialCell] = unitType;
+                cellInfos[cell] = unitType;
                 // Leader and Summoned cells are recorded but get no mark.
                 switch (cellConfigs[i].unitType)
                 {
@@ -45,13 +45,13 @@ namespace BattleGame
                     case BattleUnitType.Summoned:
                         break;
                     case BattleUnitType.Hero:
-                        materialCell.MarkAsHearoArea();
+                        cell.MarkAsHearoArea();
                         break;
                     case BattleUnitType.Solider:
-                        materialCell.MarkAsSoliderArea();
+                        cell.MarkAsSoliderArea();
                         break;
                     case BattleUnitType.Auxiliary:
-                        materialCell.MarkAsAuxiliaryArea();
+                        cell.MarkAsAuxiliaryArea();
                         break;
                     default:
                         break;

@@ -126,9 +126,9 @@ namespace BattleGame
             {
                 resourceReward[type] = count;
             });
-            MonoSingleton<BattleRewardSystem>.Instance.ForeachUnitReward((string type, int count) =>
+            MonoSingleton<BattleRewardSystem>.Instance.ForeachUnitReward((string unitID, int count) =>
             {
-                unitReward[type] = count;
+                unitReward[unitID] = count;
             });
 
 

@@ -91,7 +91,7 @@ namespace BattleGame
             skillDatabase = MonoSingleton<SkillDatabase>.Instance;
             mainCamera = Camera.main;
             
-            lockCameraToggle.isOn = gameMain.LocakCameraOnBattleUnitAutoAction;
+            lockCameraToggle.isOn = gameMain.LockCameraOnBattleUnitAutoAction;
 
             // Half the panel width is captured once at Start. A later change to the panel's size
             // is not picked up.
@@ -170,7 +170,7 @@ namespace BattleGame
             lockCameraToggle.onValueChanged.AddListener(
                 (b) =>
                 {
-                    gameMain.LocakCameraOnBattleUnitAutoAction = b;
+                    gameMain.LockCameraOnBattleUnitAutoAction = b;
                 }
                 );
 
@@ -332,22 +332,22 @@ namespace BattleGame
                 skillCommandBtns.RemoveAt(i);
             }
             //循环按钮数,如是偶数,则从中心偏后的位置开始，不是则从中间开始
-            bool oddBtnNum = commandBtnNum % 2 == 0;
+            bool evenBtnNum = commandBtnNum % 2 == 0;
             //先计算最左边的
-            float rightSideX = (50 - (commandBtnNum / 2 + (oddBtnNum ? -1 : 0)) * 25);
+            float leftSideX = (50 - (commandBtnNum / 2 + (evenBtnNum ? -1 : 0)) * 25);
             //最上面的
-            float topSideY = (commandBtnNum / 2) * 90 + (oddBtnNum ? -45 : 0);
+            float topSideY = (commandBtnNum / 2) * 90 + (evenBtnNum ? -45 : 0);
 
-            float yFlag = 1;
+            float xDirection = 1;
             //然后一个个生成
-            float x = rightSideX;
+            float x = leftSideX;
             for (int i = 0; i < commandBtnNum; i++)
             {
                 skillCommandBtns[i].rectTransform.localPosition = new Vector3(x, topSideY - i * 90, 0);
                 if (x >= 50)
                 {
-                    yFlag = -1;
-                    if (oddBtnNum)
+                    xDirection = -1;
+                    if (evenBtnNum)
                     {
                         // The second middle button is placed here, and the loop index skips past
                         // it.
@@ -355,7 +355,7 @@ namespace BattleGame
                         skillCommandBtns[i].rectTransform.localPosition = new Vector3(x, topSideY - i * 90, 0);
                     }
                 }
-                x += yFlag * 25;
+                x += xDirection * 25;
             }
 
             //赋值
@@ -488,8 +488,8 @@ namespace BattleGame
         public void OnPlayerUnitActionStateChanged()
         {
             bool allUnitActioned = true;
-            var hp = gameMain.HumanPlayer;
-            gameMain.BattleCellManager.ForeachPlayerUnit(hp, (unit) =>
+            var humanPlayer = gameMain.HumanPlayer;
+            gameMain.BattleCellManager.ForeachPlayerUnit(humanPlayer, (unit) =>
             {
                 allUnitActioned &= unit.CurrentTurnActioned;
             });

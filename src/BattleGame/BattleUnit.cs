@@ -246,7 +246,7 @@ namespace BattleGame
         /// </summary>
         public int ApplySkillActResult(BattleUnit attacker, ref SkillActResult applyResult, params SkillActResult[] results)
         {
-            int finalHeapCost;
+            int dealtDamage;
             int len = results.Length;
             int oldHeapCount = CurrentHeapCount;
             SkillActResult mergeDamageInHeapLimit = new SkillActResult();
@@ -285,24 +285,24 @@ namespace BattleGame
             // then magic, each capped by its merged share.
             if (mergeDamageInHeapLimit.Total > 0)
             {
-                finalHeapCost = GetDamage(attacker, mergeDamageInHeapLimit.Total);
-                applyResult.physic = Mathf.Min(finalHeapCost, mergeDamageInHeapLimit.physic);
-                finalHeapCost -= applyResult.physic;
-                applyResult.physicAB = Mathf.Min(finalHeapCost, mergeDamageInHeapLimit.physicAB);
-                finalHeapCost -= applyResult.physicAB;
-                applyResult.magic = Mathf.Min(finalHeapCost, mergeDamageInHeapLimit.magic);
+                dealtDamage = GetDamage(attacker, mergeDamageInHeapLimit.Total);
+                applyResult.physic = Mathf.Min(dealtDamage, mergeDamageInHeapLimit.physic);
+                dealtDamage -= applyResult.physic;
+                applyResult.physicAB = Mathf.Min(dealtDamage, mergeDamageInHeapLimit.physicAB);
+                dealtDamage -= applyResult.physicAB;
+                applyResult.magic = Mathf.Min(dealtDamage, mergeDamageInHeapLimit.magic);
             }
             // Ignore-limit damage and healing are skipped once the first pass killed the unit.
             if (!IsDead && mergeDamageInHeapLimitIgnore.Total > 0)
             {
-                finalHeapCost = GetDamage(attacker, mergeDamageInHeapLimitIgnore.Total, true);
-                int physicPart = Mathf.Min(finalHeapCost, mergeDamageInHeapLimitIgnore.physic);
+                dealtDamage = GetDamage(attacker, mergeDamageInHeapLimitIgnore.Total, true);
+                int physicPart = Mathf.Min(dealtDamage, mergeDamageInHeapLimitIgnore.physic);
                 applyResult.physic += physicPart;
-                finalHeapCost -= physicPart;
-                int physicABPart = Mathf.Min(finalHeapCost, mergeDamageInHeapLimitIgnore.physicAB);
+                dealtDamage -= physicPart;
+                int physicABPart = Mathf.Min(dealtDamage, mergeDamageInHeapLimitIgnore.physicAB);
                 applyResult.physicAB += physicABPart;
-                finalHeapCost -= physicABPart;
-                applyResult.magic += Mathf.Min(finalHeapCost, mergeDamageInHeapLimitIgnore.magic);
+                dealtDamage -= physicABPart;
+                applyResult.magic += Mathf.Min(dealtDamage, mergeDamageInHeapLimitIgnore.magic);
             }
             if (!IsDead)
             {
@@ -350,12 +350,12 @@ namespace BattleGame
 
             while (damage > 0)
             {
-                int temp = Mathf.Min(HitPoints, damage);
-                totalDamage += temp;
-                HitPoints -= temp;
+                int memberDamage = Mathf.Min(HitPoints, damage);
+                totalDamage += memberDamage;
+                HitPoints -= memberDamage;
                 // Subtracting damage from itself ends the loop after one pass, which is the heap
                 // limit.
-                damage -= ignoreHeapLimit ? temp : damage;
+                damage -= ignoreHeapLimit ? memberDamage : damage;
                 if (HitPoints <= 0)
                 {
                     // Each emptied HP bar costs one member; the next member starts at full HP.
@@ -468,8 +468,8 @@ namespace BattleGame
                     {
                         bool isHitBackTarget = false;
                         int validHitBackSkillID = kp.Value.GetExtraSkillID();
-                        Skill validHitBackSkill_inner = db.GetSkillByID(validHitBackSkillID);
-                        db.ForeachSkillTargetCell(this, validHitBackSkill_inner.targetConfig,
+                        Skill hitBackSkill = db.GetSkillByID(validHitBackSkillID);
+                        db.ForeachSkillTargetCell(this, hitBackSkill.targetConfig,
                             (c) => { if (c.Equals(attacker.Cell)) { isHitBackTarget = true; } }
                         );
                         if (isHitBackTarget) { validHitBackSkill.Add(db.GetSkillByID(validHitBackSkillID)); }
@@ -557,7 +557,7 @@ namespace BattleGame
                     kp.Value.GetStateEffectActs(effectMap);
                 }
                 int effectCount;
-                StateEffectAct temp;
+                StateEffectAct act;
                 Stat targetStat;
                 float value;
                 // set
@@ -566,9 +566,9 @@ namespace BattleGame
                     effectCount = setEffectList.Count;
                     for (int i = 0; i < effectCount; i++)
                     {
-                        temp = setEffectList[i];
-                        targetStat = temp.targetStat;
-                        value = temp.value;
+                        act = setEffectList[i];
+                        targetStat = act.targetStat;
+                        value = act.value;
                         if (!alreadySetStat.Contains(targetStat))
                         {
                             switch (targetStat)
@@ -589,12 +589,12 @@ namespace BattleGame
                     effectCount = addEffectList.Count;
                     for (int i = 0; i < effectCount; i++)
                     {
-                        temp = addEffectList[i];
-                        targetStat = temp.targetStat;
-                        value = temp.value;
+                        act = addEffectList[i];
+                        targetStat = act.targetStat;
+                        value = act.value;
                         if (!alreadySetStat.Contains(targetStat))
                         {
-                            switch (temp.targetStat)
+                            switch (act.targetStat)
                             {
                                 case Stat.PhysicAttackRatio: physicAttackRatio += value; break;
                                 case Stat.PhysicABAttackRatio: physicABAttackRatio += value; break;
@@ -612,10 +612,9 @@ namespace BattleGame
         {
             if (hpChangeTween != null) { hpChangeTween.Kill(); }
             var hpProgress = (float)HitPoints / TotalHitPoints;
-            float ValueInTween = hpProgress;
             if (hpValueTrans_1 != null)
             {
-                hpChangeTween = hpValueTrans_1.DOScaleX(ValueInTween, hpChangeDuration);
+                hpChangeTween = hpValueTrans_1.DOScaleX(hpProgress, hpChangeDuration);
                 // Colour follows the animated scale each frame, then snaps to the final value on
                 // completion in case the tween is cut short.
                 hpChangeTween.onUpdate += () => { if (hpValueSR_1 != null && hpValueTrans_1 != null) { hpValueSR_1.color = colorDatabase.GetUnitHPColor(hpValueTrans_1.localScale.x); } };
@@ -646,19 +645,19 @@ namespace BattleGame
         void UpdateStateUI()
         {
             int count = 0;
-            StateEffectWorldUIItem temp;
+            StateEffectWorldUIItem iconItem;
             foreach (var kp in stateEffectStore)
             {
                 if (count >= stateEffectUIItems.Count)
                 {
-                    temp = MonoSingleton<SkillDatabase>.Instance.GetStateEffectWorldUIItemInst();
-                    temp.transform.SetParent(stateEffectIconRoot);
-                    stateEffectUIItems.Add(temp);
-                    temp.transform.localScale = Vector3.one * 0.15f;
+                    iconItem = MonoSingleton<SkillDatabase>.Instance.GetStateEffectWorldUIItemInst();
+                    iconItem.transform.SetParent(stateEffectIconRoot);
+                    stateEffectUIItems.Add(iconItem);
+                    iconItem.transform.localScale = Vector3.one * 0.15f;
                 }
-                else { temp = stateEffectUIItems[count]; }
-                temp.transform.localPosition = Vector3.right * count * temp.iconWidth;
-                temp.UpdateState(kp.Key, kp.Value.GetLife());
+                else { iconItem = stateEffectUIItems[count]; }
+                iconItem.transform.localPosition = Vector3.right * count * iconItem.iconWidth;
+                iconItem.UpdateState(kp.Key, kp.Value.GetLife());
                 count++;
             }
             for (int i = stateEffectUIItems.Count - 1; i >= count; i--)

@@ -46,27 +46,27 @@ namespace BattleGame
         public override void Awake()
         {
             base.Awake();
-            int length1 = battleUnitPfs.Length;
-            int length2 = captureConfigs.Length;
-            int length3 = unitRecruitInfos.Length;
-            unitPfStore = new Dictionary<string, BattleUnit>(length1);
+            int unitPfCount = battleUnitPfs.Length;
+            int captureConfigCount = captureConfigs.Length;
+            int recruitInfoCount = unitRecruitInfos.Length;
+            unitPfStore = new Dictionary<string, BattleUnit>(unitPfCount);
             captureBySaveUnitPfStore = new Dictionary<string, string>();
             captureBySavedHeapCount = new Dictionary<string, int>();
-            unitRecruitInfoStore = new Dictionary<string, ResourceInfo[]>(length3);
-            for (int i = 0; i < length1; i++)
+            unitRecruitInfoStore = new Dictionary<string, ResourceInfo[]>(recruitInfoCount);
+            for (int i = 0; i < unitPfCount; i++)
             {
                 var unitPf = battleUnitPfs[i];
                 unitPfStore[unitPf.unitID] = unitPf;
             }
             // Both capture maps are filled per entry, so the heap count is keyed by the rescued
             // unit's ID, not the captive's ID.
-            for (int i = 0; i < length2; i++)
+            for (int i = 0; i < captureConfigCount; i++)
             {
                 var config = captureConfigs[i];
                 captureBySaveUnitPfStore[config.capturePf.unitID] = config.captureBySavedPf.unitID;
                 captureBySavedHeapCount[config.captureBySavedPf.unitID] = config.captureBySavedHeapCount;
             }
-            for (int i = 0; i < length3; i++)
+            for (int i = 0; i < recruitInfoCount; i++)
             {
                 var recruitInfo = unitRecruitInfos[i];
                 unitRecruitInfoStore[recruitInfo.unitPf.unitID] = recruitInfo.cost;

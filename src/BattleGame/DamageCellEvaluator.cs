@@ -29,18 +29,18 @@ namespace BattleGame
         
         public override void Precalculate(Unit evaluatingUnit, Player currentPlayer, CellGrid cellGrid)
         {
-            var evaluater = evaluatingUnit as BattleUnit;
+            BattleUnit enemy;
             // Both collections are rebuilt from scratch on every precalculation.
             enemies.Clear();
             enemyDamageCellScore.Clear();
-            cellGrid.ForeachEnemyUnits(currentPlayer, GetEnemyUnits);
+            cellGrid.ForeachEnemyUnits(currentPlayer, AddEnemyUnit);
 
             SkillTargetConfig targetConfig;
             Skill skill;
             for (int i = 0, length = enemies.Count; i < length; i++)
             {
-                evaluater = enemies[i];
-                if(evaluater.skillAbility.TryGetAvailableSkills(out var availableSkills))
+                enemy = enemies[i];
+                if(enemy.skillAbility.TryGetAvailableSkills(out var availableSkills))
                 {
                     for(int j = 0, availableSkillCount = availableSkills.Count;j < availableSkillCount;++j)
                     {
@@ -48,10 +48,10 @@ namespace BattleGame
                         targetConfig = skill.targetConfig;
                         // Every cell each available enemy skill can target, expanded by that
                         // skill's act area, is penalised.
-                        skillDatabase.ForeachSkillTargetCell(evaluater, targetConfig, (c) =>
+                        skillDatabase.ForeachSkillTargetCell(enemy, targetConfig, (c) =>
                         {
                             // The same handler is passed for both cell callbacks.
-                            skillDatabase.ForeachSkillActAreaCell(evaluater, c, targetConfig, skill.actWorkArea, AddEnemySkillActCell, AddEnemySkillActCell);
+                            skillDatabase.ForeachSkillActAreaCell(enemy, c, targetConfig, skill.actWorkArea, AddEnemySkillActCell, AddEnemySkillActCell);
                         });
                     }
                     // Cleared per enemy, so one enemy subtracts at most 1 from a cell however many
@@ -80,7 +80,7 @@ namespace BattleGame
             return 0;
         }
 
-        private void GetEnemyUnits(Unit unit)
+        private void AddEnemyUnit(Unit unit)
         {
             enemies.Add(unit as BattleUnit);
         }

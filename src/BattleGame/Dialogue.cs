@@ -156,10 +156,10 @@ namespace BattleGame
         {
             // Speaker tags may carry cues after a pipe; only the part before the first pipe names
             // the speaker.
-            var temp = dialogerSign.Split("|");
-            if (temp.Length > 1)
+            var signParts = dialogerSign.Split("|");
+            if (signParts.Length > 1)
             {
-                dialogerSign = temp[0];
+                dialogerSign = signParts[0];
             }
 
             if (!string.IsNullOrEmpty(dialogerSign))
@@ -181,17 +181,17 @@ namespace BattleGame
         private void OnNextDialogue(string dialogerSign)
         {
             // 非说话者事件
-            var dialogers = dialogerSign.Split("|");
+            var signParts = dialogerSign.Split("|");
             // Index 0 is the speaker; every later pipe-separated part is a cue split on
             // underscores.
-            for (int i = 1, count = dialogers.Length; i < count; i++)
+            for (int i = 1, count = signParts.Length; i < count; i++)
             {
-                var otherEvents = dialogers[i].Split("_");
-                var eventType = otherEvents[0];
+                var cueParts = signParts[i].Split("_");
+                var eventType = cueParts[0];
                 if (string.Equals(eventType, "B"))
                 {
                     // 语法: |B_...
-                    var bgm = otherEvents[1];
+                    var bgm = cueParts[1];
                     if (AudioManager.Instance.TryGetBGM(bgm, out var bgmAudio))
                     {
                         // Only the first music cue of a talk gets the true flag; the flag also
@@ -203,10 +203,10 @@ namespace BattleGame
                 else if (string.Equals(eventType, "S"))
                 {
                     // 语法: |S_(播放次数)_...
-                    var playCount = int.Parse(otherEvents[1]);
+                    var playCount = int.Parse(cueParts[1]);
                     // int.Parse throws on a non-numeric count, and a cue with too few parts throws
                     // on the index.
-                    var sound = otherEvents[2];
+                    var sound = cueParts[2];
                     if (AudioManager.Instance.TryGetSound(sound, out var soundAudio))
                     {
                         StartCoroutine(DialogueSoundIE(playCount, soundAudio));
@@ -217,7 +217,7 @@ namespace BattleGame
             lastDialogerSign = currentDialogerSign;
 
             // 说话者事件
-            currentDialogerSign = dialogers[0];
+            currentDialogerSign = signParts[0];
 
             // An empty speaker or the same speaker again keeps portraits as they are, though cues
             // above still ran.
@@ -425,10 +425,10 @@ namespace BattleGame
 
         private void SetDialoguePanelState(bool active, Action onComplete = null)
         {
-            var uiWidthHalf = UIMain.Instance.UIHeight * 0.5f;
+            var uiHeightHalf = UIMain.Instance.UIHeight * 0.5f;
             // The hidden position adds another 200 beyond the panel height, so the panel clears
             // the bottom edge.
-            var modifyY = active ? uiWidthHalf - dialogueContentPanelHalfHeight + dialoguePanelExtraModifyHeight : uiWidthHalf + dialogueContentPanelHalfHeight + 200;
+            var modifyY = active ? uiHeightHalf - dialogueContentPanelHalfHeight + dialoguePanelExtraModifyHeight : uiHeightHalf + dialogueContentPanelHalfHeight + 200;
             // A slide with no callback of its own carries on the one an interrupted slide still owes.
             if (onComplete == null) { onComplete = dialogueContentPanelOnComplete; }
             dialogueContentPanelOnComplete = onComplete;

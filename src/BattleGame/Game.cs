@@ -292,7 +292,7 @@ namespace BattleGame
                 Cell currentCell = unit.Cell;
                 currentCell.MarkAsHighlighted();
 
-                if (MonoSingleton<GameMain>.Instance.LocakCameraOnBattleUnitAutoAction)
+                if (MonoSingleton<GameMain>.Instance.LockCameraOnBattleUnitAutoAction)
                 {
                     MonoSingleton<GameMain>.Instance.SetCameraMoveState(false);
                     MonoSingleton<GameMain>.Instance.MoveCameraTo(unit.transform.position, 0.15f);

@@ -116,7 +116,7 @@ namespace BattleGame
             }
         }
 
-        public bool LocakCameraOnBattleUnitAutoAction
+        public bool LockCameraOnBattleUnitAutoAction
         {
             get
             {
@@ -249,7 +249,7 @@ namespace BattleGame
 
         private IEnumerator BeforeBattleTurnEnd()
         {
-            if (LocakCameraOnBattleUnitAutoAction)
+            if (LockCameraOnBattleUnitAutoAction)
             {
                 SetCameraMoveState(false);
             }
@@ -275,7 +275,7 @@ namespace BattleGame
                     {
                         unit.Cell.MarkAsHighlighted();
 
-                        if (LocakCameraOnBattleUnitAutoAction)
+                        if (LockCameraOnBattleUnitAutoAction)
                         {
                             SetCameraMoveState(false);
                             //镜头移动
@@ -747,7 +747,7 @@ namespace BattleGame
             // The offsets are truncated to int after Math.Abs, so any fractional offset coordinate
             // is rounded toward zero.
             int absOffsetDisX = (int)Math.Abs(offsetDis.x), absOffsetDisY = (int)Math.Abs(offsetDis.y);
-            int totolDis = absOffsetDisX + absOffsetDisY;
+            int totalDis = absOffsetDisX + absOffsetDisY;
 
             bool result = false;
             switch (areaConfig.type)
@@ -756,7 +756,7 @@ namespace BattleGame
                     // Circle range is a Manhattan-distance ring from range.x to range.y inclusive.
                     // With (1,2), the centre (distance 0) is excluded and cells at distance 1 or 2
                     // are included.
-                    result = totolDis >= range.x && totolDis <= range.y;
+                    result = totalDis >= range.x && totalDis <= range.y;
                     break;
                 case AreaType.Rectangle:
                     // Rectangle compares each axis against half the size. With range.x = 3, cells

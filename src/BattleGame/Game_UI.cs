@@ -41,7 +41,7 @@ namespace BattleGame
         {
             showingSkillInfo = true;
             ShowSkillInfo();
-            ShowSkillSelectdCells();
+            ShowSkillSelectedCells();
         }
 
         public void OnPointerExit(PointerEventData eventData)
@@ -66,7 +66,7 @@ namespace BattleGame
             {
                 ShowSkillInfo();
                 HideSkillSelectedCells();
-                ShowSkillSelectdCells();
+                ShowSkillSelectedCells();
             }
         }
 
@@ -101,7 +101,7 @@ namespace BattleGame
         /// <summary>
         /// Passive, charge and battle command skills show no cells, and neither does move.
         /// </summary>
-        private void ShowSkillSelectdCells()
+        private void ShowSkillSelectedCells()
         {
             if (passiveSkill)
                 return;

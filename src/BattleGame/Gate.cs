@@ -44,7 +44,7 @@ namespace BattleGame
 
             mainMission.onMissionStart = StartMainMission;
             extraMission.onMissionStart = StartExtraMission;
-            extraMission.onMissionSelected = SelecteExtraMission;
+            extraMission.onMissionSelected = SelectExtraMission;
 
             mainMissionId = playerDatabase.MainMissionId;
             // Side mission IDs with no mission entry are left out, so indices match the cached list.
@@ -79,7 +79,7 @@ namespace BattleGame
             extraMission.UpdateMissionsName(extraMissionsTitle);
             if (currentSelectedExtraMissionIndex != -1 && extraMissionsId.Length > 0)
             {
-                SelecteExtraMission(currentSelectedExtraMissionIndex);
+                SelectExtraMission(currentSelectedExtraMissionIndex);
             }
         }
 
@@ -92,12 +92,12 @@ namespace BattleGame
             {
                 if (currentSelectedExtraMissionIndex == -1)
                 {
-                    SelecteExtraMission(0);
+                    SelectExtraMission(0);
                 }
             }
             else
             {
-                SelecteExtraMission(-1);
+                SelectExtraMission(-1);
             }
         }
 
@@ -120,7 +120,7 @@ namespace BattleGame
                 string unitId;
                 // Each missing unit's name is followed by "、". The last separator is removed
                 // before the names are shown.
-                string unownUnitName = "";
+                string unownedUnitNames = "";
                 for (int i = 0, length = mission.necessaryUnitsID.Length; i < length; i++)
                 {
                     unitId = mission.necessaryUnitsID[i];
@@ -128,7 +128,7 @@ namespace BattleGame
                     if (playerDatabase.GetUnitCount(unitId) <= 0)
                     {
                         unitOwned = false;
-                        unownUnitName += (BattleUnitManager.GetBattleUnitName(unitId) + "、");
+                        unownedUnitNames += (BattleUnitManager.GetBattleUnitName(unitId) + "、");
                     }
                 }  
                 if (unitOwned)
@@ -140,13 +140,13 @@ namespace BattleGame
                 }
                 else
                 {
-                    unownUnitName = unownUnitName.Remove(unownUnitName.Length - 1, 1);
-                    UIMain.Instance.ShowConfirmPanel(LeanLocalization.GetTranslationText("UnitNotOwn") + "：" + unownUnitName, null);
+                    unownedUnitNames = unownedUnitNames.Remove(unownedUnitNames.Length - 1, 1);
+                    UIMain.Instance.ShowConfirmPanel(LeanLocalization.GetTranslationText("UnitNotOwn") + "：" + unownedUnitNames, null);
                 }
             }
         }
 
-        void SelecteExtraMission(int index)
+        void SelectExtraMission(int index)
         {
             currentSelectedExtraMissionIndex = index;
 

@@ -116,7 +116,7 @@ namespace BattleGame
                         // furthest along where a hostile target is in its alarm range.
                         var alarmRange = new AreaConfig(aiBrain.alarmRange);
                         var alarmed = false;
-                        var i0 = -1;
+                        var alarmIndex = -1;
                         Unit alarmUnit = null;
 
                         for (int i = pathLength - 1; i >= 0; i--)
@@ -138,20 +138,20 @@ namespace BattleGame
                             if (alarmed)
                             {
                                 Destination = pos;
-                                i0 = i;
+                                alarmIndex = i;
                                 //保持原来的移动方向进行移动，直到到达这个触发警戒时的位置
                                 break;//for
                             }
                         }
 
-                        // The partial path keeps entries from i0 to the end. For example, with
-                        // pathLength 6 and i0 = 4, cellStore holds path[4] and path[5].
+                        // The partial path keeps entries from alarmIndex to the end. For example, with
+                        // pathLength 6 and alarmIndex = 4, cellStore holds path[4] and path[5].
                         if (alarmed)
                         {
                             //计算出被截取的路线数组
                             //打包并截取
-                            var cellStore = new List<Cell>(pathLength - i0);
-                            for (int i = i0; i < pathLength; i++)
+                            var cellStore = new List<Cell>(pathLength - alarmIndex);
+                            for (int i = alarmIndex; i < pathLength; i++)
                             {
                                 cellStore.Add(path[i]);
                             }
@@ -266,7 +266,7 @@ namespace BattleGame
                                     // with its own effect and box check.
                                     if (tempUnit.capture)
                                     {
-                                        if (needLockCamera && gameMain.LocakCameraOnBattleUnitAutoAction)
+                                        if (needLockCamera && gameMain.LockCameraOnBattleUnitAutoAction)
                                         {
                                             gameMain.SetCameraMoveState(false);
                                             gameMain.MoveCameraTo(tempUnitPos, 0.15f);
@@ -292,7 +292,7 @@ namespace BattleGame
                                 //被携带单位捕获，那么立即退出
                                 else if (!tempUnit.capture)
                                 {
-                                    if (needLockCamera && gameMain.LocakCameraOnBattleUnitAutoAction)
+                                    if (needLockCamera && gameMain.LockCameraOnBattleUnitAutoAction)
                                     {
                                         gameMain.SetCameraMoveState(false);
                                         gameMain.MoveCameraTo(userPos, 0.15f);

@@ -267,8 +267,8 @@ namespace BattleGame
 
             // All payments are checked before anything is deducted, so a failed check changes no
             // resource.
-            bool dirty = this.ResourceEnough(orderConfig.pay);//检查订单
-            if (dirty)
+            bool enough = this.ResourceEnough(orderConfig.pay);//检查订单
+            if (enough)
             {
                 //资源扣除或增加
                 this.ReduceResource(orderConfig.pay);
@@ -292,7 +292,7 @@ namespace BattleGame
                 this.RefreshOrderByOrderIndex(type, orderIndex);
             }
             
-            return dirty;
+            return enough;
         }
         #endregion
 
@@ -469,18 +469,18 @@ namespace BattleGame
         /// <param name="target"></param>
         public void SetUnitResource(Dictionary<string, int> target)
         {
-            var newUnitResType = new UnitResource[target.Count];
+            var newUnitResources = new UnitResource[target.Count];
             int index = 0;
             foreach (var item in target)
             {
-                newUnitResType[index] = new UnitResource
+                newUnitResources[index] = new UnitResource
                 {
                     id = item.Key,
                     count = item.Value
                 };
                 index++;
             }
-            this.playerData.unitResources = newUnitResType;
+            this.playerData.unitResources = newUnitResources;
             // The caller's dictionary becomes the cache itself, so later edits to it show in
             // UnitResourceInfo but not in playerData.unitResources.
             this.unitResourceInfoCache = target;

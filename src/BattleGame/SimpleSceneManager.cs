@@ -72,11 +72,11 @@ namespace BattleGame
             {
                 int sceneCount = sceneNames.Length;
                 AsyncOperation[] removeAsyncs = new AsyncOperation[sceneCount];
-                for (int aInt = 0; aInt < sceneCount; aInt++)
+                for (int i = 0; i < sceneCount; i++)
                 {
                     // Unloading starts for every scene at once; waitComplete only decides whether
                     // to wait for them.
-                    removeAsyncs[aInt] = SceneManager.UnloadSceneAsync(sceneNames[aInt]);
+                    removeAsyncs[i] = SceneManager.UnloadSceneAsync(sceneNames[i]);
                 }
                 if (waitComplete)
                 {
@@ -106,12 +106,12 @@ namespace BattleGame
             {
                 int sceneCount = sceneNames.Length;
                 AsyncOperation[] loadAsyncs = new AsyncOperation[sceneCount];
-                for (int a = 0; a < sceneCount; a++)
+                for (int i = 0; i < sceneCount; i++)
                 {
-                    loadAsyncs[a] = SceneManager.LoadSceneAsync(sceneNames[a], LoadSceneMode.Additive);
+                    loadAsyncs[i] = SceneManager.LoadSceneAsync(sceneNames[i], LoadSceneMode.Additive);
                     // Activation is held back, so progress stops at 0.9 until everything is loaded
                     // and the minimum time has passed.
-                    loadAsyncs[a].allowSceneActivation = false;
+                    loadAsyncs[i].allowSceneActivation = false;
                 }
                 float currentProgress = 0;
                 for (int i = 0; i < sceneCount; i++)

@@ -116,8 +116,7 @@ namespace BattleGame
             float baseValue = 0;
             float baseRatio = 1;
             float toMagicRatio = 0;
-            // Holds the running damage value despite its name.
-            float leachRatio = 0;
+            float damage = 0;
 
             float modValue = mod.value;
             float targetDef = 0;
@@ -177,26 +176,26 @@ namespace BattleGame
             switch (mod.statOp)
             {
                 case Operator.Add:
-                    leachRatio = baseValue + modValue;
+                    damage = baseValue + modValue;
                     break;
                 case Operator.Multiply:
-                    leachRatio = baseValue * modValue;
+                    damage = baseValue * modValue;
                     break;
             }
             // Example: attack 100, multiply 1.5, ratio 1, magic ratio 0.2 gives 150, then magic 30
             // and physical 120.
-            leachRatio *= baseRatio;
-            magic = Mathf.RoundToInt(leachRatio * toMagicRatio);
+            damage *= baseRatio;
+            magic = Mathf.RoundToInt(damage * toMagicRatio);
             // Clamped so a magic ratio above one leaves no negative physical part.
-            leachRatio *= Mathf.Max(1 - toMagicRatio, 0);
+            damage *= Mathf.Max(1 - toMagicRatio, 0);
             // Defence is a percent; 20 defence cuts 120 to 96. Defence above 100 makes it
             // negative.
-            leachRatio = Mathf.RoundToInt(leachRatio * (1 - targetDef / 100));
+            damage = Mathf.RoundToInt(damage * (1 - targetDef / 100));
             magic = Mathf.RoundToInt(magic * (1 - magicDef / 100));
             if (baseSubjectUnit == null)
             {
                 // With no base unit the value is all magic.
-                magic += (int)leachRatio;
+                magic += (int)damage;
                 return;
             }
             switch (mod.baseSubjectStat)
@@ -204,15 +203,15 @@ namespace BattleGame
                 case Stat.PhysicAttack:
                     if (ignoreDefence)
                     {
-                        physicAB = (int)leachRatio;
+                        physicAB = (int)damage;
                     }
                     else
                     {
-                        physic = (int)leachRatio;
+                        physic = (int)damage;
                     }
                     break;
                 case Stat.MagicAttack:
-                    magic += (int)leachRatio;
+                    magic += (int)damage;
                     break;
             }
         }

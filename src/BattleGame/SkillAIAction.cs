@@ -45,7 +45,7 @@ namespace BattleGame
         /// <returns></returns>
         public override bool ShouldExecute(Player player, Unit unit, CellGrid cellGrid)
         {
-            bool sholdExecute = false;
+            bool shouldExecute = false;
             var battleUnit = unit as BattleUnit;
             // Starting at float.MinValue lets an all-negative best total still win the comparison
             // below.
@@ -56,7 +56,7 @@ namespace BattleGame
             // target is found by HasEnemyNear.
             if (skillAbility == null || battleUnit.aiBrain.aiType == UnitAIType.Patrolman || !HasEnemyNear(cellGrid, unit))
             {
-                return sholdExecute;
+                return shouldExecute;
             }
 
             if (skillAbility.TryGetAvailableSkills(out availableSkills))
@@ -111,7 +111,7 @@ namespace BattleGame
                         }
 
                         // True only if at least one target cell was visited for some skill.
-                        sholdExecute = true;
+                        shouldExecute = true;
                         if (totalScore > maxScore)
                         {
                             maxScore = totalScore;
@@ -135,7 +135,7 @@ namespace BattleGame
                 }
             }
             
-            return sholdExecute;
+            return shouldExecute;
         }
 
         public override void Precalculate(Player player, Unit unit, CellGrid cellGrid)
@@ -160,9 +160,9 @@ namespace BattleGame
             // Relies on scoreInfos from ShouldExecute not yet being cleared. One pair is picked
             // uniformly among those tied at maxScore; the integer Random.Range excludes its upper
             // bound.
-            var showScoreInfo = scoreInfos[maxScore];
-            var randomScoreCellCount = showScoreInfo.Count;
-            var targetScoreInfo = showScoreInfo[UnityEngine.Random.Range(0, randomScoreCellCount)];
+            var bestScoreInfos = scoreInfos[maxScore];
+            var randomScoreCellCount = bestScoreInfos.Count;
+            var targetScoreInfo = bestScoreInfos[UnityEngine.Random.Range(0, randomScoreCellCount)];
             // Re-selected because the scoring loop leaves the last enumerated skill selected.
             skillAbility.SetSelectedSkill(targetScoreInfo.skill);
             skillAbility.SetSkillCenter(targetScoreInfo.actCell);

@@ -203,12 +203,12 @@ namespace BattleGame
                 return;
             }
 
-            var p2 = cell.transform.position;
+            var skillCenterPos = cell.transform.position;
 
             gameMain.ForeachRangeCell(cell, selectedSkill.actWorkArea, null, c => actCellsCache.Add(c));
             // Extra directional cells are added only if the cell is not already present, so no
             // cell is marked twice.
-            skillDatabase.ForeachSkillExtraCell(user.Cell, p2, selectedSkill.targetConfig.specialTargetDirs,
+            skillDatabase.ForeachSkillExtraCell(user.Cell, skillCenterPos, selectedSkill.targetConfig.specialTargetDirs,
                 c => actCellsCache.Contains(c), c => actCellsCache.Add(c));
 
             for (int i = 0, imax = actCellsCache.Count; i < imax; i++)

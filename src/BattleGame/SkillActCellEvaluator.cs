@@ -32,9 +32,9 @@ namespace BattleGame
         
         public override float Evaluate(Cell cellToEvaluate, Unit evaluatingUnit, Player currentPlayer, CellGrid cellGrid)
         {
-            var evaluater = evaluatingUnit as BattleUnit;
+            var battleUnit = evaluatingUnit as BattleUnit;
             // Reads the skill that SkillAIAction selected before evaluating target cells.
-            var selectedSkill = evaluater.skillAbility.SelectedSkill;
+            var selectedSkill = battleUnit.skillAbility.SelectedSkill;
             // One point per distinct act-area cell, plus bonuses. For example, 5 cells and 2
             // hostile targets with bonus 3 at probability 1 score 11.
             float score = 0;
@@ -57,7 +57,7 @@ namespace BattleGame
                 }
             };
             // 技能的施法目标网格即为cellToEvaluate，遍历该网格周边的技能作用范围
-            skillDatabase.ForeachSkillActAreaCell(evaluater, cellToEvaluate, selectedSkill.targetConfig, selectedSkill.actWorkArea, cellAction, cellAction);
+            skillDatabase.ForeachSkillActAreaCell(battleUnit, cellToEvaluate, selectedSkill.targetConfig, selectedSkill.actWorkArea, cellAction, cellAction);
             // The store is shared across calls, so de-duplication applies within one evaluation
             // only and must be cleared before returning.
             tempCellStore.Clear();

@@ -112,7 +112,7 @@ namespace BattleGame
 			SkillTargetConfig targetConfig = targetSkill.targetConfig;
 			SkillUserAnimConfig userAnimConfig = targetSkill.userAnimConfig;
 
-			int turnCount = targetConfig.targetCount;
+			int targetCount = targetConfig.targetCount;
 			int workOnTargetCount = targetConfig.workCount;
 
 			IEnumerator[] leachVfxIEs = new IEnumerator[workOnTargetCount];
@@ -132,7 +132,7 @@ namespace BattleGame
 			// Each pass picks one center. When no center is found the pass is skipped, so
 			// skillCenters and unitSkillActResultStore stay index-aligned and may hold fewer
 			// entries than targetCount.
-			for (int i = 0; i < turnCount; i++)
+			for (int i = 0; i < targetCount; i++)
 			{
 				if (!TryCalcSkillCenter(user, selectedCell, targetConfig, out Cell skillCenter))
 				{
@@ -143,7 +143,7 @@ namespace BattleGame
 				// the shared loop variable.
 				int targetIndex = i;
 
-				Dictionary<BattleUnit, SkillActResult[]> unitSkillActResultStore1 = new Dictionary<BattleUnit, SkillActResult[]>(4);
+				Dictionary<BattleUnit, SkillActResult[]> passResultStore = new Dictionary<BattleUnit, SkillActResult[]>(4);
 
 				skillCenters.Add(skillCenter);
 
@@ -194,11 +194,11 @@ namespace BattleGame
 				});
 
 				//计算作用结果
-				CalcCellSkillResults(user, targetSkill.mainTargetActs, skillActCellStore[targetIndex], unitSkillActResultStore1);
+				CalcCellSkillResults(user, targetSkill.mainTargetActs, skillActCellStore[targetIndex], passResultStore);
 				// The extra-area results run second and overwrite the main-area entry of any unit
 				// that is in both lists of this pass.
-				CalcCellSkillResults(user, targetSkill.extraTargetActs, skillActExtraCellStore[targetIndex], unitSkillActResultStore1);
-				unitSkillActResultStore.Add(unitSkillActResultStore1);
+				CalcCellSkillResults(user, targetSkill.extraTargetActs, skillActExtraCellStore[targetIndex], passResultStore);
+				unitSkillActResultStore.Add(passResultStore);
 			}
 
 			//先制反击

@@ -6,22 +6,22 @@ namespace BattleGame
 {
     /// <summary>
     /// Hover tooltip for an icon that stands for either a skill or a status effect; UpdateIcon must
-    /// run first so skill and id are set.
+    /// run first so isSkill and id are set.
     /// </summary>
     public class SkillUIItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     {
         public Image skillIcon;
 
-        private bool skill;
+        private bool isSkill;
         private int id;
 
         /// <summary>
-        /// The id is looked up in the skill tables or the effect tables, depending on the skill
+        /// The id is looked up in the skill tables or the effect tables, depending on the isSkill
         /// flag.
         /// </summary>
         public void OnPointerEnter(PointerEventData eventData)
         {
-            if (skill)
+            if (isSkill)
             {
                 UIMain.Instance.PopInfo(SkillDatabase.GetSkillName(id),
                     SkillDatabase.GetSkillDescription(id),
@@ -41,11 +41,11 @@ namespace BattleGame
         }
 
         //技能和状态都可以公用这个方法
-        public void UpdateIcon(bool skill, int id)
+        public void UpdateIcon(bool isSkill, int id)
         {
-            this.skill = skill;
+            this.isSkill = isSkill;
             this.id = id;
-            skillIcon.sprite = skill ? GameSpriteDatabase.Instance.GetSkillIcon(id) : GameSpriteDatabase.Instance.GetStateEffectIcon(id);
+            skillIcon.sprite = isSkill ? GameSpriteDatabase.Instance.GetSkillIcon(id) : GameSpriteDatabase.Instance.GetStateEffectIcon(id);
         }
     }
 }

@@ -19,14 +19,14 @@ namespace BattleGame
         public void UpdateInfo(int id, int life)
         {
             // A negative life means no duration, so no count is shown in the title or the label.
-            var invalide = life < 0;
+            var noDuration = life < 0;
             // For example, life 3 gives a title of the effect name followed by "(3)" with the 3
             // coloured.
-            var str = invalide ? "" : "(" + GameMain.GetStringWithColor(life.ToString(),GameColorDatabase.Instance.stateEffectRemainLife) + ")";
-            title = SkillDatabase.GetStateEffectName(id) + str;
+            var lifeSuffix = noDuration ? "" : "(" + GameMain.GetStringWithColor(life.ToString(),GameColorDatabase.Instance.stateEffectRemainLife) + ")";
+            title = SkillDatabase.GetStateEffectName(id) + lifeSuffix;
             description = SkillDatabase.GetStateEffectDescription(id);
             icon.sprite = GameSpriteDatabase.Instance.GetStateEffectIcon(id);
-            lifeText.text = invalide ? "" : life.ToString();
+            lifeText.text = noDuration ? "" : life.ToString();
         }
 
         public void OnPointerEnter(PointerEventData eventData)

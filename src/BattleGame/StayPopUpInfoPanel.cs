@@ -79,7 +79,7 @@ namespace BattleGame
         {
             // Read before adding, so auto-scroll follows new lines only when the view was already
             // near the bottom.
-            bool loc = scrollView.verticalNormalizedPosition <= 0.1f;
+            bool wasAtBottom = scrollView.verticalNormalizedPosition <= 0.1f;
             // Oldest line is recycled once the cap is reached, keeping at most maxInfoItemCount
             // lines.
             if (infoItems.Count >= maxInfoItemCount)
@@ -88,7 +88,7 @@ namespace BattleGame
             }
             infoItems.Enqueue(MonoSingleton<PopUpInfoManager>.Instance.PopUpInfo(info, scrollView.content));
             LayoutRebuilder.ForceRebuildLayoutImmediate(scrollView.content);
-            if (loc)
+            if (wasAtBottom)
             {
                 // Scrolls to the bottom after the rebuild has grown the content.
                 scrollView.verticalNormalizedPosition = 0.0001f;

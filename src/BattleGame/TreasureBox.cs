@@ -28,7 +28,7 @@ namespace BattleGame
         public Coroutine OpenBox() => StartCoroutine(OpenBoxIE());
         private IEnumerator OpenBoxIE()
         {
-            if (MonoSingleton<GameMain>.Instance.LocakCameraOnBattleUnitAutoAction)
+            if (MonoSingleton<GameMain>.Instance.LockCameraOnBattleUnitAutoAction)
             {
                 MonoSingleton<GameMain>.Instance.SetCameraMoveState(false);
                 MonoSingleton<GameMain>.Instance.MoveCameraTo(transform.position, 0.15f);

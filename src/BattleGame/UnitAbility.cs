@@ -39,13 +39,13 @@ namespace BattleGame
                 waittingConfirm = true;
                 // The flags are reset only by the panel callbacks; callers poll waittingConfirm
                 // until one of them runs.
-                UIMain.Instance.ShowConfirmPanel(LeanLocalization.GetTranslationText("CaptureActTipInfo", null, true), ConformCaptureTip, CancelCaptureTip);
+                UIMain.Instance.ShowConfirmPanel(LeanLocalization.GetTranslationText("CaptureActTipInfo", null, true), ConfirmCaptureTip, CancelCaptureTip);
             }
 
             return waittingConfirm;
         }
 
-        private void ConformCaptureTip()
+        private void ConfirmCaptureTip()
         {
             waittingConfirm = false;
             confirmResult = true;

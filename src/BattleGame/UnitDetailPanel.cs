@@ -55,7 +55,7 @@ namespace BattleGame
         /// Resting Y of the info panel when shown. The scale buttons switch it between fully open
         /// (-UIHalfHeight) and collapsed, where only 20 units of the panel stay visible.
         /// </summary>
-        private float uniDetailPanelShowY;
+        private float unitDetailPanelShowY;
         private BattleUnit detailTargetUnit;
         private Tween unitSpriteAnim;
         private Tween unitInfoAnim;
@@ -93,7 +93,7 @@ namespace BattleGame
             stateEffectUIItemInsts = new List<StateEffectUIItem>(4);
             // The panel opens expanded; HideUnitDetail then slides everything off-screen before
             // the first show.
-            uniDetailPanelShowY = -UIHalfHeight;
+            unitDetailPanelShowY = -UIHalfHeight;
             HideUnitDetail();
             LeanLocalization.OnLocalizationChanged += UpdateText;
             closeBtn.onClick.AddListener(HideUnitDetail);
@@ -104,7 +104,7 @@ namespace BattleGame
             });
             scaleInBtn.onClick.AddListener(delegate
             {
-                uniDetailPanelShowY = -UIHalfHeight;
+                unitDetailPanelShowY = -UIHalfHeight;
                 StartUnitDetailAnim();
                 scaleInBtn.gameObject.SetActive(false);
                 scaleOutBtn.gameObject.SetActive(true);
@@ -114,7 +114,7 @@ namespace BattleGame
                 // Collapsed position: the panel drops by its own height, leaving 20 units above
                 // the bottom edge. For example, with a 1080-high UI and a 300-high panel, Y = -540
                 // - 300 + 20 = -820.
-                uniDetailPanelShowY = -UIHalfHeight - unitInfoPanelRectTrans.sizeDelta.y + 20;
+                unitDetailPanelShowY = -UIHalfHeight - unitInfoPanelRectTrans.sizeDelta.y + 20;
                 StartUnitDetailAnim();
                 scaleInBtn.gameObject.SetActive(true);
                 scaleOutBtn.gameObject.SetActive(false);
@@ -448,7 +448,7 @@ namespace BattleGame
             // would stay partly visible when hidden.
             float infoHidePosY = -(UIHalfHeight + 500);
             unitSpriteAnim = unitSpriteRectTrans.DOLocalMoveX(show ? spriteShowPosX : spriteHidePosX, detailPanelAnimDuration * 0.5f);
-            unitInfoAnim = unitInfoPanelRectTrans.DOLocalMoveY(show ? uniDetailPanelShowY : infoHidePosY, detailPanelAnimDuration);
+            unitInfoAnim = unitInfoPanelRectTrans.DOLocalMoveY(show ? unitDetailPanelShowY : infoHidePosY, detailPanelAnimDuration);
         }
     }
 }
