@@ -39,14 +39,12 @@ public class BaseUIManager : MonoBehaviour
         foreach (Transform Item in CentralUI)
         {
             TextMeshProUGUI Text = Item.GetChild(1).GetComponent<TextMeshProUGUI>();
-            int value = GameManager.GetResource(Item.name);
-            Text.text = value.ToString();
+            Text.text = GameManager.GetResource(Item.name).ToString();
         }
         foreach (Transform item in MiningUI)
         {
             TextMeshProUGUI Text = item.GetChild(1).GetComponent<TextMeshProUGUI>();
-            int value = GameManager.GetResource(item.name);
-            Text.text = value.ToString();
+            Text.text = GameManager.GetResource(item.name).ToString();
         }
     }
     /// <summary>

@@ -33,11 +33,9 @@ public class Castle : Facility
             foreach (Transform Item in TierUI.Find("Units"))
             {
                 UnitInfo UnitInfo = Item.GetComponent<InformationIndicator>().UnitInfo;
-                int UnitCount = 0;
                 if (UnitInfo != null)
                 {
-                    UnitCount = PlayerDatabase.Instance.GetUnitCount(UnitInfo.Info.unitID);
-                    Item.GetComponentInChildren<Text>().text = "x" + UnitCount;
+                    Item.GetComponentInChildren<Text>().text = "x" + PlayerDatabase.Instance.GetUnitCount(UnitInfo.Info.unitID);
                 }
             }
 

@@ -40,7 +40,5 @@ public abstract class Facility : MonoBehaviour
         }
         Level++;
         UpdateUI();
-
-        return;
     }
 }

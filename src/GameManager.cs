@@ -52,8 +52,7 @@ public class GameManager : MonoBehaviour
     {
         RecruitedUnits.TryGetValue(unitID, out var currentValue);
         // Counts clamp at 0, so removing more than held leaves 0 rather than a negative count.
-        var newValue = Mathf.Max(0, (currentValue + value));
-        RecruitedUnits[unitID] = newValue;
+        RecruitedUnits[unitID] = Mathf.Max(0, currentValue + value);
     }
 
     public static void UpdateResource(ResourceType ResourceType, int Value)

@@ -50,7 +50,6 @@ public class InformationIndicator : MonoBehaviour
         }
         Text Info = Main.Find("Panel").Find("Text").GetComponent<Text>();
         BattleUnit unit = UnitInfo.Info;
-        int temp = unit.magicDefence;
         // The magic attack and magic defence labels are followed by no colon, unlike the other
         // stat labels.
         Info.text = "HP：" + unit.HitPoints + "             TP：" + unit.tp + "          " 
@@ -58,7 +57,7 @@ public class InformationIndicator : MonoBehaviour
             + LeanLocalization.GetTranslationText("PhysicAttack") + "：" + unit.physicAttackRatio + "/ "
             + LeanLocalization.GetTranslationText("MagicAttack") + unit.magicAttackRatio + "\n" 
             + LeanLocalization.GetTranslationText("PhysicDefence") + "：" + unit.physicDefence + "/ " 
-            + LeanLocalization.GetTranslationText("MagicDefence") + temp + '\n' 
+            + LeanLocalization.GetTranslationText("MagicDefence") + unit.magicDefence + '\n' 
             + LeanLocalization.GetTranslationText("MovePoint") + "：" + unit.MovementPoints + "  " 
             + LeanLocalization.GetTranslationText("Money") + "：" + unit.cost;
 

@@ -18,20 +18,20 @@ namespace BattleGame
         /// scene array.
         /// </summary>
         public static int BattleUnitCount = 46;
-        [TooltipAttribute("奴工单位ID")]
+        [Tooltip("奴工单位ID")]
         public string slaveUnitID;
 
         private const string FallBackText = "未设置该ID的单位";
 
-        [HeaderAttribute("预制体。修改单位预制体数量需要同时修改脚本中的静态变量，以提供给编辑器使用")]
+        [Header("预制体。修改单位预制体数量需要同时修改脚本中的静态变量，以提供给编辑器使用")]
         public BattleUnit[] battleUnitPfs;
 
-        [HeaderAttribute("俘虏")]
-        [TooltipAttribute("俘虏被解救时转换特效")]
+        [Header("俘虏")]
+        [Tooltip("俘虏被解救时转换特效")]
         public SkillVFXMono saveCaptureVFX;
         public CaptureConfig[] captureConfigs;
 
-        [HeaderAttribute("单位招募成本")]
+        [Header("单位招募成本")]
         public UnitRecruitConfig[] unitRecruitInfos;
 
         Dictionary<string, BattleUnit> unitPfStore;
@@ -109,12 +109,7 @@ namespace BattleGame
 
         public bool TryGetUnitRecruitCost(string unitId, out ResourceInfo[] cost)
         {
-            bool findCost = false;
-            if (unitRecruitInfoStore.TryGetValue(unitId, out cost))
-            {
-                findCost = true;
-            }
-            return findCost;
+            return unitRecruitInfoStore.TryGetValue(unitId, out cost);
         }
 
         /// <summary>
@@ -234,20 +229,20 @@ namespace BattleGame
         [System.Serializable]
         public struct CaptureConfig
         {
-            [TooltipAttribute("俘虏预制体")]
+            [Tooltip("俘虏预制体")]
             public BattleUnit capturePf;
-            [TooltipAttribute("俘虏被解救之后转换成的单位预制体")]
+            [Tooltip("俘虏被解救之后转换成的单位预制体")]
             public BattleUnit captureBySavedPf;
-            [TooltipAttribute("俘虏被解救后转变成的单位的编制数量，小于等于0表示使用captureBySavedPf的编制数，大于0表示转换后的单位的满编制数")]
+            [Tooltip("俘虏被解救后转变成的单位的编制数量，小于等于0表示使用captureBySavedPf的编制数，大于0表示转换后的单位的满编制数")]
             public int captureBySavedHeapCount;
         }
 
         [System.Serializable]
         public struct UnitRecruitConfig
         {
-            [TooltipAttribute("单位预制体")]
+            [Tooltip("单位预制体")]
             public BattleUnit unitPf;
-            [TooltipAttribute("招募成本")]
+            [Tooltip("招募成本")]
             public ResourceInfo[] cost;
         }
     }

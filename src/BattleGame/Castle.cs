@@ -11,17 +11,17 @@ namespace BattleGame
     /// </summary>
     public class Castle : PopUIWithUnitShow
     {
-        [HeaderAttribute("Extra")]
+        [Header("Extra")]
         public TextMeshProUGUI[] tiersTitle;
-        [TooltipAttribute("不要包含第一栏")]
+        [Tooltip("不要包含第一栏")]
         public TextMeshProUGUI[] unlockCostTexts;
         public TextMeshProUGUI[] unlockBtnsText;
         public Button[] unlockBtns;
         public GameObject[] unlockedIcons;
         public CanvasGroup[] lockedImages;
-        [TooltipAttribute("2级解锁成本")]
+        [Tooltip("2级解锁成本")]
         public ResourceInfo[] unlockCost_1;
-        [TooltipAttribute("3级解锁成本")]
+        [Tooltip("3级解锁成本")]
         public ResourceInfo[] unlockCost_2;
 
         Tween[] lockedAnims;

@@ -11,7 +11,7 @@ namespace BattleGame
     /// </summary>
     public class ExtraMissionPanel : MissionPanel
     {
-        [HeaderAttribute("支线任务选择框")]
+        [Header("支线任务选择框")]
         public ExtraMissionToggle extraMissionTogglePf;
         public RectTransform extraMissionToggleRoot;
         public Scrollbar toggleScrollbar;
@@ -23,11 +23,10 @@ namespace BattleGame
 
         public void UpdateMissionsName(ICollection<string> extraMissionsName)
         {
-            int nameCount = extraMissionsName.Count;
             int index = 0;
             // Toggles are created or destroyed so there is exactly one per name, in the
             // collection's order.
-            EnsureToggleCount(nameCount);
+            EnsureToggleCount(extraMissionsName.Count);
             foreach (var missionName in extraMissionsName)
             {
                 toggleInsts[index].UpdateName(missionName);

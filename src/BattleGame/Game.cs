@@ -301,7 +301,7 @@ namespace BattleGame
                 yield return cameraMoveWFS;
 
                 // 筛选 & 执行
-                AIAction[] actions = (unit as BattleUnit).aiBrain.aiActions;
+                AIAction[] actions = battleUnit.aiBrain.aiActions;
                 int readyExecuteActionCount = 0;
                 for (int i = 0, length = actions.Length; i < length; i++)
                 {

@@ -573,7 +573,7 @@ namespace BattleGame
         private Tween cameraMoveTween;
         private void KillCameraMoveAnim()
         {
-            if ((cameraMoveTween != null))
+            if (cameraMoveTween != null)
             {
                 cameraMoveTween.Kill();
             }

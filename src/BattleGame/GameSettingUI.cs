@@ -193,7 +193,7 @@ namespace BattleGame
             {
                 Resolution re = resolutionData[i];
                 Vector2 reV2 = new Vector2(re.width, re.height);
-                float aspect = (float)re.width / (float)re.height;
+                float aspect = (float)re.width / re.height;
 
                 // && binds tighter than ||, so a size is dropped as small only when both width <
                 // 800 and height < 600.

@@ -108,8 +108,7 @@ namespace BattleGame
 
         void StartExtraMission()
         {
-            var missionID = extraMissionsId[currentSelectedExtraMissionIndex];
-            StartMission(false, missionID);
+            StartMission(false, extraMissionsId[currentSelectedExtraMissionIndex]);
         }
 
         void StartMission(bool mainMission, string missionID)

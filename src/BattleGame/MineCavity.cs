@@ -12,7 +12,7 @@ namespace BattleGame
     /// </summary>
     public class MineCavity : PopUI
     {
-        [HeaderAttribute("Mine")]
+        [Header("Mine")]
         public TextMeshProUGUI operatePanelTitleText;
         public TextMeshProUGUI levelText;
         public TextMeshProUGUI maxCapacityText;
@@ -22,7 +22,7 @@ namespace BattleGame
         public Button levelUpBtn;
         public MineCavityDealPanel[] dealPanels;
 
-        [HeaderAttribute("Data")]
+        [Header("Data")]
         public ResourceInfoGroup[] levelUpCosts;
         public uint[] dealCDs;
         public int[] maxCapacitys;

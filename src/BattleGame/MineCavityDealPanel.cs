@@ -102,7 +102,7 @@ namespace BattleGame
             int currentSlavecount = CurrentSlaveCount;
             uint currentOutput = CurrentOutput;
             // Shows workers times output per worker, e.g. 3 slaves at 5 each reads x3(3 x 5 = 15).
-            dealInfoText.text = $"x{currentSlavecount}({currentSlavecount}{ResourceType.Slave.ToIconText()} x {CurrentOutput}{targetResource.ToIconText()} = {currentSlavecount * currentOutput}{targetResource.ToIconText()})";
+            dealInfoText.text = $"x{currentSlavecount}({currentSlavecount}{ResourceType.Slave.ToIconText()} x {currentOutput}{targetResource.ToIconText()} = {currentSlavecount * currentOutput}{targetResource.ToIconText()})";
             UpdateButtonState();
         }
 

@@ -271,7 +271,7 @@ namespace BattleGame
                                             gameMain.SetCameraMoveState(false);
                                             gameMain.MoveCameraTo(tempUnitPos, 0.15f);
                                             yield return new WaitForSeconds(0.3f);
-                                        };
+                                        }
 
                                         //实则是手动清理上一个角色
                                         yield return gameMain.CreateSkillVFX(saveVFXConfigs, tempUnitPos, tempUnitPos, () =>
@@ -297,7 +297,7 @@ namespace BattleGame
                                         gameMain.SetCameraMoveState(false);
                                         gameMain.MoveCameraTo(userPos, 0.15f);
                                         yield return new WaitForSeconds(0.3f);
-                                    };
+                                    }
                                     //踢出顺序执行，
                                     //确保 该单位在 开箱前，行动ap被清空
                                     yield return gameMain.CreateSkillVFX(saveVFXConfigs, userPos, userPos, () =>

@@ -37,7 +37,7 @@ namespace BattleGame
 
         public override bool IsCompletedUnlocked()
         {
-            return !lockPanel.gameObject.activeSelf && bought;
+            return !lockPanel.activeSelf && bought;
         }
 
         public override void PayToUnlock()
@@ -51,7 +51,7 @@ namespace BattleGame
 
         public override void Unlock()
         {
-            lockPanel.gameObject.SetActive(false);
+            lockPanel.SetActive(false);
         }
 
         public override void UpdateState()

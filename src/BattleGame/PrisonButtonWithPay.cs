@@ -104,7 +104,7 @@ namespace BattleGame
 
         public override void Unlock()
         {
-            lockPanel.gameObject.SetActive(false);
+            lockPanel.SetActive(false);
         }
 
         private void UpdateCostText()

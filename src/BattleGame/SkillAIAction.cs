@@ -161,8 +161,7 @@ namespace BattleGame
             // uniformly among those tied at maxScore; the integer Random.Range excludes its upper
             // bound.
             var bestScoreInfos = scoreInfos[maxScore];
-            var randomScoreCellCount = bestScoreInfos.Count;
-            var targetScoreInfo = bestScoreInfos[UnityEngine.Random.Range(0, randomScoreCellCount)];
+            var targetScoreInfo = bestScoreInfos[UnityEngine.Random.Range(0, bestScoreInfos.Count)];
             // Re-selected because the scoring loop leaves the last enumerated skill selected.
             skillAbility.SetSelectedSkill(targetScoreInfo.skill);
             skillAbility.SetSkillCenter(targetScoreInfo.actCell);

@@ -548,7 +548,7 @@ namespace BattleGame
 				// overrides FriendlyUnit, so only the first flag that is set takes effect.
 				if (targetType.HasFlag(SkillTargetType.Unit))
 				{
-					suit |= 1 == 1;
+					suit = true;
 				}
 				else if (targetType.HasFlag(SkillTargetType.EnemyUnit))
 				{
@@ -733,10 +733,9 @@ namespace BattleGame
 			// The summon count is the kill count times amount, and all units are placed on
 			// targetCell.
 			int summonCount = baseValue * amount;
-			GameMain main = GameMain.Instance;
 			BattleUnitManager unitManager = BattleUnitManager.Instance;
 
-			yield return main.CreateSkillVFX(vfxConfigs, startPos, endPos, () => unitManager.SummonUnit(summonUnit, targetCell, playerID, summonCount));
+			yield return GameMain.Instance.CreateSkillVFX(vfxConfigs, startPos, endPos, () => unitManager.SummonUnit(summonUnit, targetCell, playerID, summonCount));
 		}
 	}
 

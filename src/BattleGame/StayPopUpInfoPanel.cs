@@ -1,4 +1,3 @@
-using BattleGame;
 using DG.Tweening;
 using Lean.Pool;
 using System.Collections;

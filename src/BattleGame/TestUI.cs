@@ -65,8 +65,7 @@ namespace BattleGame
                 }
                 // The field is overwritten with the unit's display name, while currentUnitID keeps
                 // the raw ID typed in.
-                string name = BattleUnitManager.GetBattleUnitName(v);
-                unitIDIF.text = name;
+                unitIDIF.text = BattleUnitManager.GetBattleUnitName(v);
                 currentUnitID = v;
                 // The detail panel only opens for an ID with a prefab. Its recruit callback is
                 // RecruitUnit.
