@@ -86,8 +86,8 @@ namespace BattleGame
                 {
                     end = true;
                     win = true;
-                    winPlayers.Add(0);
-                    failPlayers.Add(1);
+                    winPlayers.Add(GameConst.HumanPlayerNumber);
+                    failPlayers.Add(GameConst.AIPlayerNumber);
                     break;
                 }
             }
@@ -99,8 +99,8 @@ namespace BattleGame
                     if (failConditions[i].IsBattleFail(cellGrid, cellGrid.originalUnitAmount, cellGrid.currentUnitAmount))
                     {
                         end = true;
-                        winPlayers.Add(1);
-                        failPlayers.Add(0);
+                        winPlayers.Add(GameConst.AIPlayerNumber);
+                        failPlayers.Add(GameConst.HumanPlayerNumber);
                         break;
                     }
                 }
@@ -406,7 +406,7 @@ namespace BattleGame
                 // cell wins.
                 case BattleWinConditionType.ReachTargetPoint:
                     {
-                        if (cellGrid.CurrentPlayerNumber == 0)
+                        if (cellGrid.CurrentPlayerNumber == GameConst.HumanPlayerNumber)
                         {
                             var units = cellGrid.GetCurrentPlayerUnits();
                             for (int i = 0, unitCount = units.Count; i < unitCount; i++)

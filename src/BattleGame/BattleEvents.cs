@@ -258,7 +258,7 @@ namespace BattleGame
     {
         public override bool CheckCondition()
         {
-            return CellManager.GameFinished && CellManager.GameResult.LoosingPlayers.Contains(0);
+            return CellManager.GameFinished && CellManager.GameResult.LoosingPlayers.Contains(GameConst.HumanPlayerNumber);
         }
     }
 
@@ -266,7 +266,7 @@ namespace BattleGame
     {
         public override bool CheckCondition()
         {
-            return CellManager.GameFinished && CellManager.GameResult.WinningPlayers.Contains(0);
+            return CellManager.GameFinished && CellManager.GameResult.WinningPlayers.Contains(GameConst.HumanPlayerNumber);
         }
     }
 
@@ -286,7 +286,7 @@ namespace BattleGame
         public override bool CheckCondition()
         {
             // Despite the name, this fires while a non-zero player is acting on the target turn.
-            return CellManager.BattleRunning && CellManager.CurrentTurn == targetTurn && CellManager.CurrentPlayerNumber != 0;
+            return CellManager.BattleRunning && CellManager.CurrentTurn == targetTurn && CellManager.CurrentPlayerNumber != GameConst.HumanPlayerNumber;
         }
     }
 
@@ -299,7 +299,7 @@ namespace BattleGame
         {
             // Needs at least one player to have acted, so it fires when play comes back to player
             // 0 later in the turn, not at battle start.
-            return CellManager.BattleRunning && CellManager.CurrentTurn == targetTurn && CellManager.ActionedPlayerCount >= 1 && CellManager.CurrentPlayerNumber == 0;
+            return CellManager.BattleRunning && CellManager.CurrentTurn == targetTurn && CellManager.ActionedPlayerCount >= 1 && CellManager.CurrentPlayerNumber == GameConst.HumanPlayerNumber;
         }
     }
 

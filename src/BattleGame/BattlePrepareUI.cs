@@ -243,7 +243,7 @@ namespace BattleGame
             {
                 //仅满足资源要求的单位能点击放置，金钱减少，资源减少
                 RemoveCellUnit(targetCell);
-                MonoSingleton<BattleUnitManager>.Instance.CreateUnit(unitPf, targetCell, 0, unitPf.heapCount);
+                MonoSingleton<BattleUnitManager>.Instance.CreateUnit(unitPf, targetCell, GameConst.HumanPlayerNumber, unitPf.heapCount);
                 UnitConfigs[currentSelectedUnitID] -= unitPf.heapCount;
                 Money -= unitPf.cost;
                 UpdateMoneyText();

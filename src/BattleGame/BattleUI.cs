@@ -458,7 +458,7 @@ namespace BattleGame
             if (gameMain.BattleCellManager.BattleRunning)
             {
                 string turnNumText = LeanLocalization.GetTranslationText("Turn");
-                string campText = LeanLocalization.GetTranslationText(gameMain.BattleCellManager.CurrentPlayerNumber == 0 ? "PlayerCamp" : "EnemyCamp");
+                string campText = LeanLocalization.GetTranslationText(gameMain.BattleCellManager.CurrentPlayerNumber == GameConst.HumanPlayerNumber ? "PlayerCamp" : "EnemyCamp");
                 contentText = $"{turnNumText} {gameMain.BattleCellManager.CurrentTurn}({campText})";
             }
             else

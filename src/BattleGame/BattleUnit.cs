@@ -104,7 +104,7 @@ namespace BattleGame
         internal float physicABToMagicRatio;
 
         public float hpChangeDuration = 0.2f;
-        override public bool IsHumanPlayerUnit => PlayerNumber == 0;
+        override public bool IsHumanPlayerUnit => PlayerNumber == GameConst.HumanPlayerNumber;
 
         private GameMain gameMain;
         private UIMain uiMain;
@@ -404,7 +404,7 @@ namespace BattleGame
             RemoveStateEffect(removeSEIDs);
 
             // Any hit on an enemy patrolman raises its alarm, even when no damage was dealt.
-            if (PlayerNumber == 1 && aiBrain != null && aiBrain.aiType == UnitAIType.Patrolman) { aiBrain.Alarm(); }
+            if (PlayerNumber == GameConst.AIPlayerNumber && aiBrain != null && aiBrain.aiType == UnitAIType.Patrolman) { aiBrain.Alarm(); }
             if (!destroyRightnow) { UpdateHPUI(); }
             gameMain.PopInfo(transform.position + Vector3.up * 0.5f, "-" + totalDamage, MonoSingleton<GameColorDatabase>.Instance.unitGetAttack);
             if (lostHeapCount != 0) { gameMain.PopInfo(heapText.transform.position, "-" + lostHeapCount, MonoSingleton<GameColorDatabase>.Instance.unitHeapLost); }

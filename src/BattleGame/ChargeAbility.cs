@@ -48,8 +48,8 @@ namespace BattleGame
             {
                 // 效果数据
                 SkillActResult actResult = new SkillActResult(false, Stat.TP);
-                // The TP change is -25 on a TP result.
-                actResult.magic -= 25;                  // 消耗25点TP
+                // A negative TP result is a recovery, so the unit gains this TP.
+                actResult.magic -= GameConst.TPRecoveryOnCharge;
                 SkillActResult userResult = default(SkillActResult);
                 // 释放动作
                 user.acted = true;

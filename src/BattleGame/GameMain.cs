@@ -83,7 +83,7 @@ namespace BattleGame
                     // there is no grid or no such player.
                     foreach (Player p in BattleCellManager.Players)
                     {
-                        if (p.PlayerNumber == 0)
+                        if (p.PlayerNumber == GameConst.HumanPlayerNumber)
                         {
                             return p;
                         }
@@ -100,7 +100,7 @@ namespace BattleGame
             {
                 return BattleCellManager != null
                 && BattleCellManager.BattleRunning
-                && BattleCellManager.CurrentPlayerNumber == 0;
+                && BattleCellManager.CurrentPlayerNumber == GameConst.HumanPlayerNumber;
             }
         }
 
@@ -254,7 +254,7 @@ namespace BattleGame
                 SetCameraMoveState(false);
             }
             //玩家自动释放技能
-            if (BattleCellManager.CurrentPlayerNumber == 0)
+            if (BattleCellManager.CurrentPlayerNumber == GameConst.HumanPlayerNumber)
             {
                 //记录镜头移动时间
                 float cameraMoveDuration = 0.15f;
@@ -319,7 +319,7 @@ namespace BattleGame
         private void OnBattleEnd(object sender, GameEndedArgs e)
         {
             // Player number 0 is the human player throughout this class.
-            bool winGame = e.gameResult.WinningPlayers.Contains(0);
+            bool winGame = e.gameResult.WinningPlayers.Contains(GameConst.HumanPlayerNumber);
 
             bool mainMissionChapter1 = CurrentMissionIsFirstMainMission;
             // A loss on the first main mission shows only the dialogue result.

@@ -91,7 +91,7 @@ namespace BattleGame
 
             // Quality defaults to level 2; the dropdown offers four entries, so a project with
             // fewer quality levels would be handed an index past its range.
-            qualityDropdown.Init("Quality", GetQualityOptions(), OnQualityChange, false, PlayerPrefs.GetInt("Quality", 2));
+            qualityDropdown.Init("Quality", GetQualityOptions(), OnQualityChange, false, PlayerPrefs.GetInt("Quality", GameConst.DefaultQualityLevel));
             showFPSToggle.Init("ShowFPS", OnShowFPSToggleChange, PlayerPrefs.GetInt("ShowFPS", 0) == 1);
 
             languageDropdown.Init("Language", languageOptions, OnLanguageChange, false, PlayerPrefs.GetInt("Language", 0));
@@ -241,10 +241,10 @@ namespace BattleGame
         #region 质量设定
         private List<TMP_Dropdown.OptionData> GetQualityOptions()
         {
-            List<TMP_Dropdown.OptionData> result = new List<TMP_Dropdown.OptionData>(4);
+            List<TMP_Dropdown.OptionData> result = new List<TMP_Dropdown.OptionData>(GameConst.QualityLevelCount);
             // The four entries are localization keys Quality_0 to Quality_3, translated by the
             // dropdown because realOptions is false.
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < GameConst.QualityLevelCount; i++)
             {
                 result.Add(new TMP_Dropdown.OptionData("Quality_" + i));
             }

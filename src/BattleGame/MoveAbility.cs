@@ -348,7 +348,7 @@ namespace BattleGame
                             // Move distance adds up over the turn; the follow-up attack fires once
                             // 5 or more cells have been moved.
                             user.currentTurnMoveDis += pathLength;
-                            if (user.currentTurnMoveDis >= 5)
+                            if (user.currentTurnMoveDis >= GameConst.AttackAfterMoveStatusTriggerDistance)
                             {
                                 var hostiles = new List<BattleUnit>(neighborCount);
                                 for (int i = 0; i < neighborCount; i++)

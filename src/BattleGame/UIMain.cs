@@ -273,10 +273,10 @@ namespace BattleGame
             // A null description throws here; pass an empty string when there is none.
             bool hasDescription = description.Length > 0;
             popPanel.gameObject.SetActive(true);
-            popInfoText.text = GameMain.GetStringWithSize(title, 26);
+            popInfoText.text = GameMain.GetStringWithSize(title, GameConst.PopInfoTitleSize);
             if (hasDescription)
             {
-                popInfoText.text = popInfoText.text + "\r\n" + GameMain.GetStringWithSize(description, 22);
+                popInfoText.text = popInfoText.text + "\r\n" + GameMain.GetStringWithSize(description, GameConst.PopInfoDescriptionSize);
             }
             // Sizes are in canvas units, so they are scaled to screen pixels before being compared
             // with the screen size.
