@@ -12,12 +12,12 @@ namespace BattleGame
     /// </summary>
     public class CellGridStateOnBattlePrepare : CellGridState
     {
+        private BattlePrepare battlePrepare;
+        private BattlePrepareUI battlePrepareUI;
         /// <summary>
         /// Cell chosen for deployment; while set, hover select and deselect are ignored so its
         /// highlight stays.
         /// </summary>
-        private BattlePrepare battlePrepare;
-        private BattlePrepareUI battlePrepareUI;
         private BattleCell selectedCell;
 
         public CellGridStateOnBattlePrepare(CellGrid cellGrid) : base(cellGrid)

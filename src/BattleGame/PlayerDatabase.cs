@@ -22,17 +22,14 @@ namespace BattleGame
         [Serializable]
         private struct DataFileInfo
         {
-            /// <summary>
-            /// Set only when the struct is built; a struct made by deserialization leaves Data
-            /// null, so only slots filled through the constructor have a parsed Data.
-            /// </summary>
             public System.DateTime saveTime;
 
             public string jsonData;
 
             /// <summary>
             /// Parsed once from jsonData in the constructor, so the slot panel can read the mission
-            /// id without loading the save into playerData.
+            /// id without loading the save into playerData; a struct made by deserialization
+            /// leaves it null.
             /// </summary>
             public readonly PlayerData Data;
 

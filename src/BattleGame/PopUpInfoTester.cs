@@ -3,11 +3,11 @@ using UnityEngine.UI;
 
 namespace BattleGame
 {
+    /// <summary>
+    /// Inspector settings for pop-up info tests; Start and Update are empty.
+    /// </summary>
     public class PopUpInfoTester : MonoBehaviour
     {
-        /// <summary>
-        /// Inspector settings for pop-up info tests; Start and Update are empty.
-        /// </summary>
         public int stayInfoItemMaxCount = 20;
 
         public Scrollbar stayPanelSB, movePanelSB;
